@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class AppReviewTrigger : MonoBehaviour
+{
+    void Start()
+    {
+        // Only sets the flag; the prompt itself is not shown here.
+        PlayerPrefs.SetInt(InAppReview.InAppReviewFlag, 1);
+    }
+
+}

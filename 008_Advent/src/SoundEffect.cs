@@ -1,0 +1,12 @@
+/// <summary>
+/// Names for shared sound effects.
+/// </summary>
+public enum SoundEffect
+{
+    Click,
+    Deal,
+    MoveCard,
+    Shuffle,
+    Win,
+    Loss
+}
