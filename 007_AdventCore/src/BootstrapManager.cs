@@ -21,8 +21,8 @@ namespace Advent.Core
             if (!Screen.fullScreen)
             {
                 var supportedResolutions = ResolutionSettings.pickAcceptableResList();
-                var width = PlayerPrefs.GetInt("Windowed_size_width", supportedResolutions[1].width);
-                var height = PlayerPrefs.GetInt("Windowed_size_height", supportedResolutions[1].height);
+                var width = PlayerPrefs.HasKey("Windowed_size_width") ? PlayerPrefs.GetInt("Windowed_size_width") : supportedResolutions[1].width;
+                var height = PlayerPrefs.HasKey("Windowed_size_height") ? PlayerPrefs.GetInt("Windowed_size_height") : supportedResolutions[1].height;
             
                 Screen.SetResolution(width, height, false, 60);
             }

@@ -143,8 +143,8 @@ namespace Advent.Core
         void windowedResUpdate()
         {
             int width, height;
-            width = PlayerPrefs.GetInt("Windowed_size_width", supportedResolutions[1].width);
-            height = PlayerPrefs.GetInt("Windowed_size_height", supportedResolutions[1].height);
+            width = PlayerPrefs.HasKey("Windowed_size_width") ? PlayerPrefs.GetInt("Windowed_size_width") : supportedResolutions[1].width;
+            height = PlayerPrefs.HasKey("Windowed_size_height") ? PlayerPrefs.GetInt("Windowed_size_height") : supportedResolutions[1].height;
             for (int i = 0; i < supportedResolutions.Count; ++i)
             {
                 if (supportedResolutions[i].width == width)
@@ -166,12 +166,11 @@ namespace Advent.Core
         /// </summary>
         public void SelectNewResolution(int option)
         {
-            if (supportedResolutions.Count < 0)
+            if (option < 0 || option >= supportedResolutions.Count)
             {
                 return;
             }
             
-            // Index must lie within supportedResolutions.
             currentPickedRes = supportedResolutions[option];
             
             if (!isFullScreen)

@@ -633,6 +633,7 @@ namespace Advent.Core
             Vector3 newMaxCamPos = transform.position;
             newMaxCamPos.x = GetBoundedCameraPositionX(cameraOrthoWidth, worldMaximumBoundsX[0], worldMaximumBoundsX[1]);
             newMaxCamPos.y = GetBoundedCameraPositionY(cameraOrthoHeight, worldMaximumBoundsY[0], worldMaximumBoundsY[1]);
+            transform.position = newMaxCamPos;
         }
 
         public void animateReturnCamera()

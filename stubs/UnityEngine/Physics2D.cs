@@ -1,0 +1,119 @@
+// Stand-in for Unity's 2-D physics: colliders know their shape and world bounds, and Raycast/OverlapPoint test against
+// them; nothing moves or collides by itself (tests call OnCollision*/OnTrigger* as the engine would).
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public abstract class Collider2D : Behaviour
+    {
+        public Vector2 offset;
+        public bool isTrigger;
+        public PhysicsMaterial2D sharedMaterial;
+        /// <summary>Does the point, in the collider's local space, lie inside the shape.</summary>
+        internal abstract bool ContainsLocal(Vector2 p);
+        internal abstract Rect LocalRect { get; }
+        public Bounds bounds
+        {
+            get
+            {
+                var r = LocalRect;
+                var b = new Bounds(transform.TransformPoint(new Vector3(r.xMin, r.yMin)), Vector3.zero);
+                b.Encapsulate(transform.TransformPoint(new Vector3(r.xMax, r.yMin)));
+                b.Encapsulate(transform.TransformPoint(new Vector3(r.xMin, r.yMax)));
+                b.Encapsulate(transform.TransformPoint(new Vector3(r.xMax, r.yMax)));
+                return b;
+            }
+        }
+        public bool OverlapPoint(Vector2 point)
+        {
+            var l = transform.InverseTransformPoint(new Vector3(point.x, point.y, transform.position.z));
+            return ContainsLocal(new Vector2(l.x, l.y));
+        }
+        public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
+    }
+
+    public class BoxCollider2D : Collider2D
+    {
+        public Vector2 size = Vector2.one;
+        internal override Rect LocalRect => new Rect(offset - size * 0.5f, size);
+        internal override bool ContainsLocal(Vector2 p) => LocalRect.Contains(p);
+    }
+
+    public class CircleCollider2D : Collider2D
+    {
+        public float radius = 0.5f;
+        internal override Rect LocalRect => new Rect(offset - Vector2.one * radius, Vector2.one * radius * 2f);
+        internal override bool ContainsLocal(Vector2 p) => (p - offset).sqrMagnitude <= radius * radius;
+    }
+
+    public class PhysicsMaterial2D : Object
+    {
+        public float friction = 0.4f, bounciness;
+    }
+
+    public enum RigidbodyType2D { Dynamic, Kinematic, Static }
+
+    public class Rigidbody2D : Component
+    {
+        public Vector2 velocity;
+        public float angularVelocity, mass = 1f, gravityScale = 1f, drag, angularDrag = 0.05f;
+        public bool isKinematic, simulated = true;
+        public RigidbodyType2D bodyType;
+        public Vector2 position { get => transform.position; set => transform.position = new Vector3(value.x, value.y, transform.position.z); }
+        public float rotation { get => transform.eulerAngles.z; set => transform.eulerAngles = new Vector3(0, 0, value); }
+        public void MovePosition(Vector2 p) => position = p;
+        public void MoveRotation(float angle) => rotation = angle;
+        public void AddForce(Vector2 force) => velocity += force / Mathf.Max(mass, 0.0001f) * Time.fixedDeltaTime;
+    }
+
+    public struct RaycastHit2D
+    {
+        public Collider2D collider { get; internal set; }
+        public Vector2 point { get; internal set; }
+        public Vector2 normal { get; internal set; }
+        public float distance { get; internal set; }
+        public float fraction { get; internal set; }
+        public Transform transform => collider != null ? collider.transform : null;
+        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
+        public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
+    }
+
+    public static class Physics2D
+    {
+        public const int DefaultRaycastLayers = -5;
+        public const int AllLayers = -1;
+        static IEnumerable<Collider2D> Colliders(int layerMask)
+            => Object.FindObjectsOfType<Collider2D>().Where(c => c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0);
+
+        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction) => RaycastAll(origin, direction, float.PositiveInfinity, DefaultRaycastLayers);
+        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance) => RaycastAll(origin, direction, distance, DefaultRaycastLayers);
+        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance, int layerMask)
+        {
+            var hits = new List<RaycastHit2D>();
+            foreach (var c in Colliders(layerMask))
+            {
+                if (c.OverlapPoint(origin)) { hits.Add(new RaycastHit2D { collider = c, point = origin, distance = 0f }); continue; }
+                if (direction == Vector2.zero) continue;
+                // March along the ray at a step small against the collider; enough for the tests of picking and hitting.
+                var dir = direction.normalized;
+                var b = c.bounds;
+                if (!b.IntersectRay(new Ray(new Vector3(origin.x, origin.y, b.center.z), dir), out float enter) || enter > distance) continue;
+                float step = Mathf.Max(0.001f, Mathf.Min(b.size.x, b.size.y) / 64f);
+                for (float d = Mathf.Max(0f, enter); d <= Mathf.Min(distance, enter + b.size.magnitude); d += step)
+                {
+                    var p = origin + dir * d;
+                    if (c.OverlapPoint(p)) { hits.Add(new RaycastHit2D { collider = c, point = p, distance = d, normal = -dir }); break; }
+                }
+            }
+            return hits.OrderBy(h => h.distance).ToArray();
+        }
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) => Raycast(origin, direction, float.PositiveInfinity, DefaultRaycastLayers);
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) => Raycast(origin, direction, distance, DefaultRaycastLayers);
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
+            => RaycastAll(origin, direction, distance, layerMask).FirstOrDefault();
+        public static Collider2D OverlapPoint(Vector2 point) => OverlapPoint(point, DefaultRaycastLayers);
+        public static Collider2D OverlapPoint(Vector2 point, int layerMask) => Colliders(layerMask).FirstOrDefault(c => c.OverlapPoint(point));
+        public static Collider2D[] OverlapPointAll(Vector2 point) => Colliders(DefaultRaycastLayers).Where(c => c.OverlapPoint(point)).ToArray();
+    }
+}
