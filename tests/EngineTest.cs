@@ -18,6 +18,9 @@ namespace Advent.Tests
             Environment.SetEnvironmentVariable("ADVENT_DATA_DIR", DataDir);
             Environment.SetEnvironmentVariable("ADVENT_DEVICE", null);
             StandIn.Reset();
+            // The project's own static services outlive a scene: start each test with fresh ones.
+            typeof(Advent.Core.EventManager).GetField("eventManager", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            Advent.Core.AccessControl.Initialize();
         }
 
         public virtual void Dispose()
