@@ -42,7 +42,7 @@ namespace Advent.Core
             PlayerPrefs.SetInt(AccessControl.PLAYERPREF_EXPERIENCE_UNLOCKED_KEY, 0);
             PlayerPrefs.SetInt(AccessControl.DEVICE_SUCCESSFULLY_PURCHASED_KEY, 0);
             PlayerPrefs.SetString("JANUSUserID", string.Empty);
-            PlayerPrefs.SetString("oAuthToken", string.Empty);
+            PlayerPrefs.SetString(Advent.API.AGIApiManager.AUTH_KEY, string.Empty);
             PlayerPrefs.SetInt("AnonUser", 0);
             PlayerPrefs.SetInt("DebugActivation", 0);
 

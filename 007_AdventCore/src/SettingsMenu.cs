@@ -59,7 +59,7 @@ namespace Advent.Core
         {
             // Counts as logged in when there is an OAuth token, the anonymous flag, or the debug
             // activation flag.
-            if (!string.IsNullOrEmpty(PlayerPrefs.GetString("oAuthToken")) || PlayerPrefs.GetInt("AnonUser", 0) != 0 || PlayerPrefs.GetInt("DebugActivation", 0) != 0)
+            if (!string.IsNullOrEmpty(PlayerPrefs.GetString(Advent.API.AGIApiManager.AUTH_KEY)) || PlayerPrefs.GetInt("AnonUser", 0) != 0 || PlayerPrefs.GetInt("DebugActivation", 0) != 0)
             {
                 ShowLoggedInObjects();
                 EnableLogoutButtons();
@@ -74,7 +74,7 @@ namespace Advent.Core
         /// </summary>
         public void AnonLoginSuccessful(object e = null)
         {
-            if (!string.IsNullOrEmpty(PlayerPrefs.GetString("oAuthToken")))
+            if (!string.IsNullOrEmpty(PlayerPrefs.GetString(Advent.API.AGIApiManager.AUTH_KEY)))
             {
                 ShowLoggedInObjects();
                 EnableLogoutButtons();

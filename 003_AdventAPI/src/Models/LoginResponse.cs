@@ -1,0 +1,11 @@
+using System;
+
+namespace Advent.API.Models
+{
+    // Answer of /simple/oauth.
+    [Serializable]
+    public class LoginResponse
+    {
+        public string access_token;
+    }
+}
