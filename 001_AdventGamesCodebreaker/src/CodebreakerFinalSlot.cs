@@ -16,6 +16,7 @@ namespace Advent.Games.Codebreaker
         [Header("Animation Settings")]
         [SerializeField] private float hiddenRevealDuration = 0.771f;
         [SerializeField] private Animator sparkleAnimator;
+        Sequence revealSequence;
 
         public void Initialize(CodebreakerConfig config)
         {
@@ -38,7 +39,7 @@ namespace Advent.Games.Codebreaker
                         
             sparkleAnimator.SetTrigger("Sparkle");
 
-            Sequence revealSequence = DOTween.Sequence();
+            revealSequence = DOTween.Sequence();
             for (int i = 0; i < HiddenImages.Count; i++)
             {
                 int capturedIndex = i; // Capture index to avoid closure issues
@@ -52,6 +53,12 @@ namespace Advent.Games.Codebreaker
             {
                 EventManager.instance.DispatchEvent(CodebreakerEvents.ANSWER_REVEALED, null);
             });
+        }
+
+        private void OnDestroy()
+        {
+            // A new game destroys this slot; a reveal still running must not end the new game.
+            revealSequence?.Kill();
         }
 
         Sprite GetTypeForPiece(int piece)
