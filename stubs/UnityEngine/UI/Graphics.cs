@@ -1,9 +1,10 @@
 // Stand-in for Unity UI's graphics (Graphic, Image, RawImage, Text, Outline): they keep their state; nothing is drawn.
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public abstract class Graphic : Behaviour
+    public abstract class Graphic : UIBehaviour
     {
         [SerializeField] protected Color m_Color = Color.white;
         [SerializeField] bool m_RaycastTarget = true;
@@ -61,7 +62,7 @@ namespace UnityEngine.UI
         public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
     }
 
-    public class Outline : Behaviour
+    public class Outline : UIBehaviour
     {
         public Color effectColor = new Color(0f, 0f, 0f, 0.5f);
         public Vector2 effectDistance = new Vector2(1f, -1f);

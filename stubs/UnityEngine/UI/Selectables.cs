@@ -8,7 +8,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Selectable : Behaviour
+    public class Selectable : UIBehaviour
     {
         public enum Transition { None, ColorTint, SpriteSwap, Animation }
         [SerializeField] bool m_Interactable = true;
@@ -68,7 +68,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class ToggleGroup : Behaviour
+    public class ToggleGroup : UIBehaviour
     {
         public bool allowSwitchOff;
         readonly List<Toggle> toggles = new List<Toggle>();
@@ -113,7 +113,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class ScrollRect : Behaviour
+    public class ScrollRect : UIBehaviour
     {
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
         public RectTransform content;
@@ -183,13 +183,13 @@ namespace UnityEngine.UI
         public void AddOptions(List<string> list) => options.AddRange(list.Select(s => new OptionData(s)));
     }
 
-    public class LayoutElement : Behaviour
+    public class LayoutElement : UIBehaviour
     {
         public bool ignoreLayout;
         public float minWidth = -1, minHeight = -1, preferredWidth = -1, preferredHeight = -1, flexibleWidth = -1, flexibleHeight = -1;
     }
 
-    public abstract class LayoutGroup : Behaviour
+    public abstract class LayoutGroup : UIBehaviour
     {
         public RectOffset padding = new RectOffset();
         public TextAnchor childAlignment;
