@@ -126,7 +126,7 @@ namespace Advent.Core
         }
 
         void SetPlatformSpecificUpdateSettings() {
-            macUpdateOperatorSettings.updateOperatorSettings(this);
+            (SystemInfo.operatingSystemFamily == OperatingSystemFamily.MacOSX ? macUpdateOperatorSettings : windowsUpdateOperatorSettings).updateOperatorSettings(this);
         }
 
         void CheckExternalDebugConfigData() {
@@ -237,7 +237,7 @@ namespace Advent.Core
 
         void OnDestroy() {
             if (updatingThread != null) {
-                updatingThread.Abort();
+                updatingThread.Interrupt();
                 AddMessage("[Game Exit] Aborted Patching Thread!");
             }
         }
@@ -256,6 +256,7 @@ namespace Advent.Core
 
         void OpenRestartModalWindow() {
             eventQueue.Enqueue((UPDATE_READY_EVENT, new object()));
+            GlobalPopupMessageQueue.ModalPopUpMessage(statusMessages.updateDownloaded, "Restart", StartPatcherAndClose);
         }
 
         void GoToPostUpdateScene() {
@@ -395,7 +396,10 @@ namespace Advent.Core
                 deadData = JsonUtility.FromJson<DeadVersionData>(deadText);
                 if (deadData == null) return false;
 
-                foreach (string str in deadData.macGameDeadVersions)
+                var deadVersions = buildOperatingSystem == OperatingSystem.Mac
+                    ? deadData.macGameDeadVersions.Concat(deadData.macLauncherDeadVersions)
+                    : deadData.windowsGameDeadVersions.Concat(deadData.windowsLauncherDeadVersions);
+                foreach (string str in deadVersions)
                     if (appVersion == str) {
                         return true;
                     }
@@ -535,8 +539,8 @@ namespace Advent.Core
             CreateTempDownloadFolder();
             foreach (var item in filesToUpdate) {
                 AddMessage("Attempting to update " + item.Key + " " + item.Value);
-                DisplayStatusText(string.Format(statusMessages.downloadingFileXOfTotal, counter++, filesToUpdate.Count));
-                eventQueue.Enqueue((FILE_DOWNLOADED_EVENT, new FileDownloadedEventData(counter, filesToUpdate.Count)));
+                DisplayStatusText(string.Format(statusMessages.downloadingFileXOfTotal, counter, filesToUpdate.Count));
+                eventQueue.Enqueue((FILE_DOWNLOADED_EVENT, new FileDownloadedEventData(counter++, filesToUpdate.Count)));
                 DownloadFile(item.Key, item.Value, true);
             }
         }
@@ -686,7 +690,7 @@ namespace Advent.Core
             AddMessage("Updating file " + _md5split[0] + " " + why);
             filesToUpdate.Add(_md5split[0], _md5split[1]);
             gameNeedsToUpdate = true;
-            if (permissionsList != null) {
+            if (permissionsList != null && _md5split.Length > 3) {
                 permissionsList.Append(_md5split[3] + ":" + _md5split[0] + "\n");
             }
         }
