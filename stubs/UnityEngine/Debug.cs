@@ -12,7 +12,7 @@ namespace UnityEngine
         {
             var text = message?.ToString() ?? "Null";
             var line = type == LogType.Log ? text : $"{type}: {text}";
-            StandIn.Log.Add(line);
+            lock (StandIn.Log) StandIn.Log.Add(line); // Unity's log may be written from any thread
             Console.WriteLine(line);
             Application.RaiseLog(text, type);
         }
