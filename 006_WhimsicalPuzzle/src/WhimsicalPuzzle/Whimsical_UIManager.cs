@@ -22,6 +22,7 @@ namespace WhimsicalPuzzle
        protected override void OnShowGameSelectPopup(object e)
        {
            GameTypeSelectPopupDTO gameTypeSelectPopupDTO = (GameTypeSelectPopupDTO)e;
+           _gameSelectPopup.Initialize(gameTypeSelectPopupDTO);
            _gameSelectPopup.Show();
        }
        protected override void SetUIActive(bool active)

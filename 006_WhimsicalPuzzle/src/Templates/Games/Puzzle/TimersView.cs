@@ -68,6 +68,11 @@ namespace Templates.Games.Puzzle
         {
             _gamePrefKey = gamePrefKey;
             _gameTypeName = gameTypeName;
+            // Each round starts from zero with the timer hooked again, as the last game end
+            // unhooked it.
+            Dispose();
+            Awake();
+            _currentTime = 0;
             // A key that is missing reads as 0, which OnGameEnded takes to mean no best time yet.
             _bestTime = PlayerPrefs.GetInt(GetPrefKey());
 
