@@ -20,6 +20,7 @@ namespace Advent.Tests
             StandIn.Reset();
             // The project's own static services outlive a scene: start each test with fresh ones.
             typeof(Advent.Core.EventManager).GetField("eventManager", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            typeof(Advent.Core.SceneNavigator).GetField("lastHub", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             Advent.Core.AccessControl.Initialize();
         }
 
