@@ -334,7 +334,8 @@ namespace Advent.Games.FishingGame
 
         private void OnBite(object e)
         {
-            hasFishBite = true;
+            // A surfacing fish after a no-bite roll sends this event too; only a rolled bite counts.
+            hasFishBite = hasFishBite || waitingForFishBite;
         }
 
         /// <summary>
@@ -404,7 +405,8 @@ namespace Advent.Games.FishingGame
         private void OnSuperReelFail(object e)
         {
             hasFishBite = false;
-            Reel(false);
+            // Dispatched, not called, so the UI manager also disables the reel buttons.
+            EventManager.instance.DispatchEvent("FishingGame_Reel", false);
         }
     }
 }

@@ -17,12 +17,13 @@ namespace Advent.Games.FishingGame
         [SerializeField] private AudioClip superReelHit;
         [SerializeField] private AudioClip superReelMiss;
         [SerializeField] private AudioClip catchNotification;
+        [SerializeField] private AudioClip fishCatch;
 
         private void Start()
         {
             EventManager.instance.AddEventListener("FishingGame_Start_Super_Reel", (object e) => { PlaySFX(activateSuperReel); });
             EventManager.instance.AddEventListener("FishingGame_Fish_Bite_SFX", (object e) => { PlaySFX(fishBite); });
-            EventManager.instance.AddEventListener("FishingGame_Catch_SFX", (object e) => { PlaySFX(cast); });
+            EventManager.instance.AddEventListener("FishingGame_Catch_SFX", (object e) => { PlaySFX(fishCatch); });
             EventManager.instance.AddEventListener("FishingGame_Reel_SFX", (object e) => { PlaySFX(reel); });
             EventManager.instance.AddEventListener("FishingGame_Splash_SFX", (object e) => { PlaySFX(splash); });
             EventManager.instance.AddEventListener("FishingGame_Super_Reel_Hit", (object e) => { PlaySFX(superReelHit); });

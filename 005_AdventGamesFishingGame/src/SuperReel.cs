@@ -88,8 +88,8 @@ namespace Advent.Games.FishingGame
             UpdateTimeText();
 
             // The meters are re-rolled until they do not overlap, so an attempt cannot succeed
-            // without moving. This spins forever if every placement overlaps.
-            while (hitArea.checkHit())
+            // without moving. The tries are capped, since every placement may overlap.
+            for (int tries = 0; tries < 100 && hitArea.checkHit(); tries++)
             {
                 hitAreaMeter.RandomizeLocation();
                 fishMeter.RandomizeLocation();

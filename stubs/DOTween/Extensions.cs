@@ -162,6 +162,14 @@ namespace DG.Tweening
             => On(DOTween.To(() => m.color, v => m.color = v, new Color(m.color.r, m.color.g, m.color.b, endValue), duration), m);
     }
 
+    public static class DOTweenModuleSprite
+    {
+        public static TweenerCore<Color> DOFade(this SpriteRenderer sr, float endValue, float duration)
+        {
+            var t = DOTween.To(() => sr.color, v => sr.color = v, new Color(sr.color.r, sr.color.g, sr.color.b, endValue), duration); t.target = sr; return t;
+        }
+    }
+
     public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
 
     public static class DOTweenModuleUI

@@ -35,7 +35,8 @@ namespace UnityEngine
         public void ResetTrigger(int id) => parameters[id] = false;
         public void SetBool(string name, bool value) => parameters[StringToHash(name)] = value;
         public void SetBool(int id, bool value) => parameters[id] = value;
-        public bool GetBool(string name) => parameters.TryGetValue(StringToHash(name), out var v) && v is bool b && b;
+        public bool GetBool(string name) => GetBool(StringToHash(name));
+        public bool GetBool(int id) => parameters.TryGetValue(id, out var v) && v is bool b && b;
         public void SetInteger(string name, int value) => parameters[StringToHash(name)] = value;
         public void SetInteger(int id, int value) => parameters[id] = value;
         public int GetInteger(string name) => parameters.TryGetValue(StringToHash(name), out var v) && v is int i ? i : 0;
