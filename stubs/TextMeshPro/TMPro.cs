@@ -40,6 +40,7 @@ namespace TMPro
             }
             return s;
         }
+        public TMP_TextInfo textInfo => TMP_TextInfo.Parse(m_text);
         public string GetParsedText() => System.Text.RegularExpressions.Regex.Replace(m_text, "<[^>]+>", "");
         public void ForceMeshUpdate() { }
         public float preferredWidth => GetParsedText().Length * fontSize * 0.5f;

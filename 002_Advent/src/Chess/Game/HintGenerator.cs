@@ -60,8 +60,8 @@ namespace Chess.Game {
             }
 
             GameManager gm = GameManager.Instance;
-            PlayerType currentPlayerType = gm.board.IsWhiteToMove ? gm.whitePlayerType : gm.blackPlayerType;
-            if (currentPlayerType != PlayerType.Human) {
+            GameManager.PlayerType currentPlayerType = gm.board.IsWhiteToMove ? gm.whitePlayerType : gm.blackPlayerType;
+            if (currentPlayerType != GameManager.PlayerType.Human) {
                 return;
             }
 
