@@ -362,7 +362,7 @@ namespace Chess.Game
         {
             switch (testCase) {
                 case ChessTestCase.PawnPromotion:
-                    return "4k3/1P6/8/8/8/8/8/4K3 w - - 0 1";
+                    return "4k3/1P5p/8/8/8/8/7P/4K3 w - - 0 1";
                 case ChessTestCase.DoubleCheck:
                     // Nd6 or Nf6 checks with the knight and uncovers the rook.
                     return "4k3/8/8/8/4N3/8/8/4RK2 w - - 0 1";
