@@ -52,7 +52,7 @@ public class LoginConfig
 		{
             // Reads AGIApiManager.Instance, so this must not be called before that instance
             // exists.
-            if(AGIApiManager.Instance.CurrentEnvironment == AGIEnvironment.Stage)
+            if(AGIApiManager.Instance.CurrentEnvironment == AGIEnvironment.STAGE)
             {
 				return stageThirdPartySignInRequest;
 			}
