@@ -29,6 +29,8 @@ namespace JanusServer
         public string Url { get; }
         /// <summary>The form of every purchase posted, in order.</summary>
         public readonly List<Dictionary<string, string>> Purchases = new List<Dictionary<string, string>>();
+        /// <summary>The form of every purchase activation (POST to the redemption link) tried, in order; all were refused.</summary>
+        public readonly List<Dictionary<string, string>> Activations = new List<Dictionary<string, string>>();
 
         /// <summary>Starts listening on a free loopback port.</summary>
         public AccountServer()
@@ -112,6 +114,7 @@ namespace JanusServer
             if (path == self + "/redemption")
             {
                 if (method == "GET") return (200, "{\"owned_digital_gifts\":[]}", null);
+                if (method == "POST") Activations.Add(ReadForm(req));
                 if (method == "PUT" || method == "POST") return (400, Error("InvalidActivationKey", "This activation key is not valid."), null);
             }
             if (method == "POST" && path == self + "/purchases")

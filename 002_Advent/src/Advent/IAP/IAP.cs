@@ -114,7 +114,7 @@ namespace Advent.IAP
         public void RestorePurchases()
         {
             purchaseFlowStarted = true;
-            iapStore.RestoreTransactions();
+            iapStore.RestorePurchases();
         }
 
         void OnRestorePurchasesStarted()
@@ -248,6 +248,7 @@ namespace Advent.IAP
         {
             if (AccessControl.FullCalendarExperienceUnlocked())
             {
+                purchaseFlowStarted = true;
                 ShowContinueToAdventView();
                 return;
             }

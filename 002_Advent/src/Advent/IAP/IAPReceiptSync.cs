@@ -134,8 +134,9 @@ namespace Advent.IAP
         /// <returns>the line item id, or an empty string if none is present</returns>
         private string ParseLocationForLineItemId(string url)
         {
-            var queryString = url.Split('&')
+            var queryString = (url ?? "").Substring((url ?? "").IndexOf('?') + 1).Split('&')
                 .Select(q => q.Split('='))
+                .Where(q => q.Length > 1)
                 .ToDictionary(
                     k => k[0],
                     v => v[1]);
