@@ -15,7 +15,7 @@ using Xunit;
 namespace Advent.Tests.Store
 {
     /// <summary>The phone build's store object (IAP, IAPStore, ReceiptSync) against the stand-in store and account server.</summary>
-    public class StoreTests : EngineTest
+    public partial class StoreTests : EngineTest
     {
         const string Email = "ann@example.com", Password = "snowfall-24";
         protected readonly AccountServer server = new AccountServer();
