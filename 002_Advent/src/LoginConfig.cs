@@ -36,9 +36,11 @@ public class LoginConfig
 	};
 
 	/// <summary>
-	/// Always returns production; the stage URL is never returned.
+	/// The stage URL is never returned. Setting ADVENT_APPSHIELDS_URL points the request at a server on this machine
+	/// (tests serve the JSON on loopback); unset, this machine's port 8080 is asked, never the outside production address.
 	/// </summary>
-	public static string AppShieldSettingsURL => productionAppShieldSettingsURL;
+	public static string AppShieldSettingsURL => System.Environment.GetEnvironmentVariable("ADVENT_APPSHIELDS_URL") ?? localAppShieldSettingsURL;
+	private const string localAppShieldSettingsURL = "http://127.0.0.1:8080/LakeDistrictAdvent/app-shields/settings.json";
 
 	public static bool useNativeAppleLogin {
 		// Stored as an int because PlayerPrefs has no bool type, and it persists across launches.
@@ -52,7 +54,7 @@ public class LoginConfig
 		{
             // Reads AGIApiManager.Instance, so this must not be called before that instance
             // exists.
-            if(AGIApiManager.Instance.CurrentEnvironment == AGIEnvironment.Stage)
+            if(AGIApiManager.Instance.CurrentEnvironment == AGIEnvironment.STAGE)
             {
 				return stageThirdPartySignInRequest;
 			}

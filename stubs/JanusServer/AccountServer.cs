@@ -24,6 +24,8 @@ namespace JanusServer
         readonly Dictionary<string, Account> accounts = new Dictionary<string, Account>(StringComparer.OrdinalIgnoreCase);
         readonly Dictionary<string, Account> tokens = new Dictionary<string, Account>();
         int nextId = 1000;
+        /// <summary>The form of every registration posted, in order.</summary>
+        public readonly List<Dictionary<string, string>> Registrations = new List<Dictionary<string, string>>();
 
         /// <summary>Base URL, e.g. http://127.0.0.1:40123 (no trailing slash).</summary>
         public string Url { get; }
@@ -89,6 +91,7 @@ namespace JanusServer
             if (method == "POST" && path == "/simple/register")
             {
                 var form = ReadForm(req);
+                Registrations.Add(form);
                 string email = form.GetValueOrDefault("email") ?? "", password = form.GetValueOrDefault("password") ?? "";
                 if (!Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$")) return (400, Error("Invalid", "Please enter a valid email address."), null);
                 if (password.Length < 8) return (400, Error("Invalid", "Password must be at least 8 characters."), null);
