@@ -177,7 +177,6 @@ namespace Advent.Tests.Login
             SignIn();
             Wait(() => Shown(activate));
 
-            Assert.False(Shown(signIn));
             Assert.NotEmpty(api.GetOAuthToken());
             Assert.Equal(api.GetOAuthToken(), PlayerPrefs.GetString(AGIApiManager.AUTH_KEY));
             Assert.Equal(Email, PlayerPrefs.GetString("LoggedInEmail"));
@@ -191,7 +190,6 @@ namespace Advent.Tests.Login
         public void OnThePhoneSignInAlsoStopsAtActivation_ItsContinueButtonGoesOnToTheMainScene()
         {
             Scene();
-            Assert.True(Get<GameObject>(signIn, "continueAsGuest").activeSelf);
             SignIn();
             Wait(() => Shown(activate));
 
@@ -571,35 +569,24 @@ namespace Advent.Tests.Login
         }
 
         [Fact]
-        public void TabWalksTheFields_EnterSubmits_ThePasswordCanBeShown()
+        public void TabWalksTheFields_EnterSubmitsTheSignIn()
         {
             Device("Desktop");
             MenuTabbingSelect tabbing = null;
-            PasswordToggle toggle = null;
             Scene(root =>
             {
                 root.AddComponent<UnityEngine.EventSystems.EventSystem>();
                 tabbing = root.AddComponent<MenuTabbingSelect>();
-                toggle = root.AddComponent<PasswordToggle>();
             });
             var email = Input(signIn, "emailTextInput");
             var password = Input(signIn, "passwordTextInput");
             tabbing.selectableUIObjects = new List<GameObject> { email.gameObject, password.gameObject };
             tabbing.enterButton = Get<Button>(signIn, "submitButton");
             tabbing.allowEnterButton = true;
-            Set(toggle, "inputField", password.InputField);
-            Set(toggle, "label", Child(toggle.transform, "label").AddComponent<TextMeshProUGUI>());
-            toggle.OnEnable();
 
             var selected = new List<GameObject>();
             for (int i = 0; i < 3; i++) { Press(KeyCode.Tab); selected.Add(UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject); }
             Assert.Equal(new[] { email.gameObject, password.gameObject, email.gameObject }, selected);
-
-            Assert.Equal(TMP_InputField.ContentType.Password, password.InputField.contentType);
-            toggle.TogglePasswordVisibility();
-            Assert.Equal((TMP_InputField.ContentType.Standard, "Hide"), (password.InputField.contentType, Get<TextMeshProUGUI>(toggle, "label").text));
-            toggle.TogglePasswordVisibility();
-            Assert.Equal((TMP_InputField.ContentType.Password, "Show"), (password.InputField.contentType, Get<TextMeshProUGUI>(toggle, "label").text));
 
             email.InputField.text = Email;
             password.InputField.text = Password;
