@@ -12,10 +12,14 @@ namespace UnityEngine
 {
     internal static class Serializer
     {
+        /// <summary>Base class fields first, each class's in declaration order, as Unity writes them.</summary>
         internal static IEnumerable<FieldInfo> SerializedFields(Type type)
         {
+            var chain = new List<Type>();
             for (var t = type; t != null && t != typeof(object) && t != typeof(Object) && t != typeof(Component)
                  && t != typeof(Behaviour) && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject); t = t.BaseType)
+                chain.Insert(0, t);
+            foreach (var t in chain)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     if (IsSerialized(f)) yield return f;
         }
@@ -156,7 +160,7 @@ namespace UnityEngine
         sealed class UnityContract : DefaultContractResolver
         {
             protected override List<MemberInfo> GetSerializableMembers(Type objectType)
-                => Serializer.SerializedFields(objectType).Where(f => !typeof(Object).IsAssignableFrom(f.FieldType)).Cast<MemberInfo>().Reverse().ToList();
+                => Serializer.SerializedFields(objectType).Where(f => !typeof(Object).IsAssignableFrom(f.FieldType)).Cast<MemberInfo>().ToList();
             protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization ms)
             {
                 var p = base.CreateProperty(member, ms);
