@@ -36,6 +36,7 @@ namespace UnityEngine
         public string tag { get => tagName; set => tagName = value ?? "Untagged"; }
         public bool CompareTag(string tag) => tagName == tag;
         public bool activeSelf => activeSelfFlag;
+        public EntityId GetEntityId() => new EntityId(GetInstanceID());
         public bool activeInHierarchy => !destroyed && activeSelfFlag && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
         internal void Attach(Component c)
