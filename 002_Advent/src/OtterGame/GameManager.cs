@@ -99,11 +99,11 @@ namespace OtterGame
         public void LoadLevel(int index)
         {
             // An out-of-range index, including -1 from PreviousLevel on the first level, wraps to
-            // level 0 instead of failing; this recursion assumes levelPrefabs is not empty.
+            // level 0 instead of failing; with no levels at all it only logs.
             if (index < 0 || index >= levelPrefabs.Count)
             {
                 Debug.Log("No more levels.");
-                LoadLevel(0);
+                if (levelPrefabs.Count > 0) LoadLevel(0);
                 return;
             }
 
@@ -440,8 +440,8 @@ namespace OtterGame
             // remaining 17.3 s becomes 17, giving 85 points. An overtime finish gives a negative
             // value.
             int timePointsEarned = (int)(currentLevelInstance.timeLimit - completionTime) * 5;
-            // Abs makes a negative total positive rather than clamping it to zero.
-            int totalPointsEarned = Mathf.Abs(score + timePointsEarned);
+            // A negative total (a slow finish) is clamped to zero.
+            int totalPointsEarned = Mathf.Max(0, score + timePointsEarned);
             
             // Keys are 1-based level numbers, while currentLevelIndex is 0-based; LevelSelectTile
             // reads the same keys.
