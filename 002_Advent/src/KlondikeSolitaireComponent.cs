@@ -1,18 +1,11 @@
-using Advent.Ads;
 using Advent.Core;
 using System;
-using Advent.Slotmachine.Metagame;
-using Advent.Multiplayer.Home;
-using Advent.Analytics;
 using Advent;
-using FenriVel;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using TMPro;
 using SolitaireEngine;
-using Advent.Rewards;
-using Advent.BattlePass;
 
 
 /// <summary>

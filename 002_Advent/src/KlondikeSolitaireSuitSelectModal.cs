@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using Advent.Core;
-using Advent.Core.Localization;
 using UnityEngine.Serialization;
 using TMPro;
 

@@ -7,11 +7,8 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using DG.Tweening;
-using DTT.Utils.Extensions;
 using SolitaireEngine;
 using System.Linq;
-using Advent.Core.Features.WinZoneHistory;
-using AdventGame.Solitaire.FTUETutorial;
 #pragma warning disable CS0618
 /// <summary>
 /// Drives one solitaire board: owns the engine game object, builds one sprite hierarchy per stack

@@ -1,16 +1,9 @@
-using Advent.Ads;
 using Advent.Core;
-using Advent.Slotmachine.Metagame;
-using Advent.Multiplayer.Home;
-using Advent.Analytics;
 using Advent;
-using FenriVel;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using TMPro;
 using SolitaireEngine;
-using Advent.Rewards;
-using Advent.BattlePass;
 
 /// <summary>
 /// Spider board; index 0, 1 and 2 play one, two and four suits.

@@ -56,6 +56,7 @@ namespace UnityEngine
     public class RenderTexture : Texture
     {
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
+        public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { }
         public static RenderTexture active { get; set; }
         public bool Create() => true;
         public void Release() { }

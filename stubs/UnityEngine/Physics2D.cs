@@ -81,6 +81,8 @@ namespace UnityEngine
 
     public static class Physics2D
     {
+        /// <summary>Nothing collides by itself in the stand-in, so there is nothing to switch off.</summary>
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) { }
         public const int DefaultRaycastLayers = -5;
         public const int AllLayers = -1;
         static IEnumerable<Collider2D> Colliders(int layerMask)

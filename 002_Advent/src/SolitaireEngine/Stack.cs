@@ -12,6 +12,11 @@ namespace SolitaireEngine
         public List<Stack> attachments;
         public float x;
         public float y;
+        /// <summary>
+        /// Direction in which the cards of the stack fan out on screen.
+        /// </summary>
+        public enum Orientation { Vertical, Horizontal }
+        public Orientation orientation = Orientation.Vertical;
         public Stack()
         {
             cards = new List<Card> ();

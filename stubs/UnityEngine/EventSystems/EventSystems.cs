@@ -47,6 +47,7 @@ namespace UnityEngine.EventSystems
         public bool dragging { get; set; }
         public Camera pressEventCamera { get; set; }
         public Camera enterEventCamera { get; set; }
+        public List<GameObject> hovered = new List<GameObject>();
     }
 
     public struct RaycastResult

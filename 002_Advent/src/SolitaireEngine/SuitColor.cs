@@ -1,0 +1,9 @@
+namespace SolitaireEngine
+{
+    public enum SuitColor
+    {
+        Unknown = 0,
+        Red,
+        Black
+    }
+}

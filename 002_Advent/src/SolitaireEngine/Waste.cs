@@ -1,0 +1,9 @@
+namespace SolitaireEngine
+{
+    /// <summary>
+    /// Receives the cards dealt from the talon.
+    /// </summary>
+    public class Waste : SolStack
+    {
+    }
+}
