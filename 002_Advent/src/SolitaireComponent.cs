@@ -181,6 +181,7 @@ public class SolitaireComponent : MonoBehaviour
         Recalculate();
 
         SolitaireStateCache cache = GetComponent<SolitaireStateCache>();
+        EventManager.instance.AddEventListener("onPrenavigation", OnExitScene);
         // The cached state is applied after Recalculate has built the sprites for the freshly
         // loaded game. It is then cleared so the same state is not restored a second time.
         if (cache != null && ShouldSaveGameState)
@@ -719,6 +720,7 @@ public class SolitaireComponent : MonoBehaviour
         if (game.IsWon() && !gameIsDone)
         {
             gameIsDone = true;
+            statsComponent.IncrementGamesWon(gameFile);
             OnWin();
         }
         if (game.IsLoss() && !gameIsDone)

@@ -8,15 +8,16 @@ namespace Advent.Tests.Solitaire
 {
     public class KlondikeTests : SolitaireTest
     {
-        static KlondikeSolitaireComponent Klondike(int mode = 0)
+        internal static KlondikeSolitaireComponent Klondike(int? mode = 0, System.Action<KlondikeSolitaireComponent> setup = null)
         {
-            PlayerPrefs.SetInt(KlondikeSolitaireComponent.PREFERRED_KLONDIKE_CARD_KEY, mode);
+            if (mode != null) PlayerPrefs.SetInt(KlondikeSolitaireComponent.PREFERRED_KLONDIKE_CARD_KEY, mode.Value);
             return Board<KlondikeSolitaireComponent>(SolitaireGame.KLONDIKE, k =>
             {
                 k.Klondike1CardGameFile = "klondike";
                 k.Klondike3CardGameFile = "klondike3";
                 k.gameWinScoreText = Make<TextMeshProUGUI>("WinScore");
                 k.gameWinTimeText = Make<TextMeshProUGUI>("WinTime");
+                setup?.Invoke(k);
             });
         }
 

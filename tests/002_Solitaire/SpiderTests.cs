@@ -8,9 +8,9 @@ namespace Advent.Tests.Solitaire
 {
     public class SpiderTests : SolitaireTest
     {
-        internal static SpiderSolitaireComponent Spider(int mode)
+        internal static SpiderSolitaireComponent Spider(int? mode)
         {
-            PlayerPrefs.SetInt(SpiderSolitaireComponent.PREFERRED_SPIDER_SUIT_KEY, mode);
+            if (mode != null) PlayerPrefs.SetInt(SpiderSolitaireComponent.PREFERRED_SPIDER_SUIT_KEY, mode.Value);
             return Board<SpiderSolitaireComponent>(SolitaireGame.SPIDER, s =>
             {
                 s.Spider1SuitGameFile = "spider1";

@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+using SolitaireEngine;
+using UnityEngine;
+using Xunit;
+
+namespace Advent.Tests.Solitaire
+{
+    public class VictoryAndStatsTests : SolitaireTest
+    {
+        [Fact]
+        public void AWinPlaysTheVictoryParticlesAndCountsTheGameAsPlayedAndWon()
+        {
+            var particles = new GameObject("Sparks").AddComponent<ParticleSystem>();
+            Make<games_particleSequencer>("Particles", p => p.ParticlesToPlay = new List<ParticleSystem> { particles });
+            Make<VictoryAnimationController>("Victory");
+            var s = SpiderTests.Spider(0);
+            SpiderTests.Position(s, 7, "KS,QS,JS,TS,9S,8S,7S,6S,5S,4S,3S", "2S", "AS");
+            var t = s.game.FindStacks<Tableau>();
+
+            Tap(s, t[1]);
+            var stats = s.GetComponent<StatsComponent>();
+            Assert.Equal((1, 0, false), (stats.GetGamesPlayed("spider1"), stats.GetGamesWon("spider1"), particles.isPlaying));
+            Tap(s, t[2]);
+            Assert.True(s.game.IsWon());
+            Assert.Equal((1, 1, true), (stats.GetGamesPlayed("spider1"), stats.GetGamesWon("spider1"), particles.isPlaying));
+        }
+    }
+}
