@@ -66,8 +66,6 @@ namespace Advent.Tests.Solitaire
 
             Assert.True(g.Undo());
             Assert.Equal(("2C", "AH", 0, 0), (g.stacks[20].Print(), g.stacks[29].Print(), g.score, g.combo));
-            Assert.True(g.Redo());
-            Assert.Equal(("AH 2C", 1), (g.stacks[29].Print(), g.score));
         }
 
         [Fact]

@@ -64,20 +64,5 @@ namespace Advent.Tests.Solitaire
             s.Undo();
             Assert.Equal((13, "?5C", 0), (t[0].Count, Cards(t[0]).Substring(0, 3), s.FoundationsCompleted()));
         }
-
-        [Fact]
-        public void TappingTheLastAceFinishesTheGameAndSavesTheBestTimeAndMoves()
-        {
-            var s = Spider(0);
-            var g = s.game;
-            Position(s, 7, "KS,QS,JS,TS,9S,8S,7S,6S,5S,4S,3S,2S", "AS");
-            Tap(s, g.FindStacks<Tableau>()[1]);                 // the tap puts the ace on the two
-            Assert.True(g.IsWon());
-            Settle();
-            Assert.True(s.gameResultPopup.activeSelf);
-            Assert.Equal(g.Moves, PlayerPrefs.GetFloat("Spider0_BestMoveCount"));
-            Assert.True(PlayerPrefs.HasKey("Spider0_BestTime"));
-            NoErrors();
-        }
     }
 }

@@ -8,7 +8,7 @@ namespace Advent.Tests.Solitaire
     public class VictoryAndStatsTests : SolitaireTest
     {
         [Fact]
-        public void AWinPlaysTheVictoryParticlesAndCountsTheGameAsPlayedAndWon()
+        public void WinningSpiderShowsTheResultPlaysTheParticlesAndSavesBestTimeMovesAndTheWin()
         {
             var particles = new GameObject("Sparks").AddComponent<ParticleSystem>();
             Make<games_particleSequencer>("Particles", p => p.ParticlesToPlay = new List<ParticleSystem> { particles });
@@ -23,6 +23,10 @@ namespace Advent.Tests.Solitaire
             Tap(s, t[2]);
             Assert.True(s.game.IsWon());
             Assert.Equal((1, 1, true), (stats.GetGamesPlayed("spider1"), stats.GetGamesWon("spider1"), particles.isPlaying));
+            Assert.True(s.gameResultPopup.activeSelf);
+            Assert.Equal(s.game.Moves, PlayerPrefs.GetFloat("Spider0_BestMoveCount"));
+            Assert.True(PlayerPrefs.HasKey("Spider0_BestTime"));
+            NoErrors();
         }
     }
 }

@@ -5,8 +5,8 @@ namespace SolitaireEngine
 {
     /// <summary>
     /// Lists the legal moves of the current board, for hints and for "no move left" checks.
-    /// The base finds tableau moves; game solvers add their own in SolverStepAfter. A deal from a
-    /// talon that still holds cards is always listed last.
+    /// The base finds tableau moves; game solvers add their own in SolverStepAfter. A deal that the
+    /// rules allow is always listed last (even while a tutorial locks the talon).
     /// </summary>
     public class Solver
     {
@@ -77,7 +77,7 @@ namespace SolitaireEngine
 
             foreach (Talon talon in groups.talons)
             {
-                if (talon.Count > 0)
+                if (game.CanDeal(talon))
                 {
                     SolStack target = groups.wastes.Count > 0 ? (SolStack)groups.wastes[0] : (groups.tableaus.Count > 0 ? groups.tableaus[0] : null);
                     moves.Add(new Move { fromStack = talon, cardIndex = talon.Count - 1, toStack = target, moveType = Move.MoveType.Deal });
