@@ -7,11 +7,8 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using DG.Tweening;
-using DTT.Utils.Extensions;
 using SolitaireEngine;
 using System.Linq;
-using Advent.Core.Features.WinZoneHistory;
-using AdventGame.Solitaire.FTUETutorial;
 #pragma warning disable CS0618
 /// <summary>
 /// Drives one solitaire board: owns the engine game object, builds one sprite hierarchy per stack
@@ -184,6 +181,7 @@ public class SolitaireComponent : MonoBehaviour
         Recalculate();
 
         SolitaireStateCache cache = GetComponent<SolitaireStateCache>();
+        EventManager.instance.AddEventListener("onPrenavigation", OnExitScene);
         // The cached state is applied after Recalculate has built the sprites for the freshly
         // loaded game. It is then cleared so the same state is not restored a second time.
         if (cache != null && ShouldSaveGameState)
@@ -722,6 +720,7 @@ public class SolitaireComponent : MonoBehaviour
         if (game.IsWon() && !gameIsDone)
         {
             gameIsDone = true;
+            statsComponent.IncrementGamesWon(gameFile);
             OnWin();
         }
         if (game.IsLoss() && !gameIsDone)

@@ -13,5 +13,10 @@ public enum SoundEffect
     MoveCard = 2,
     Shuffle = 3,
     Win = 4,
-    Loss = 5
+    Loss = 5,
+    NewGame = 6,
+    Undo = 7,
+    Redo = 8,
+    MoveCardFail = 9,
+    Hint = 10
 }
