@@ -5,7 +5,7 @@ using TMPro;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using UnityEngine.Events;
-using SkiGame.LevelDataManager;
+using static SkiGame.LevelDataManager;
 
 public class HelicopterEditorUIManager : MonoBehaviour
 {

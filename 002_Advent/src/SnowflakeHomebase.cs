@@ -16,7 +16,7 @@ public class SnowflakeHomebase : MonoBehaviour
     void Awake()
     {
         mySpriteRenderer = Snowflake.GetComponent<SpriteRenderer>();
-        Texture2D snapshot = sfm_GrabTextureOnExit.grabTexture;
+        Texture2D snapshot = SnowflakeLineDrawer.grabTexture;
 
         if (snapshot != null)
         {

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Uses the texture from sfm_GrabTextureOnExit for the particles if there is one, otherwise
+/// Uses the texture from SnowflakeLineDrawer.grabTexture for the particles if there is one, otherwise
 /// defaultSprite.
 /// </summary>
 public class SnowflakeMakerParticleSet : MonoBehaviour
@@ -10,7 +10,7 @@ public class SnowflakeMakerParticleSet : MonoBehaviour
     public Texture2D defaultSprite;
     private void Awake()
     {
-        Texture2D NewTexture = sfm_GrabTextureOnExit.grabTexture;
+        Texture2D NewTexture = SnowflakeLineDrawer.grabTexture;
         if (NewTexture != null)
         {
             myParticles.material.SetTexture("_MainTex", NewTexture);

@@ -509,7 +509,7 @@ namespace Advent.Builder
             clearingObjects = true;
             DisableEditModeIfActive();
             trayHandler.UnselectAllToggleButtons();
-            builderManager.ClearDesign(clearCurrentlyLoadedMusic: true);
+            builderManager.ClearDesign(savefile: true);
         }
 
         //modal setups
@@ -550,7 +550,7 @@ namespace Advent.Builder
 
         public virtual void SelectTrayButton_VisualOnly(string trayName)
         {
-            for (int i = 0; i < trayHandler.menuTrays.Count; i++)
+            for (int i = 0; i < trayHandler.menuTrays.Length; i++)
             {
                 // Only trays with a category button instance can be selected. The first match
                 // wins.
@@ -565,7 +565,7 @@ namespace Advent.Builder
 
         public virtual void SelectFirstItemInTray_VisualOnly(string trayName)
         {
-            for (int i = 0; i < trayHandler.menuTrays.Count; i++)
+            for (int i = 0; i < trayHandler.menuTrays.Length; i++)
             {
                 if (trayHandler.menuTrays[i].name == trayName)
                 {
@@ -583,7 +583,7 @@ namespace Advent.Builder
 
         public virtual void CloseAllItemScrollMenus()
         {
-            for (int i = 0; i < trayHandler.menuTrays.Count; i++)
+            for (int i = 0; i < trayHandler.menuTrays.Length; i++)
             {
                 ItemScrollMenu scrollmenu = trayHandler.menuTrays[i].menuObject.GetComponent<ItemScrollMenu>();
                 if (scrollmenu != null)

@@ -32,6 +32,23 @@ namespace UnityEngine
         public Color[] GetPixels() => (Color[])pixels.Clone();
         public void SetPixels(Color[] colors) => pixels = (Color[])colors.Clone();
         public void Apply() { }
+        public bool isReadable => true;
+        /// <summary>Bilinear sample at normalized coordinates (clamped), as Unity's GetPixelBilinear.</summary>
+        public Color GetPixelBilinear(float u, float v)
+        {
+            float x = Mathf.Clamp(u * width - 0.5f, 0, width - 1), y = Mathf.Clamp(v * height - 0.5f, 0, height - 1);
+            int x0 = (int)x, y0 = (int)y, x1 = Mathf.Min(x0 + 1, width - 1), y1 = Mathf.Min(y0 + 1, height - 1);
+            float fx = x - x0, fy = y - y0;
+            return Color.Lerp(Color.Lerp(GetPixel(x0, y0), GetPixel(x1, y0), fx), Color.Lerp(GetPixel(x0, y1), GetPixel(x1, y1), fx), fy);
+        }
+        /// <summary>Copies pixels from the active render texture (blank unless something was blitted into it).</summary>
+        public void ReadPixels(Rect source, int destX, int destY)
+        {
+            var rt = RenderTexture.active;
+            for (int y = 0; y < (int)source.height; y++)
+                for (int x = 0; x < (int)source.width; x++)
+                    SetPixel(destX + x, destY + y, rt != null ? rt.GetPixel((int)source.x + x, (int)source.y + y) : default);
+        }
         public bool Reinitialize(int w, int h) { width = w; height = h; pixels = new Color[w * h]; return true; }
         public byte[] EncodeToPNG() => new byte[0];
         public bool LoadImage(byte[] data) => data != null;
@@ -44,6 +61,16 @@ namespace UnityEngine
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
         public Bounds bounds => new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0));
+        public Rect textureRect => rect;
+        /// <summary>The physics outline: one shape, the sprite's rectangle in local units.</summary>
+        public int GetPhysicsShapeCount() => 1;
+        public int GetPhysicsShape(int shapeIdx, System.Collections.Generic.List<Vector2> physicsShape)
+        {
+            var e = bounds.extents;
+            physicsShape.Clear();
+            physicsShape.AddRange(new[] { new Vector2(-e.x, -e.y), new Vector2(-e.x, e.y), new Vector2(e.x, e.y), new Vector2(e.x, -e.y) });
+            return 4;
+        }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
             => new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture?.name ?? "" };
@@ -64,6 +91,11 @@ namespace UnityEngine
         public Color color = Color.white;
         public Texture mainTexture;
         public Material() { }
-        public Material(Material source) { color = source.color; mainTexture = source.mainTexture; name = source.name; }
+        readonly System.Collections.Generic.Dictionary<string, object> properties = new System.Collections.Generic.Dictionary<string, object>();
+        public Material(Material source) { color = source.color; mainTexture = source.mainTexture; name = source.name; foreach (var kv in source.properties) properties[kv.Key] = kv.Value; }
+        public void SetFloat(string name, float value) => properties[name] = value;
+        public float GetFloat(string name) => properties.TryGetValue(name, out var v) && v is float f ? f : 0f;
+        public void SetTexture(string name, Texture value) { properties[name] = value; if (name == "_MainTex") mainTexture = value; }
+        public Texture GetTexture(string name) => properties.TryGetValue(name, out var v) ? v as Texture : null;
     }
 }

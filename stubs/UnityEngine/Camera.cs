@@ -17,12 +17,17 @@ namespace UnityEngine
         public int cullingMask = -1;
         public Color backgroundColor = Color.black;
         public RenderTexture targetTexture;
+        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
+        float? m_Aspect;
 
         public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
         public static Camera[] allCameras => Object.FindObjectsOfType<Camera>().Where(c => c.enabled).ToArray();
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
-        public float aspect => (float)pixelWidth / pixelHeight;
+        public float aspect { get => m_Aspect ?? (float)pixelWidth / pixelHeight; set => m_Aspect = value; }
+        public void ResetAspect() => m_Aspect = null;
+        /// <summary>Renders nothing: the target keeps whatever pixels it holds.</summary>
+        public void Render() { }
 
         float HalfHeightAt(float distance) => orthographic ? orthographicSize : distance * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
 
@@ -55,8 +60,21 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
+        Color[] pixels;
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
         public static RenderTexture active { get; set; }
+        public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0) => new RenderTexture(width, height, depthBuffer);
+        public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format, RenderTextureReadWrite readWrite = RenderTextureReadWrite.Default)
+            => new RenderTexture(width, height, depthBuffer);
+        public static void ReleaseTemporary(RenderTexture temp) { }
+        internal void CopyFrom(Texture2D source)
+        {
+            pixels = new Color[width * height];
+            for (int y = 0; y < height; y++)
+                for (int x = 0; x < width; x++)
+                    pixels[y * width + x] = source.GetPixelBilinear((x + 0.5f) / width, (y + 0.5f) / height);
+        }
+        internal Color GetPixel(int x, int y) => pixels == null || x < 0 || y < 0 || x >= width || y >= height ? default : pixels[y * width + x];
         public bool Create() => true;
         public void Release() { }
     }
