@@ -75,8 +75,8 @@ public class SnowflakeLineDrawer : MonoBehaviour
 
     public Camera snowflakeRenderTextureCamera;
     /// <summary>
-    /// Loaded lazily from Snowflake.png in persistent data; any read failure leaves it null and the
-    /// read is tried again on the next access.
+    /// Loaded lazily from the on-display snowflake's PNG in persistent data; any read failure leaves
+    /// it null and the read is tried again on the next access.
     /// </summary>
     public static Texture2D grabTexture
     {
@@ -86,7 +86,7 @@ public class SnowflakeLineDrawer : MonoBehaviour
             {
                 try
                 {
-                    byte[] fileData = File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "Snowflake.png"));
+                    byte[] fileData = File.ReadAllBytes(Path.Combine(Application.persistentDataPath, PlayerPrefs.GetString("SnowflakeOnDisplay", "SnowflakeMakerData2") + ".png"));
                     // 2x2 is a placeholder size; LoadImage resizes the texture to the image.
                     _grabTexture = new Texture2D(2, 2);
                     _grabTexture.LoadImage(fileData);

@@ -66,8 +66,10 @@ namespace Advent.Builder
                 totalCategories = otherTray.CategoriesCount + CategoriesCount;
             }
 
-            // Manager must know the sizes of trays it manages
-            interactionManager.trayHandler.menuTrays = new BuilderTrayHandler.BuilderMenuTray[totalCategories];
+            // Manager must know the sizes of trays it manages; an array the other tray already made
+            // at this size holds its menus and is kept.
+            if (interactionManager.trayHandler.menuTrays == null || interactionManager.trayHandler.menuTrays.Length != totalCategories)
+                interactionManager.trayHandler.menuTrays = new BuilderTrayHandler.BuilderMenuTray[totalCategories];
 
             // Create the menus
             CreateMenus();

@@ -170,8 +170,9 @@ namespace Advent.Builder
                 AddPlaceableTrayButton(i, resourcePath, spriteNameTemplate, menuContent.gameObject, resourcePathIsSpriteSheet);
             }
 
-            // Hook 'OrnamentIconsOff()' to the onClick method of a CloseButton object
-            tray.menuObject.transform.Find("CloseButton").GetComponentInChildren<Button>().onClick.AddListener(() => builderInteractionManager.OrnamentIconsOff());
+            // Hook 'OrnamentIconsOff()' to the onClick method of a CloseButton object; the menu is
+            // still hidden here, so the search must include inactive objects
+            tray.menuObject.transform.Find("CloseButton").GetComponentInChildren<Button>(true).onClick.AddListener(() => builderInteractionManager.OrnamentIconsOff());
         }
 
         // Used to set sprites on placeable tray buttons

@@ -30,13 +30,13 @@ namespace Advent.Builder
             if (Input.GetMouseButtonDown(0))
             {
                 // save the position of mouse down and then wait to perform action
-                Vector3 MouseDownViewport = Camera.main.WorldToViewportPoint(Input.mousePosition);
+                Vector3 MouseDownViewport = Camera.main.ScreenToViewportPoint(Input.mousePosition);
                 MouseDownPos = new Vector2(MouseDownViewport.x, MouseDownViewport.y);
             }
 
             if (Input.GetMouseButtonUp(0))
             {
-                Vector3 MouseUpViewport = Camera.main.WorldToViewportPoint(Input.mousePosition);
+                Vector3 MouseUpViewport = Camera.main.ScreenToViewportPoint(Input.mousePosition);
                 Vector2 MouseUpPos = new Vector2(MouseUpViewport.x, MouseUpViewport.y);
 
                 // if the mouse down position is too far from the up position, we assume the user is attempting a drag

@@ -79,7 +79,7 @@ namespace Advent.Builder.GingerbreadHouse
 
             try
             {
-                base.SaveToFile();
+                builderStorage.SaveToFile(this, jsonFilename);
             }
             finally
             {
