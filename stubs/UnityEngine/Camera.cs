@@ -25,7 +25,6 @@ namespace UnityEngine
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
         public float aspect { get => m_Aspect ?? (float)pixelWidth / pixelHeight; set => m_Aspect = value; }
-        public void ResetAspect() => m_Aspect = null;
         /// <summary>Renders nothing: the target keeps whatever pixels it holds.</summary>
         public void Render() { }
 

@@ -10,6 +10,5 @@ namespace UnityEngine
             set { var p = new Vector3[value]; System.Array.Copy(positions, p, Mathf.Min(value, positions.Length)); positions = p; }
         }
         public void SetPositions(Vector3[] points) { for (int i = 0; i < Mathf.Min(points.Length, positions.Length); i++) positions[i] = points[i]; }
-        public Vector3 GetPosition(int index) => positions[index];
     }
 }

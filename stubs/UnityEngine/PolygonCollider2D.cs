@@ -12,10 +12,7 @@ namespace UnityEngine
             get => paths.Count;
             set { while (paths.Count < value) paths.Add(new Vector2[0]); if (paths.Count > value) paths.RemoveRange(value, paths.Count - value); }
         }
-        public Vector2[] points { get => paths.Count > 0 ? (Vector2[])paths[0].Clone() : new Vector2[0]; set { if (paths.Count == 0) paths.Add(null); paths[0] = (Vector2[])value.Clone(); } }
         public void SetPath(int index, List<Vector2> points) => paths[index] = points.ToArray();
-        public void SetPath(int index, Vector2[] points) => paths[index] = (Vector2[])points.Clone();
-        public Vector2[] GetPath(int index) => (Vector2[])paths[index].Clone();
 
         internal override Rect LocalRect
         {

@@ -39,11 +39,10 @@ namespace Vectrosity
                 m_EndCap = value;
             }
         }
-        public int drawCount { get; private set; }
 
         public static void SetEndCap(string name, EndCap capType, float offset, params Texture2D[] textures) => endCaps[name] = textures;
         public void SetCanvas(GameObject canvas) => vectorObject.transform.SetParent(canvas.transform, false);
-        public void Draw() => drawCount++;
+        public void Draw() { }
         public int GetSegmentNumber()
         {
             if (lineType == LineType.Continuous) return Mathf.Max(0, points3.Count - 1);

@@ -1,4 +1,5 @@
-// Stand-in for Unity's SpriteAtlas: a list of sprites handed out as "(Clone)" copies, as Unity's GetSprites does.
+// Stand-in for Unity's SpriteAtlas: no atlas assets are packed here (Resources finds none unless a test registers one);
+// its sprites are handed out as "(Clone)" copies, as Unity's GetSprites does.
 using System.Collections.Generic;
 
 namespace UnityEngine.U2D
@@ -6,9 +7,6 @@ namespace UnityEngine.U2D
     public class SpriteAtlas : Object
     {
         readonly List<Sprite> sprites = new List<Sprite>();
-        public SpriteAtlas() { }
-        /// <summary>Stand-in only: an atlas packed from the given sprites.</summary>
-        public SpriteAtlas(params Sprite[] packed) { sprites.AddRange(packed); }
         public int spriteCount => sprites.Count;
         public int GetSprites(Sprite[] result)
         {
