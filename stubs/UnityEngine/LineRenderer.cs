@@ -1,17 +1,14 @@
-// Stand-in for Unity's LineRenderer: it keeps its points; nothing is drawn.
+// Stand-in for Unity's LineRenderer: keeps its points; nothing is drawn.
 namespace UnityEngine
 {
     public class LineRenderer : Renderer
     {
-        Vector3[] points = new Vector3[0];
+        Vector3[] positions = new Vector3[0];
         public int positionCount
         {
-            get => points.Length;
-            set => System.Array.Resize(ref points, value);
+            get => positions.Length;
+            set { var p = new Vector3[value]; System.Array.Copy(positions, p, Mathf.Min(value, positions.Length)); positions = p; }
         }
-        public void SetPositions(Vector3[] positions)
-        {
-            for (int i = 0; i < points.Length && i < positions.Length; i++) points[i] = positions[i];
-        }
+        public void SetPositions(Vector3[] points) { for (int i = 0; i < Mathf.Min(points.Length, positions.Length); i++) positions[i] = points[i]; }
     }
 }
