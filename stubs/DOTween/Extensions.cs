@@ -163,8 +163,6 @@ namespace DG.Tweening
             => On(DOTween.To(() => m.color, v => m.color = v, new Color(m.color.r, m.color.g, m.color.b, endValue), duration), m);
         public static TweenerCore<float> DOFloat(this Material m, float endValue, string property, float duration)
             => On(DOTween.To(() => m.GetFloat(property), v => m.SetFloat(property, v), endValue, duration), m);
-        public static TweenerCore<Color> DOFade(this SpriteRenderer s, float endValue, float duration)
-            => On(DOTween.To(() => s.color, v => s.color = v, new Color(s.color.r, s.color.g, s.color.b, endValue), duration), s);
     }
 
     public static class DOTweenModuleSprite
