@@ -10,13 +10,13 @@ public class NonogramNewGame : MonoBehaviour
 
     public void confirmNewGame()
     {
-        // Confirm reloads via PreviousPuzzle only when the game canvas is already showing; either
+        // Confirm restarts the current puzzle only when the game canvas is already showing; either
         // way the canvas ends up active. Cancel does nothing.
         confirmModal.SetupModal(() =>
         {
             if(gameCanvas.isActiveAndEnabled)
             {
-                gameManager.PreviousPuzzle();
+                gameManager.ResetCurrentPuzzle();
             }
             gameCanvas.gameObject.SetActive(true);
         }, () => { });

@@ -30,6 +30,14 @@ namespace DG.Tweening
         public static T OnRewind<T>(this T t, TweenCallback action) where T : Tween { t.onRewind = action; return t; }
         public static TweenerCore<T> From<T>(this TweenerCore<T> t) { t.SetFrom(false); return t; }
         public static TweenerCore<T> From<T>(this TweenerCore<T> t, bool isRelative) { t.SetFrom(isRelative); return t; }
+        public static TweenerCore<T> From<T>(this TweenerCore<T> t, T fromValue, bool setImmediately = true, bool isRelative = false) { t.SetFrom(fromValue, setImmediately, isRelative); return t; }
+        /// <summary>A colour tween from the current colour at the given alpha.</summary>
+        public static TweenerCore<Color> From(this TweenerCore<Color> t, float fromAlphaValue, bool setImmediately = true, bool isRelative = false)
+        {
+            var c = t.CurrentValue; c.a = fromAlphaValue;
+            t.SetFrom(c, setImmediately, isRelative);
+            return t;
+        }
 
         public static Sequence Append(this Sequence s, Tween t) => s.Append(t);
         public static Sequence Join(this Sequence s, Tween t) => s.Join(t);
@@ -158,6 +166,8 @@ namespace DG.Tweening
             => On(DOTween.To(() => a.volume, v => a.volume = v, endValue, duration), a);
         public static TweenerCore<Color> DOColor(this Material m, Color endValue, float duration)
             => On(DOTween.To(() => m.color, v => m.color = v, endValue, duration), m);
+        public static TweenerCore<Color> DOColor(this Material m, Color endValue, string property, float duration)
+            => On(DOTween.To(() => m.GetColor(property), v => m.SetColor(property, v), endValue, duration), m);
         public static TweenerCore<Color> DOFade(this Material m, float endValue, float duration)
             => On(DOTween.To(() => m.color, v => m.color = v, new Color(m.color.r, m.color.g, m.color.b, endValue), duration), m);
     }

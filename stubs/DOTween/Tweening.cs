@@ -101,7 +101,8 @@ namespace DG.Tweening
         readonly DOSetter<T> setter;
         readonly Func<T, T, float, T> lerp;
         readonly Func<T, T, T> add;
-        T endParam, startValue, endValue;
+        T endParam, startValue, endValue, fromValue;
+        bool hasFromValue;
         readonly float duration;
         internal TweenerCore(DOGetter<T> getter, DOSetter<T> setter, T end, float duration, Func<T, T, float, T> lerp, Func<T, T, T> add)
         {
@@ -113,8 +114,16 @@ namespace DG.Tweening
         {
             var current = getter();
             var end = isRelative && add != null ? add(current, endParam) : endParam;
-            if (isFrom) { startValue = end; endValue = current; setter(startValue); }
+            if (hasFromValue) { startValue = isRelative && add != null ? add(current, fromValue) : fromValue; endValue = end; setter(startValue); }
+            else if (isFrom) { startValue = end; endValue = current; setter(startValue); }
             else { startValue = current; endValue = end; }
+        }
+        internal T CurrentValue => getter();
+        /// <summary>From a given value to the tween's end value; setImmediately applies the start value now.</summary>
+        internal void SetFrom(T from, bool setImmediately, bool relative)
+        {
+            hasFromValue = true; fromValue = from; isRelative = relative;
+            if (setImmediately && !started) { started = true; Startup(); }
         }
         internal void SetFrom(bool relative)
         {

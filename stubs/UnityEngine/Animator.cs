@@ -4,7 +4,11 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class RuntimeAnimatorController : Object { }
+    public class RuntimeAnimatorController : Object
+    {
+        /// <summary>The clips the controller uses; a test sets them when it builds the controller asset.</summary>
+        public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
+    }
 
     public struct AnimatorStateInfo
     {

@@ -65,5 +65,8 @@ namespace UnityEngine
         public Texture mainTexture;
         public Material() { }
         public Material(Material source) { color = source.color; mainTexture = source.mainTexture; name = source.name; }
+        readonly System.Collections.Generic.Dictionary<string, Color> colors = new System.Collections.Generic.Dictionary<string, Color>();
+        public Color GetColor(string name) => name == "_Color" ? color : colors.TryGetValue(name, out var c) ? c : Color.clear;
+        public void SetColor(string name, Color value) { if (name == "_Color") color = value; else colors[name] = value; }
     }
 }

@@ -31,6 +31,14 @@ namespace UnityEngine
             return ContainsLocal(new Vector2(l.x, l.y));
         }
         public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
+        /// <summary>The other enabled colliders whose bounds overlap this one's, as the filter allows; the list is refilled.</summary>
+        public int Overlap(ContactFilter2D contactFilter, List<Collider2D> results)
+        {
+            results.Clear();
+            var mine = bounds;
+            results.AddRange(Physics2D.Filtered(contactFilter).Where(c => c != this && Physics2D.BoundsOverlap2D(c.bounds, mine)));
+            return results.Count;
+        }
     }
 
     public class BoxCollider2D : Collider2D
@@ -64,7 +72,16 @@ namespace UnityEngine
         public float rotation { get => transform.eulerAngles.z; set => transform.eulerAngles = new Vector3(0, 0, value); }
         public void MovePosition(Vector2 p) => position = p;
         public void MoveRotation(float angle) => rotation = angle;
+        public RigidbodyConstraints2D constraints;
         public void AddForce(Vector2 force) => velocity += force / Mathf.Max(mass, 0.0001f) * Time.fixedDeltaTime;
+        /// <summary>An impulse changes the velocity at once, a force over one physics step; no torque is kept.</summary>
+        public void AddForceAtPosition(Vector2 force, Vector2 position, ForceMode2D mode = ForceMode2D.Force)
+        {
+            if (mode == ForceMode2D.Impulse) velocity += force / Mathf.Max(mass, 0.0001f);
+            else AddForce(force);
+        }
+        /// <summary>Nothing moves by itself here, so a body sleeps while it is simulated and its velocity is under the sleep tolerance.</summary>
+        public bool IsSleeping() => simulated && velocity.magnitude <= Physics2D.linearSleepTolerance && Mathf.Abs(angularVelocity) <= 2f;
     }
 
     public struct RaycastHit2D
@@ -83,6 +100,11 @@ namespace UnityEngine
     {
         public const int DefaultRaycastLayers = -5;
         public const int AllLayers = -1;
+        public static float linearSleepTolerance = 0.01f;
+        internal static IEnumerable<Collider2D> Filtered(ContactFilter2D filter)
+            => Colliders(filter.useLayerMask ? (int)filter.layerMask : AllLayers).Where(c => filter.useTriggers || !c.isTrigger);
+        internal static bool BoundsOverlap2D(Bounds a, Bounds b)
+            => a.min.x <= b.max.x && b.min.x <= a.max.x && a.min.y <= b.max.y && b.min.y <= a.max.y;
         static IEnumerable<Collider2D> Colliders(int layerMask)
             => Object.FindObjectsOfType<Collider2D>().Where(c => c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0);
 
@@ -114,6 +136,17 @@ namespace UnityEngine
             => RaycastAll(origin, direction, distance, layerMask).FirstOrDefault();
         public static Collider2D OverlapPoint(Vector2 point) => OverlapPoint(point, DefaultRaycastLayers);
         public static Collider2D OverlapPoint(Vector2 point, int layerMask) => Colliders(layerMask).FirstOrDefault(c => c.OverlapPoint(point));
+        /// <summary>Colliders whose bounds come within the radius of the point.</summary>
+        public static Collider2D[] OverlapCircleAll(Vector2 point, float radius)
+            => Colliders(DefaultRaycastLayers).Where(c => { var b = c.bounds; b.center = new Vector3(b.center.x, b.center.y, 0f); return b.SqrDistance(point) <= radius * radius; }).ToArray();
+        /// <summary>Colliders whose bounds overlap the box (its angle is not applied); the list is refilled.</summary>
+        public static int OverlapBox(Vector2 point, Vector2 size, float angle, ContactFilter2D contactFilter, List<Collider2D> results)
+        {
+            results.Clear();
+            var box = new Bounds(point, size);
+            results.AddRange(Filtered(contactFilter).Where(c => BoundsOverlap2D(c.bounds, box)));
+            return results.Count;
+        }
         public static Collider2D[] OverlapPointAll(Vector2 point) => Colliders(DefaultRaycastLayers).Where(c => c.OverlapPoint(point)).ToArray();
     }
 }

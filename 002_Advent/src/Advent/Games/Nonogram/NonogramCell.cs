@@ -83,9 +83,9 @@ namespace Advent.Games.Nonogram
             // the drag.
             if (isDragging && Input.GetMouseButton(dragButton))
             {
-                // This guard passes unless both penaltyActive and puzzleSolved are true, unlike
-                // the OnPointerDown guard which stops if either one is set.
-                if(!penaltyActive || !puzzleSolved)
+                // Like the OnPointerDown guard, this stops if either penaltyActive or puzzleSolved
+                // is set.
+                if(!penaltyActive && !puzzleSolved)
                 {
                     SetDraggingState(dragTargetState);
                     OnCellClicked?.Invoke(this, dragButton);
@@ -96,7 +96,7 @@ namespace Advent.Games.Nonogram
 
         public void OnPointerExit()
         {
-            if(!penaltyActive || !puzzleSolved)
+            if(!penaltyActive && !puzzleSolved)
                 UpdateVisuals();
         }
 

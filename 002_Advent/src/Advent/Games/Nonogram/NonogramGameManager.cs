@@ -288,8 +288,6 @@ namespace Advent.Games.Nonogram
         /// </summary>
         public void UseHint()
         {
-            HintUsed = true;
-
             // When no hints are left or play has stopped, nothing is revealed and the count is
             // unchanged.
             if (hintsRemaining <= 0 || !isPlaying)
@@ -332,6 +330,7 @@ namespace Advent.Games.Nonogram
                 // so a hint that completes the picture ends the puzzle.
                 grid.ValidateRowsAndCols(cell);
 
+                HintUsed = true;
                 hintsRemaining--;
                 grid.CheckWinCondition();
             }
@@ -416,6 +415,9 @@ namespace Advent.Games.Nonogram
             {
                 PlayerPrefs.SetInt("nonogram" + currentPuzzleIndex + "Stars", Stars);
             }
+
+            // The level select thumbnails show the new progress (this one solved, the next unlocked).
+            foreach (var thumb in LevelSelectionCanvas.GetComponentsInChildren<NonogramMenuThumb>(true)) thumb.UpdatePuzzle();
         }
 
         /// <summary>

@@ -1,6 +1,4 @@
 using System.Collections;
-using Advent.Animation;
-using Advent.Audio;
 using UnityEngine;
 
 namespace Advent.Games.SantaDrop

@@ -1,4 +1,3 @@
-using Advent.Audio;
 using UnityEngine;
 
 namespace Advent.Games.SantaDrop

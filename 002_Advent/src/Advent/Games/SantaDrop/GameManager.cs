@@ -245,9 +245,9 @@ namespace Advent.Games.SantaDrop
             Dropper.Drop();
         }
 
-        private void SetupNextGamePiece(int type = -1)
+        private void SetupNextGamePiece(int? type = null)
         {
-            int pieceType = type == -1 ? nextGamePieceType : type;
+            int pieceType = type ?? nextGamePieceType;
             GamePiece newGamePiece = SpawnNewGamePiece(pieceType, Dropper.transform.position, Quaternion.identity);
             newGamePiece.onGamePieceFirstHit = OnGamePieceCollision;
             newGamePiece.DisablePhysics();

@@ -63,8 +63,7 @@ namespace Advent.Games.SantaDrop
             int highScoreSantas = PlayerPrefs.GetInt(HighScoreSantasKey, santas);
             gameOverScoreText.text = $"Score: {score}\nHigh Score: {highScore}";
             gameOverSantasText.text = $"Santas: {santas}\nMost Santas: {highScoreSantas}";
-            // The game over container is not activated here, so showing it depends on whoever
-            // handles this event.
+            gameOverContainer.SetActive(true);
             EventManager.instance.DispatchEvent("VictoryAnimationTriggered", new j());
         }
 

@@ -46,7 +46,7 @@ public abstract class Target : MonoBehaviour
 
         if (location == null)
         {
-            Debug.LogError("[Target] Location has not been assigned to " + gameObject.name +
+            UnityEngine.Debug.LogError("[Target] Location has not been assigned to " + gameObject.name +
                            " and will cause overlaps or failure to spawn!");
         }
     }
