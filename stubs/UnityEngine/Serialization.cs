@@ -167,6 +167,9 @@ namespace UnityEngine
             {
                 var c = base.CreateObjectContract(objectType);
                 if (typeof(Object).IsAssignableFrom(objectType)) c.DefaultCreator = () => throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + objectType.Name + ".'");
+                // Like Unity, a class without a parameterless constructor is made without running any constructor.
+                else if (!objectType.IsValueType && !objectType.IsAbstract && objectType.GetConstructor(Type.EmptyTypes) == null)
+                { c.DefaultCreator = () => System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(objectType); c.DefaultCreatorNonPublic = false; }
                 return c;
             }
         }
