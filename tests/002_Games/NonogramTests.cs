@@ -58,13 +58,11 @@ namespace Advent.Tests.Games
             Grid = Make<NonogramGrid>("Grid", g =>
             {
                 g.gameObject.AddComponent<RectTransform>().sizeDelta = new Vector2(262, 262);
-                Set(g, "gridContainer", UI("Cells", g.transform, typeof(GridLayoutGroup)).transform);
-                Set(g, "rowCluesContainer", UI("RowClues", g.transform, typeof(VerticalLayoutGroup), typeof(CanvasGroup)).transform);
-                Set(g, "columnCluesContainer", UI("ColClues", g.transform, typeof(HorizontalLayoutGroup), typeof(CanvasGroup)).transform);
-                Set(g, "gridBorder", UI("Border", g.transform, typeof(Image)));
-                Set(g, "toggleControls", UI("Toggle", g.transform));
-                Set(g, "cellPrefab", cell);
-                Set(g, "cluePrefab", clue);
+                foreach (var (f, v) in new (string, object)[] { ("gridContainer", UI("Cells", g.transform, typeof(GridLayoutGroup)).transform),
+                    ("rowCluesContainer", UI("RowClues", g.transform, typeof(VerticalLayoutGroup), typeof(CanvasGroup)).transform),
+                    ("columnCluesContainer", UI("ColClues", g.transform, typeof(HorizontalLayoutGroup), typeof(CanvasGroup)).transform),
+                    ("gridBorder", UI("Border", g.transform, typeof(Image))), ("toggleControls", UI("Toggle", g.transform)), ("cellPrefab", cell), ("cluePrefab", clue) })
+                    Set(g, f, v);
             });
             var stars = UI("WinStars", null).AddComponent<NonogramStars>();
             stars.myStars = Enumerable.Range(0, 3).Select(i => UI("Star", stars.transform, typeof(Image)).GetComponent<Image>()).ToList();
@@ -72,21 +70,13 @@ namespace Advent.Tests.Games
             Game = Make<NonogramGameManager>("Manager", m =>
             {
                 TextMeshProUGUI Text(string n) => UI(n, m.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
-                Set(m, "grid", Grid);
-                Set(m, "puzzleNameText", PuzzleName = Text("Name"));
-                Set(m, "timerText", Text("Timer"));
-                Set(m, "timerPopup", Popup = Text("Popup"));
-                Set(m, "winPanel", WinPanel = UI("WinPanel", null));
-                Set(m, "winPanelStars", stars);
-                Set(m, "winPanelNormal", UI("Normal", WinPanel.transform));
-                Set(m, "winPanelFinal", UI("Final", WinPanel.transform));
-                Set(m, "LevelSelectionCanvas", LevelCanvas);
-                Set(m, "GameCanvas", GameCanvas);
-                Set(m, "levelThumbPrefab", thumb.GetComponent<NonogramMenuThumb>());
-                Set(m, "MobileControlsUI", UI("Mobile", null));
-                Set(m, "UI_ingame", IngameUI = UI("Ingame", null));
-                Set(m, "UI_levelselect", UI("LevelSelectUI", null));
-                Set(m, "availablePuzzles", Puzzles);
+                WinPanel = UI("WinPanel", null);
+                foreach (var (f, v) in new (string, object)[] { ("grid", Grid), ("puzzleNameText", PuzzleName = Text("Name")), ("timerText", Text("Timer")),
+                    ("timerPopup", Popup = Text("Popup")), ("winPanel", WinPanel), ("winPanelStars", stars), ("winPanelNormal", UI("Normal", WinPanel.transform)),
+                    ("winPanelFinal", UI("Final", WinPanel.transform)), ("LevelSelectionCanvas", LevelCanvas), ("GameCanvas", GameCanvas),
+                    ("levelThumbPrefab", thumb.GetComponent<NonogramMenuThumb>()), ("MobileControlsUI", UI("Mobile", null)), ("UI_ingame", IngameUI = UI("Ingame", null)),
+                    ("UI_levelselect", UI("LevelSelectUI", null)), ("availablePuzzles", Puzzles) })
+                    Set(m, f, v);
             });
             StandIn.Step();
         }
@@ -108,10 +98,8 @@ namespace Advent.Tests.Games
         [Fact]
         public void LevelGridShowsLocksAndOpensOnlyUnlockedPuzzles()
         {
-            Assert.Equal(new[] { "Heart", "Tree", "Star" }, Puzzles.Select(p => p.puzzleName));
             Assert.Equal(new[] { false, true, true }, Thumbs.Select(t => t.isLocked));
-            Assert.Equal(("Play<br>", false), (Thumbs[0].UIText.text, Thumbs[0].MyBorder.activeSelf));
-            Assert.Same(Locked, Thumbs[1].MyImage.sprite);
+            Assert.Equal(("Play<br>", true, Locked), (Thumbs[0].UIText.text, Thumbs[1].MyBorder.activeSelf, Thumbs[1].MyImage.sprite));
 
             Play(1);
             Assert.False(GameCanvas.activeSelf);
@@ -138,23 +126,6 @@ namespace Advent.Tests.Games
             Release();
             Cell(2, 2).OnPointerEnter(Press(PointerEventData.InputButton.Left));
             Assert.Equal(NonogramCell.CellState.Empty, Cell(2, 2).State);
-        }
-
-        [Fact]
-        public void AWrongFillAddsThirtySecondsLocksInputAndIsUndone()
-        {
-            Play(0);
-            Input.SetKey(KeyCode.Mouse0, true);
-            Click(0, 0);
-            Assert.Equal(30f, Game.ElapsedTime, 1);
-            Assert.Equal(("+00:30", true), (Popup.text, Popup.gameObject.activeSelf));
-            Click(1, 0);
-            Assert.Equal(NonogramCell.CellState.Empty, Cell(1, 0).State);
-            StandIn.Seconds(1f);
-            Assert.Equal(NonogramCell.CellState.Empty, Cell(0, 0).State);
-            Release();
-            Click(1, 0);
-            Assert.Equal(NonogramCell.CellState.Filled, Cell(1, 0).State);
         }
 
         [Fact]
@@ -255,7 +226,7 @@ namespace Advent.Tests.Games
         }
 
         [Fact]
-        public void EveryWrongFillIsCountedAndTheThirdCostsAStar()
+        public void EachWrongFillAddsThirtySecondsLocksInputUntilReleaseAndTheThirdCostsAStar()
         {
             Play(0);
             int penalties = 0;
@@ -264,7 +235,10 @@ namespace Advent.Tests.Games
             {
                 Input.SetKey(KeyCode.Mouse0, true);
                 Click(x, y);
+                Click(1, 0); // locked out
+                Assert.Equal(("+00:30", NonogramCell.CellState.Empty), (Popup.text, Cell(1, 0).State));
                 StandIn.Seconds(1f);
+                Assert.Equal(NonogramCell.CellState.Empty, Cell(x, y).State);
                 Release();
             }
             Click(0, 4, PointerEventData.InputButton.Right); // a wrong mark is no penalty

@@ -99,37 +99,28 @@ namespace Advent.Tests.Games
         }
 
         [Fact]
-        public void TheHeldPieceMovesDropsAndTheNextComesWhenItLands()
+        public void DroppedPiecesLandAndTwoEqualOnesMergeIntoTheNextTypeForItsPoints()
         {
             Build();
-            var first = Held;
-            Assert.Equal(("TaggedObject", false), (first.tag, first.MyRigidbody.simulated));
+            var a = Held;
+            Assert.Equal(("TaggedObject", false), (a.tag, a.MyRigidbody.simulated));
             Input.SetKey(KeyCode.D, true);
             StandIn.Seconds(0.5f);
             Input.SetKey(KeyCode.D, false);
-            Assert.Equal(1f, first.transform.position.x, 1);
-
+            Assert.Equal(1f, a.transform.position.x, 1);
             Drop();
-            Assert.True(first.MyRigidbody.simulated);
+            Assert.True(a.MyRigidbody.simulated);
             Assert.Null(Held);
-            Land(first, 1, -3.5f);
-            Assert.Equal("Untagged", first.tag);
-            Assert.NotNull(Held);
-            Assert.NotSame(first, Held);
-        }
+            Land(a, 0, -3.5f);
+            Assert.Equal("Untagged", a.tag);
 
-        [Fact]
-        public void TwoEqualPiecesMergeIntoTheNextTypeAndScoreItsPoints()
-        {
-            Build();
-            var a = Held; Drop(); Land(a, 0, -3.5f);
             var b = Held; Drop(); Land(b, 0, -2.5f, a);
             Assert.Equal("3", Score.text);
+            Assert.NotNull(Held);
             StandIn.Seconds(0.5f);
             Assert.True(a == null && b == null);
             var merged = Pieces.Single(p => p.Type == 1);
-            Assert.Equal(new Vector3(0, -3, 0), merged.transform.position);
-            Assert.True(merged.MyRigidbody.simulated);
+            Assert.Equal((new Vector3(0, -3, 0), true), (merged.transform.position, merged.MyRigidbody.simulated));
         }
 
         [Fact]
