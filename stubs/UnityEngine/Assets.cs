@@ -97,5 +97,8 @@ namespace UnityEngine
         public float GetFloat(string name) => properties.TryGetValue(name, out var v) && v is float f ? f : 0f;
         public void SetTexture(string name, Texture value) { properties[name] = value; if (name == "_MainTex") mainTexture = value; }
         public Texture GetTexture(string name) => properties.TryGetValue(name, out var v) ? v as Texture : null;
+        readonly System.Collections.Generic.Dictionary<string, Color> colors = new System.Collections.Generic.Dictionary<string, Color>();
+        public Color GetColor(string name) => name == "_Color" ? color : colors.TryGetValue(name, out var c) ? c : Color.clear;
+        public void SetColor(string name, Color value) { if (name == "_Color") color = value; else colors[name] = value; }
     }
 }
