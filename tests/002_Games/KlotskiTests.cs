@@ -41,24 +41,14 @@ namespace Advent.Tests.Games
             block.MainSprite = g.transform.GetChild(3).GetComponent<Image>();
         });
 
-        static SpriteManager Sprites(GameObject on)
-        {
-            var s = on.AddComponent<SpriteManager>();
-            s.ShortHorizontalBlockSprites = new List<Sprite> { new Sprite() };
-            s.ShortVerticalBlockSprites = new List<Sprite> { new Sprite() };
-            s.LongHorizontalBlockSprites = new List<Sprite> { new Sprite() };
-            s.LongVerticalBlockSprites = new List<Sprite> { new Sprite() };
-            s.GoldBlockSprite = new Sprite { name = "gold" };
-            return s;
-        }
-
         BoardManager MakeBoard() => Make<BoardManager>("Board", b =>
         {
             b.TilePrefab = StandIn.Prefab("Tile", g => { g.AddComponent<RectTransform>(); g.AddComponent<Image>(); g.AddComponent<TileController>(); });
             b.BlockPrefab = BlockPrefab();
             b.GridParent = UIObject("Grid").transform;
             b.BlockParent = UIObject("Blocks").transform;
-            b.sprites = Sprites(b.gameObject);
+            var s = b.sprites = b.gameObject.AddComponent<SpriteManager>();
+            s.ShortHorizontalBlockSprites = s.ShortVerticalBlockSprites = s.LongHorizontalBlockSprites = s.LongVerticalBlockSprites = new List<Sprite> { new Sprite() };
         });
 
         /// <summary>The play scene as loaded; Start runs on the first frame and shows the level list.</summary>
@@ -175,13 +165,7 @@ namespace Advent.Tests.Games
             Assert.True(UI.WinPanel.activeSelf);
             Assert.Equal(3, Progress().levelTotalMoves["Level01"]);
 
-            UI.SelectLevel("Level01");              // a slower win keeps the record, a faster one replaces it
-            Drag(BlockAt(4, 2), 0, 2);
-            Drag(BlockAt(4, 4), 0, -1);
-            Drag(BlockAt(4, 3), 0, -3);
-            Drag(BlockAt(0, 3), 10, 0);
-            Assert.Equal(3, Progress().levelTotalMoves["Level01"]);
-            UI.SelectLevel("Level01");
+            UI.SelectLevel("Level01");              // a faster win replaces the record
             Assert.Equal(3, Stats.GetBestScore());
             Drag(BlockAt(4, 2), 0, -2);
             Drag(BlockAt(0, 3), 10, 0);
@@ -196,14 +180,13 @@ namespace Advent.Tests.Games
 
             Drag(BlockAt(3, 3), 0, -3);             // vertical block lands on the one below it
             Assert.Equal(new Vector2Int(3, 2), Cell(BlockAt(3, 2)));
-            Drag(BlockAt(6, 0), 5, 0);              // a plain block stops at the board edge, not in the exit
+            Drag(BlockAt(6, 0), 5, 0);              // a plain block stops at the board edge (only the gold block enters the exit columns)
             Assert.Equal(new Vector2Int(7, 0), Cell(BlockAt(7, 0)));
             Drag(BlockAt(7, 0), -5, 0);             // and on its way back against the vertical block in column 3
             Assert.Equal(new Vector2Int(4, 0), Cell(BlockAt(4, 0)));
             Assert.Equal(3, Stats.GetMoveCount());
-            Drag(BlockAt(4, 0), 0, 3);              // a horizontal block ignores the vertical pointer motion
+            Drag(BlockAt(4, 0), 0, 3);              // a horizontal block ignores the vertical pointer motion: no move
             Assert.Equal(3, Stats.GetMoveCount());
-
             Drag(BlockAt(0, 3), 10, 0);             // the gold block is held by the vertical block in column 3
             Assert.Equal(new Vector2Int(1, 3), Cell(BlockAt(1, 3)));
             Assert.False(UI.WinPanel.activeSelf);

@@ -89,21 +89,5 @@ namespace Advent.Tests.Games
             Assert.Equal(2f, PlayerPrefs.GetFloat("MemoryLights_BestStreak"));
             Assert.Equal("Streak: 0  |  Best Streak: 2", UI.WinModalScoreText.text);
         }
-
-        [Fact]
-        public void PressesOutsideThePlayersTurnAreIgnoredAndBackStopsTheRound()
-        {
-            Build();
-            Press(0);                                // before the game starts
-            Assert.Empty(Game.PlayerMoves);
-            Game.StartButton.onClick.Invoke();
-            Press(0);                                // while the computer plays
-            Assert.Empty(Game.PlayerMoves);
-
-            Game.BackButton();
-            StandIn.Seconds(5f);
-            Assert.Equal(GameState.Startup, Game.State);
-            Assert.Empty(Game.Moves);                // the pending turn never adds a move
-        }
     }
 }

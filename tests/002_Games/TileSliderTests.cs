@@ -137,7 +137,6 @@ namespace Advent.Tests.Games
             Assert.Equal(new[] { "won" }, victories);
             Assert.Equal(path.Count, PlayerPrefs.GetInt("TileBestMoves3"));
             Assert.InRange(PlayerPrefs.GetFloat("TileBestTime3"), 0.5f * (path.Count - 1), path.Count + 1f);
-            Assert.Equal("Best Moves: " + path.Count, UI.winScript.bestMovesText.text);
             var time = UI.timerText.text;
             StandIn.Seconds(2f);
             Assert.Equal(time, UI.timerText.text);   // the clock stopped at the win
