@@ -168,6 +168,10 @@ namespace DG.Tweening
         {
             var t = DOTween.To(() => sr.color, v => sr.color = v, new Color(sr.color.r, sr.color.g, sr.color.b, endValue), duration); t.target = sr; return t;
         }
+        public static TweenerCore<Color> DOColor(this SpriteRenderer sr, Color endValue, float duration)
+        {
+            var t = DOTween.To(() => sr.color, v => sr.color = v, endValue, duration); t.target = sr; return t;
+        }
     }
 
     public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }

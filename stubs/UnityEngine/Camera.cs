@@ -5,6 +5,7 @@ using System.Linq;
 namespace UnityEngine
 {
     public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
 
     public class Camera : Behaviour
     {
@@ -17,6 +18,9 @@ namespace UnityEngine
         public int cullingMask = -1;
         public Color backgroundColor = Color.black;
         public RenderTexture targetTexture;
+        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
+        /// <summary>Nothing is drawn: the target keeps blank pixels.</summary>
+        public void Render() { }
 
         public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
         public static Camera[] allCameras => Object.FindObjectsOfType<Camera>().Where(c => c.enabled).ToArray();
@@ -56,6 +60,7 @@ namespace UnityEngine
     public class RenderTexture : Texture
     {
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
+        public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { }
         public static RenderTexture active { get; set; }
         public bool Create() => true;
         public void Release() { }

@@ -31,6 +31,17 @@ namespace UnityEngine
             return ContainsLocal(new Vector2(l.x, l.y));
         }
         public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
+        /// <summary>The point itself when inside the shape, else the nearest point on its outline (world space).</summary>
+        public Vector2 ClosestPoint(Vector2 position)
+        {
+            if (OverlapPoint(position)) return position;
+            var l = transform.InverseTransformPoint(new Vector3(position.x, position.y, transform.position.z));
+            var c = transform.TransformPoint(ClosestLocal(new Vector2(l.x, l.y)));
+            return new Vector2(c.x, c.y);
+        }
+        internal virtual Vector2 ClosestLocal(Vector2 p) { var r = LocalRect; return new Vector2(Mathf.Clamp(p.x, r.xMin, r.xMax), Mathf.Clamp(p.y, r.yMin, r.yMax)); }
+        /// <summary>The local corners of a polygon shape, for exact overlap tests; null for other shapes (their bounds are used).</summary>
+        internal virtual Vector2[] LocalOutline => null;
     }
 
     public class BoxCollider2D : Collider2D
@@ -115,5 +126,42 @@ namespace UnityEngine
         public static Collider2D OverlapPoint(Vector2 point) => OverlapPoint(point, DefaultRaycastLayers);
         public static Collider2D OverlapPoint(Vector2 point, int layerMask) => Colliders(layerMask).FirstOrDefault(c => c.OverlapPoint(point));
         public static Collider2D[] OverlapPointAll(Vector2 point) => Colliders(DefaultRaycastLayers).Where(c => c.OverlapPoint(point)).ToArray();
+
+        /// <summary>Colliders touching the box (angle 0: axis-aligned); polygons are tested by their real outline.</summary>
+        public static Collider2D[] OverlapBoxAll(Vector2 point, Vector2 size, float angle)
+        {
+            var box = new Rect(point - size * 0.5f, size);
+            return Colliders(DefaultRaycastLayers).Where(c => OverlapsBox(c, box)).ToArray();
+        }
+        static bool OverlapsBox(Collider2D c, Rect box)
+        {
+            var b = c.bounds;
+            if (b.max.x < box.xMin || b.min.x > box.xMax || b.max.y < box.yMin || b.min.y > box.yMax) return false;
+            var outline = c.LocalOutline;
+            if (outline == null) return true;
+            var world = outline.Select(p => (Vector2)c.transform.TransformPoint(p + c.offset)).ToArray();
+            if (world.Any(box.Contains)) return true;
+            var corners = new[] { new Vector2(box.xMin, box.yMin), new Vector2(box.xMax, box.yMin), new Vector2(box.xMax, box.yMax), new Vector2(box.xMin, box.yMax) };
+            if (corners.Any(c.OverlapPoint)) return true;
+            for (int i = 0; i < world.Length; i++)
+                for (int j = 0; j < 4; j++)
+                    if (SegmentsCross(world[i], world[(i + 1) % world.Length], corners[j], corners[(j + 1) % 4])) return true;
+            return false;
+        }
+        static bool SegmentsCross(Vector2 a, Vector2 b, Vector2 c, Vector2 d)
+        {
+            float Cross(Vector2 o, Vector2 p, Vector2 q) => (p.x - o.x) * (q.y - o.y) - (p.y - o.y) * (q.x - o.x);
+            return Cross(a, b, c) * Cross(a, b, d) < 0 && Cross(c, d, a) * Cross(c, d, b) < 0;
+        }
+
+        static readonly HashSet<(Collider2D, Collider2D)> ignoredPairs = new HashSet<(Collider2D, Collider2D)>();
+        static Physics2D() { StandIn.OnReset += ignoredPairs.Clear; }
+        /// <summary>Bookkeeping only: the engine would stop reporting contacts between the two colliders.</summary>
+        public static void IgnoreCollision(Collider2D collider1, Collider2D collider2, bool ignore = true)
+        {
+            if (ignore) { ignoredPairs.Add((collider1, collider2)); ignoredPairs.Add((collider2, collider1)); }
+            else { ignoredPairs.Remove((collider1, collider2)); ignoredPairs.Remove((collider2, collider1)); }
+        }
+        public static bool GetIgnoreCollision(Collider2D collider1, Collider2D collider2) => ignoredPairs.Contains((collider1, collider2));
     }
 }

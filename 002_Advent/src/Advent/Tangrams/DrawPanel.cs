@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 namespace Advent.Tangrams
 {
-    using Utilities;
 
     /// <summary>
     /// Keeps one UI panel per editor polygon: panel 0 is the puzzle outline, the rest are holes

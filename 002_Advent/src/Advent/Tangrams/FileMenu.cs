@@ -1,7 +1,6 @@
 using UnityEngine;
 
 namespace Advent.Tangrams {
-    using Utilities;
     public class FileMenu : MonoBehaviour
     {
         public TangramEditorDataManager editorDataManager;

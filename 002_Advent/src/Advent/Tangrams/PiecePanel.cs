@@ -3,7 +3,6 @@ using TMPro;
 using UnityEngine.EventSystems;
 
 namespace Advent.Tangrams {
-    using Utilities;
     public class PiecePanel : MonoBehaviour {
         public TangramEditorPieceManager editorPieceManager;
         public TangramPieceController pieceController;

@@ -413,7 +413,7 @@ namespace Advent.Tangrams
         }
 
         public void DrawHandleBoxAtPoint(Vector3 point, Vector3 stemBase, Color color) {
-            Utilities.TangramUtils.DrawDebugBox(point, rotationHandleSize, color, true, true, false);
+            TangramUtils.DrawDebugBox(point, rotationHandleSize, color, true, true, false);
             Debug.DrawLine(point, stemBase, Color.magenta);
         }
 
