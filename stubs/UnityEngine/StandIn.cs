@@ -265,7 +265,8 @@ namespace UnityEngine
             foreach (var mb in LiveGameObjects().SelectMany(g => g.components.OfType<MonoBehaviour>()).Where(m => m.invocations.Count > 0).ToArray())
                 foreach (var inv in mb.invocations.ToArray())
                 {
-                    if (Time.time < inv.due || !mb.gameObject.activeInHierarchy) continue;
+                    // As in Unity, a pending Invoke still fires while its object is inactive; only CancelInvoke or destroy stop it.
+                    if (Time.time < inv.due) continue;
                     if (inv.repeat > 0) inv.due += inv.repeat; else mb.invocations.Remove(inv);
                     CallByName(mb, inv.method);
                 }

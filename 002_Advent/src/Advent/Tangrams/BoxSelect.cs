@@ -64,8 +64,8 @@ namespace Advent.Tangrams
                 // Selected multiple tans.
                 if (tans.Length > 1)
                 {
-                    // Go to idle state.
-                    stateMachine.ChangeStateByID("IdleState", null);
+                    // Go to multi piece state.
+                    stateMachine.ChangeStateByID("MultiPieceMode", new MultiPieceState.Data { tans = tans });
                     // Returning keeps the fall-through below from issuing a second state change in
                     // the same frame.
                     return;

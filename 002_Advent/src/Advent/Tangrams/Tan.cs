@@ -42,8 +42,8 @@ namespace Advent.Tangrams
         private Vector2[] innerPoints;
 
         /// <summary>
-        /// Filled once in Awake from the serialized arrays, so points replaced later through
-        /// OverwritePolygonPoints are not mirrored until Awake runs again.
+        /// Filled in Awake from the serialized arrays, and again whenever OverwritePolygonPoints
+        /// replaces them.
         /// </summary>
         private Vector2[] pointsFlipped;
         private Vector2[] edgePointsFlipped;
@@ -213,8 +213,8 @@ namespace Advent.Tangrams
         }
 
         /// <summary>
-        /// Replaces only the unflipped set; the flipped copy and the colliders update on later
-        /// calls, not here.
+        /// Replaces the unflipped set and rebuilds the flipped copies and normals from it; the
+        /// colliders update on the next Update.
         /// </summary>
         public void OverwritePolygonPoints(Vector2[] verts, TanPolygon polygon) {
             switch (polygon) {
@@ -228,6 +228,11 @@ namespace Advent.Tangrams
                     edgePoints = verts;
                     break;
             }
+
+            pointsFlipped = CalculateFlippedVectors(points);
+            edgePointsFlipped = CalculateFlippedVectors(edgePoints);
+            innerPointsFlipped = CalculateFlippedVectors(innerPoints);
+            RecalculateNormals();
         }
 
         /// <summary>

@@ -137,10 +137,10 @@ namespace Advent.Tangrams {
 
             if (levelData != null && editorDataManager.DeletePuzzle(levelData)) {
                 // After removing the last level the index drops to the new last one, e.g. deleting
-                // index 4 of 5 gives Clamp(4, 0, 3) = 3. If the list is now empty this gives -1
-                // and the load below indexes out of range.
-                currentLevelIndex = Mathf.Clamp(currentLevelIndex, 0, editorDataManager.GetPuzzleCount() - 1);
-                editorDataManager.LoadPuzzle(currentLevelIndex);
+                // index 4 of 5 gives Clamp(4, 0, 3) = 3. If the list is now empty the index stays 0
+                // and nothing is loaded.
+                currentLevelIndex = Mathf.Clamp(currentLevelIndex, 0, Mathf.Max(0, editorDataManager.GetPuzzleCount() - 1));
+                if (editorDataManager.GetPuzzleCount() > 0) editorDataManager.LoadPuzzle(currentLevelIndex);
                 UpdateLevelDisplay();
             }
         }
