@@ -119,8 +119,10 @@ namespace Advent.Tests.Tangrams
             {
                 i.pieceController = Pieces;
                 i.puzzleController = Puzzle;
-                i.canvas = Make<Canvas>("Canvas");
-                i.boxSelectImage = Child(i.canvas.transform, "Box", false).AddComponent<Image>();
+                i.canvas = new GameObject("Canvas", typeof(RectTransform)).AddComponent<Canvas>();
+                var box = Child(i.canvas.transform, "Box", false);
+                box.AddComponent<RectTransform>();
+                i.boxSelectImage = box.AddComponent<Image>();
                 i.multiSelectBox = Child(i.transform, "Multi Box", false).AddComponent<LineRenderer>();
             });
         }
@@ -137,6 +139,17 @@ namespace Advent.Tests.Tangrams
                 Set(m, "levelControlledObject", new GameObject("Level Art"));
             });
             StandIn.Step();
+        }
+
+        protected static readonly IEqualityComparer<Vector3> Near = new Tolerance<Vector3>((x, y) => (x - y).magnitude < 1e-3f);
+        protected static readonly IEqualityComparer<Vector2> NearV2 = new Tolerance<Vector2>((x, y) => (x - y).magnitude < 1e-3f);
+
+        sealed class Tolerance<T> : IEqualityComparer<T>
+        {
+            readonly Func<T, T, bool> near;
+            public Tolerance(Func<T, T, bool> near) { this.near = near; }
+            public bool Equals(T x, T y) => near(x, y);
+            public int GetHashCode(T v) => 0;
         }
 
         protected Tan[] PlayPieces => Pieces.tans.Where(t => t.interactable).ToArray();
