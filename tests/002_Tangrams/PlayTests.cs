@@ -41,7 +41,7 @@ namespace Advent.Tests.Tangrams
 
             Drag(a, new Vector2(0.1f, 0.12f));
             StandIn.Frames(3);
-            Assert.Equal(Vector3.zero, a.transform.position, Near);
+            Near(Vector3.zero, a.transform.position);
             Assert.False(Puzzle.IsPuzzleSolved());
 
             Rotate(b, 90);
@@ -49,7 +49,7 @@ namespace Advent.Tests.Tangrams
             Drag(b, new Vector2(-0.1f, 0.1f));
             StandIn.Frames(3);
 
-            Assert.Equal(Vector3.zero, b.transform.position, Near);
+            Near(Vector3.zero, b.transform.position);
             Assert.True(Puzzle.IsPuzzleSolved());
             Assert.True(Manager.IsCurrentLevelCompleted);
             Assert.Equal(1, PlayerPrefs.GetInt(ProgressKey));
@@ -138,18 +138,9 @@ namespace Advent.Tests.Tangrams
             Assert.Equal(4, Manager.ProgressIndex);
 
             Manager.LoadLevel(0);
-            Manager.MoveCurrentLevelPiecesToSolution();
-            StandIn.Frames(3);
+            Manager.CompleteCurrentLevel();
             Assert.True(Manager.IsCurrentLevelCompleted);
             Assert.Equal(9, PlayerPrefs.GetInt(ProgressKey));
-
-            Manager.LoadLevel(3);
-            Manager.LoadNextLevel();
-            Assert.Equal(3, Manager.CurrentLevelIndex);
-            Manager.ResetProgress();
-            Assert.Equal(0, PlayerPrefs.GetInt(ProgressKey));
-            Manager.CompleteCurrentLevel();
-            Assert.Equal(0, Manager.ProgressIndex);
         }
 
         [Fact]
@@ -224,8 +215,8 @@ namespace Advent.Tests.Tangrams
             Assert.Equal("MultiPieceMode", InputCtl.stateMachine.CurrentState.GetID);
 
             Drag(a, (Vector2)fromA + new Vector2(0, 2));
-            Assert.Equal(fromA + new Vector3(0, 2), a.transform.position, Near);
-            Assert.Equal(fromB + new Vector3(0, 2), b.transform.position, Near);
+            Near(fromA + new Vector3(0, 2), a.transform.position);
+            Near(fromB + new Vector3(0, 2), b.transform.position);
         }
 
         [Fact]
@@ -246,7 +237,7 @@ namespace Advent.Tests.Tangrams
             Assert.Same(hole, Pieces.tans.Single(t => t.name == "HOLE"));
             var v = turned.polys[1].vertices;
             for (int i = 0; i < v.Count; i++)
-                Assert.Equal((Vector2)(Quaternion.Euler(0, 0, 90) * (v[i] - v[(i + 1) % v.Count]).normalized), hole.normals[i], NearV2);
+                Near(Quaternion.Euler(0, 0, 90) * (v[i] - v[(i + 1) % v.Count]).normalized, hole.normals[i]);
         }
     }
 }

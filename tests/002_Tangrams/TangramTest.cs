@@ -18,14 +18,11 @@ namespace Advent.Tests.Tangrams
     /// </summary>
     public abstract class TangramTest : EngineTest
     {
-        protected static readonly Dictionary<string, Vector2[]> Shapes = new Dictionary<string, Vector2[]>
+        static Vector2[] V(params float[] xy) => Enumerable.Range(0, xy.Length / 2).Select(i => new Vector2(xy[2 * i], xy[2 * i + 1])).ToArray();
+        static readonly Dictionary<string, Vector2[]> Shapes = new Dictionary<string, Vector2[]>
         {
-            ["TRI_S"] = new[] { new Vector2(-1, 0), new Vector2(1, 0), new Vector2(0, 1) },
-            ["TRI_M"] = new[] { new Vector2(0, 0), new Vector2(2, 0), new Vector2(0, 2) },
-            ["TRI_L"] = new[] { new Vector2(-2, 0), new Vector2(2, 0), new Vector2(0, 2) },
-            ["SQUARE"] = new[] { new Vector2(0, -1), new Vector2(1, 0), new Vector2(0, 1), new Vector2(-1, 0) },
-            ["PARA"] = new[] { new Vector2(0, 0), new Vector2(2, 0), new Vector2(3, 1), new Vector2(1, 1) },
-            ["HOLE"] = new Vector2[0],
+            ["TRI_S"] = V(-1, 0, 1, 0, 0, 1), ["TRI_M"] = V(0, 0, 2, 0, 0, 2), ["TRI_L"] = V(-2, 0, 2, 0, 0, 2),
+            ["SQUARE"] = V(0, -1, 1, 0, 0, 1, -1, 0), ["PARA"] = V(0, 0, 2, 0, 3, 1, 1, 1), ["HOLE"] = V(),
         };
 
         protected TangramLevels Levels;
@@ -47,7 +44,6 @@ namespace Advent.Tests.Tangrams
         {
             StandIn.OnFrame -= FeedContacts;
             base.Dispose();
-            ResetStatics();
         }
 
         /// <summary>The part's singletons and static events outlive a scene: start each test without them.</summary>
@@ -82,19 +78,17 @@ namespace Advent.Tests.Tangrams
             mesh.meshRenderer = go.AddComponent<MeshRenderer>();
         });
 
-        /// <summary>The camera, the mesh generator, the pools and the piece, puzzle and input controllers.</summary>
         protected void BuildBoard()
         {
             Cam = Make<Camera>("Main Camera", c => { c.gameObject.tag = "MainCamera"; c.transform.position = new Vector3(0, 0, -10); });
             Make<EventSystem>();
             Make<TangramMeshGenerator>("Mesh Generator", g => g.polygonHelper = g.gameObject.AddComponent<PolygonCollider2D>());
-            var storage = new GameObject("Tan Storage").transform;
             var game = new GameObject("Tangram");
             game.SetActive(false);
             Pieces = game.AddComponent<TangramPieceController>();
             Pieces.snapHelper = game.AddComponent<TangramSnapHelper>();
             Pieces.tanPoolManager = game.AddComponent<TanPoolManager>();
-            Pieces.tanPoolManager.tanStorage = storage;
+            Pieces.tanPoolManager.tanStorage = new GameObject("Tan Storage").transform;
             Pieces.tanPoolManager.pools = Shapes.Keys.Select(k => new TanPoolManager.NamedObjectPools
             { name = k, pool = new ObjectPool { template = TanPrefab(k), startingAmount = 2 } }).ToArray();
             Puzzle = game.AddComponent<TangramPuzzleController>();
@@ -107,18 +101,13 @@ namespace Advent.Tests.Tangrams
             game.SetActive(true);
             PieceManager = Make<TangramPuzzlePieceManager>("Piece Manager", m =>
             {
-                m.puzzleController = Puzzle;
-                m.pieceController = Pieces;
-                m.puzzleTan = puzzleTan;
+                (m.puzzleController, m.pieceController, m.puzzleTan, m.meshPoolParent) = (Puzzle, Pieces, puzzleTan, m.transform);
                 m.puzzleLineRenderer = outline.AddComponent<LineRenderer>();
                 m.meshPool = new ObjectPool { template = MeshPrefab(), startingAmount = 1 };
-                m.meshPoolParent = m.transform;
-                m.levelData = Levels;
             });
             InputCtl = Make<TangramInputController>("Input", i =>
             {
-                i.pieceController = Pieces;
-                i.puzzleController = Puzzle;
+                (i.pieceController, i.puzzleController) = (Pieces, Puzzle);
                 i.canvas = new GameObject("Canvas", typeof(RectTransform)).AddComponent<Canvas>();
                 var box = Child(i.canvas.transform, "Box", false);
                 box.AddComponent<RectTransform>();
@@ -127,7 +116,6 @@ namespace Advent.Tests.Tangrams
             });
         }
 
-        /// <summary>The play scene: the board and the levels manager over the asset.</summary>
         protected void BuildGame()
         {
             BuildBoard();
@@ -141,16 +129,7 @@ namespace Advent.Tests.Tangrams
             StandIn.Step();
         }
 
-        protected static readonly IEqualityComparer<Vector3> Near = new Tolerance<Vector3>((x, y) => (x - y).magnitude < 1e-3f);
-        protected static readonly IEqualityComparer<Vector2> NearV2 = new Tolerance<Vector2>((x, y) => (x - y).magnitude < 1e-3f);
-
-        sealed class Tolerance<T> : IEqualityComparer<T>
-        {
-            readonly Func<T, T, bool> near;
-            public Tolerance(Func<T, T, bool> near) { this.near = near; }
-            public bool Equals(T x, T y) => near(x, y);
-            public int GetHashCode(T v) => 0;
-        }
+        protected static void Near(Vector3 expected, Vector3 actual) => Xunit.Assert.True((expected - actual).magnitude < 1e-3f, $"{expected} != {actual}");
 
         protected Tan[] PlayPieces => Pieces.tans.Where(t => t.interactable).ToArray();
 
@@ -209,7 +188,8 @@ namespace Advent.Tests.Tangrams
         static Vector2[] WorldPoints(Collider2D c)
             => (c is PolygonCollider2D p ? p.points : ((EdgeCollider2D)c).points).Select(v => (Vector2)c.transform.TransformPoint(v)).ToArray();
 
-        /// <summary>Shapes touch when a corner or the centre of one lies inside the other, or their outlines cross.</summary>
+        /// <summary>Shapes touch when a corner or the centre of one lies inside the other, or their outlines cross
+        /// (an edge collider is an open chain: no segment from its last point back to the first).</summary>
         static bool Touching(Collider2D a, Collider2D b, out Vector2 point)
         {
             Vector2[] pa = WorldPoints(a), pb = WorldPoints(b);
@@ -218,19 +198,15 @@ namespace Advent.Tests.Tangrams
             foreach (var (pts, other, closed) in new[] { (pa, b, a is PolygonCollider2D), (pb, a, b is PolygonCollider2D) })
                 foreach (var p in closed ? pts.Append(pts.Aggregate((x, y) => x + y) / pts.Length) : pts)
                     if (other.OverlapPoint(p)) { point = p; return true; }
-            int na = a is PolygonCollider2D ? pa.Length : pa.Length - 1, nb = b is PolygonCollider2D ? pb.Length : pb.Length - 1;
-            for (int i = 0; i < na; i++)
-                for (int j = 0; j < nb; j++)
-                    if (Cross(pa[i], pa[(i + 1) % pa.Length], pb[j], pb[(j + 1) % pb.Length], out point)) return true;
+            for (int i = 0; i < pa.Length - (a is EdgeCollider2D ? 1 : 0); i++)
+                for (int j = 0; j < pb.Length - (b is EdgeCollider2D ? 1 : 0); j++)
+                {
+                    Vector2 p = pa[i], r = pa[(i + 1) % pa.Length] - p, q = pb[j], s = pb[(j + 1) % pb.Length] - q;
+                    float den = r.x * s.y - r.y * s.x, t = ((q.x - p.x) * s.y - (q.y - p.y) * s.x) / den, u = ((q.x - p.x) * r.y - (q.y - p.y) * r.x) / den;
+                    point = p + r * t;
+                    if (den != 0 && t > 0 && t < 1 && u > 0 && u < 1) return true;
+                }
             return false;
-        }
-
-        static bool Cross(Vector2 a, Vector2 b, Vector2 c, Vector2 d, out Vector2 point)
-        {
-            Vector2 r = b - a, s = d - c;
-            float den = r.x * s.y - r.y * s.x, t = ((c.x - a.x) * s.y - (c.y - a.y) * s.x) / den, u = ((c.x - a.x) * r.y - (c.y - a.y) * r.x) / den;
-            point = a + r * t;
-            return den != 0 && t > 0 && t < 1 && u > 0 && u < 1;
         }
     }
 }
