@@ -19,14 +19,14 @@ namespace UnityEngine
         public RenderTexture targetTexture;
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
         float? m_Aspect;
+        /// <summary>Nothing is drawn: the target keeps blank pixels.</summary>
+        public void Render() { }
 
         public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
         public static Camera[] allCameras => Object.FindObjectsOfType<Camera>().Where(c => c.enabled).ToArray();
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
         public float aspect { get => m_Aspect ?? (float)pixelWidth / pixelHeight; set => m_Aspect = value; }
-        /// <summary>Renders nothing: the target keeps whatever pixels it holds.</summary>
-        public void Render() { }
 
         float HalfHeightAt(float distance) => orthographic ? orthographicSize : distance * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
 

@@ -8,7 +8,7 @@ namespace UnityEngine
         readonly List<Vector3> m_Vertices = new List<Vector3>();
         readonly List<int> m_Triangles = new List<int>();
         readonly List<Vector2> m_UVs = new List<Vector2>();
-        public Vector3[] vertices => m_Vertices.ToArray();
+        public Vector3[] vertices { get => m_Vertices.ToArray(); set { m_Vertices.Clear(); m_Vertices.AddRange(value); } }
         public int[] triangles => m_Triangles.ToArray();
         public void Clear() { m_Vertices.Clear(); m_Triangles.Clear(); m_UVs.Clear(); }
         public void SetVertices(List<Vector3> inVertices) { m_Vertices.Clear(); m_Vertices.AddRange(inVertices); }
