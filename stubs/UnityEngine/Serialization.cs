@@ -24,6 +24,7 @@ namespace UnityEngine
             if (f.IsInitOnly || f.IsNotSerialized || f.IsDefined(typeof(NonSerializedAttribute))) return false;
             if (!f.IsPublic && !f.IsDefined(typeof(SerializeField)) && !f.IsDefined(typeof(SerializeReference))) return false;
             var ft = f.FieldType;
+            if (ft.IsArray && ft.GetArrayRank() > 1) return false; // Unity does not serialize multidimensional arrays
             return !typeof(Delegate).IsAssignableFrom(ft) && !ft.IsPointer && !f.Name.Contains("k__BackingField") || f.IsDefined(typeof(SerializeField));
         }
         static bool IsSerializableClass(Type t)

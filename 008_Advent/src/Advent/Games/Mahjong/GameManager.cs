@@ -135,6 +135,7 @@ namespace Advent.Games.Mahjong
 
             SetupBoard();
             SpawnTiles();
+            FindScore();
         }
 
 		public void ResetBoard(int board)
@@ -1240,6 +1241,10 @@ namespace Advent.Games.Mahjong
                     temp.SetHighlight(TileHighlightState.Normal);
                 }
             }
+
+            // Redo entries name cells whose tiles were just re-dealt, so they are dropped. Undo stays valid: the cells
+            // of applied moves are empty and were not re-dealt.
+            Moves = Moves.GetRange(0, CurrentMoveIndex);
 
             if (guideOn)
             {
