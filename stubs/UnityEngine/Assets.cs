@@ -98,8 +98,9 @@ namespace UnityEngine
     {
         public Color color = Color.white;
         public Texture mainTexture;
-        public Material() { }
+        /// <summary>Shader properties set from code, kept by name.</summary>
         readonly System.Collections.Generic.Dictionary<string, object> properties = new System.Collections.Generic.Dictionary<string, object>();
+        public Material() { }
         public Material(Material source) { color = source.color; mainTexture = source.mainTexture; name = source.name; foreach (var kv in source.properties) properties[kv.Key] = kv.Value; }
         public void SetFloat(string name, float value) => properties[name] = value;
         public float GetFloat(string name) => properties.TryGetValue(name, out var v) && v is float f ? f : 0f;
@@ -108,5 +109,6 @@ namespace UnityEngine
         readonly System.Collections.Generic.Dictionary<string, Color> colors = new System.Collections.Generic.Dictionary<string, Color>();
         public Color GetColor(string name) => name == "_Color" ? color : colors.TryGetValue(name, out var c) ? c : Color.clear;
         public void SetColor(string name, Color value) { if (name == "_Color") color = value; else colors[name] = value; }
+        public void SetInt(string name, int value) => properties[name] = value;
     }
 }
