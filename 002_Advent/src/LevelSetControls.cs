@@ -3,7 +3,7 @@ using TMPro;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-using SkiGame.LevelDataManager;
+using static SkiGame.LevelDataManager;
 
 [System.Serializable]
 public class LevelSetControls : MonoBehaviour

@@ -63,7 +63,10 @@ namespace UnityEngine
     {
         public Color color = Color.white;
         public Texture mainTexture;
+        public Vector2 mainTextureOffset;
+        readonly System.Collections.Generic.Dictionary<string, Color> colors = new System.Collections.Generic.Dictionary<string, Color>();
         public Material() { }
-        public Material(Material source) { color = source.color; mainTexture = source.mainTexture; name = source.name; }
+        public Material(Material source) { color = source.color; mainTexture = source.mainTexture; mainTextureOffset = source.mainTextureOffset; name = source.name; colors = new System.Collections.Generic.Dictionary<string, Color>(source.colors); }
+        public void SetColor(string name, Color value) => colors[name] = value;
     }
 }

@@ -30,6 +30,8 @@ namespace UnityEngine
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
         public Color color { get => m_Color; set => m_Color = value; }
         public Vector2 size { get => drawMode == SpriteDrawMode.Simple && m_Sprite != null ? (Vector2)m_Sprite.bounds.size : m_Size; set => m_Size = value; }
+        /// <summary>The sprite's box in the renderer's own space (before the transform).</summary>
+        public Bounds localBounds => new Bounds(Vector3.zero, m_Sprite != null && drawMode == SpriteDrawMode.Simple ? m_Sprite.bounds.size : (Vector3)m_Size);
         public override Bounds bounds
         {
             get

@@ -148,10 +148,10 @@ namespace SkiGame
             // captured fresh and never an earlier 0.
             ResumeLevelObjectAnimators();
 
-            for (int setIndex = 0; setIndex < objectSets.Length; setIndex++)
+            for (int setIndex = 0; setIndex < objectSets.Count; setIndex++)
             {
                 ObjectSetData set = objectSets[setIndex];
-                for (int i = 0; i < set.levelObjects.Length; i++)
+                for (int i = 0; i < set.levelObjects.Count; i++)
                 {
                     LevelObject levelObject = set.levelObjects[i];
                     // Pooled objects are skipped. Only animators found now are frozen, so objects

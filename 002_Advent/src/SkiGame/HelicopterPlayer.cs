@@ -150,7 +150,7 @@ namespace SkiGame
             // with lift input.
             movementDetected = false;
 
-            if (Device.SystemInfo.deviceType == DeviceType.Handheld)
+            if (UnityEngine.Device.SystemInfo.deviceType == DeviceType.Handheld)
             {
                 bool isPointerOverObject = false;
 

@@ -1,4 +1,3 @@
-using alverio.core.orthogonal.primary.runtime.math;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -141,7 +140,7 @@ namespace SkiGame
                     }
                 }
 
-                foreach (LevelSet set in data.sets)
+                foreach (LevelDataManager.LevelSet set in data.sets)
                 {
                     if(!set.stageOnly && CanSelectSetAtCurrentDifficultyTier(set))
                     { 
@@ -162,15 +161,15 @@ namespace SkiGame
             {
                 return GenerateStage(stageDataMap[(Stage)choice], (Stage)choice);
             }
-            else if(choice.GetType() == typeof(LevelSet))
+            else if(choice.GetType() == typeof(LevelDataManager.LevelSet))
             {
-                return GenerateSet((LevelSet)choice);
+                return GenerateSet((LevelDataManager.LevelSet)choice);
             }
 
             return null;
         }
 
-        public ObjectSetData[] GenerateSet(LevelSet levelSet)
+        public ObjectSetData[] GenerateSet(LevelDataManager.LevelSet levelSet)
         {
             ObjectSetData[] retn = new ObjectSetData[1];
 
@@ -211,13 +210,13 @@ namespace SkiGame
 
             for (int i = 0; i < order.Length; i++)
             {
-                LevelSet set = levelData.GetSetByName(stageData.sets[order[i]]);
+                LevelDataManager.LevelSet set = levelData.GetSetByName(stageData.sets[order[i]]);
 
                 // A set name that does not resolve yields an empty placeholder set, so the stage
                 // keeps its length.
                 if(set == null)
                 {
-                    set = new LevelSet();
+                    set = new LevelDataManager.LevelSet();
                     set.name = "[MISSING SET]";
                 }
 
@@ -274,7 +273,7 @@ namespace SkiGame
             }
         }
 
-        ObjectSetData GenerateSetFromLevelData(LevelSet set, string prefixName = "")
+        ObjectSetData GenerateSetFromLevelData(LevelDataManager.LevelSet set, string prefixName = "")
         {
             PoolableEmpty scroller = GetLevelScroller();
             scroller.name = set.name;
@@ -499,7 +498,7 @@ namespace SkiGame
             }
         }
 
-        private bool CanSelectSetAtCurrentDifficultyTier(LevelSet set)
+        private bool CanSelectSetAtCurrentDifficultyTier(LevelDataManager.LevelSet set)
         {
             switch (SkiGameController.instance.GetDifficultyTier())
             {

@@ -2,7 +2,7 @@ using System.IO;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using static LevelDataManager;
+using static SkiGame.LevelDataManager;
 
 namespace SkiGame
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using UnityEngine;
-using static LevelDataManager;
+using static SkiGame.LevelDataManager;
 
 namespace SkiGame
 {
