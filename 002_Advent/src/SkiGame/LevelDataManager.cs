@@ -394,9 +394,9 @@ namespace SkiGame
             {
                 StringBuilder sb = new StringBuilder();
 
-                // Positions use the current culture format while parsing uses the invariant
-                // culture; "[KEY|x, y]" splits back into two numbers on the comma.
-                sb.Append(string.Format("[{0}|{1}, {2}", objectKey, position.x, position.y));
+                // Positions use the invariant culture, as parsing does; "[KEY|x, y]" splits back
+                // into two numbers on the comma.
+                sb.Append(string.Format(System.Globalization.CultureInfo.InvariantCulture, "[{0}|{1}, {2}", objectKey, position.x, position.y));
 
                 if (frequencyEasy != 1 || frequencyMedium != 1 || frequencyHard != 1)
                 {

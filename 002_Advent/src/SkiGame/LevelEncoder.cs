@@ -176,6 +176,7 @@ namespace SkiGame
 			{
 				if(fileLevelData.sets[i].name == newSet.name)
 				{
+					newSet.stageOnly = fileLevelData.sets[i].stageOnly;
 					fileLevelData.sets[i] = newSet;
 					return;
 				}
@@ -233,10 +234,12 @@ namespace SkiGame
 					{
 						// Line format is [key|x,y|easy,medium,hard], with y already flipped to
 						// positive downward by GetLONData.
-						sw.WriteLine(string.Format("[{0}|{1},{2}|{3},{4},{5}]", LON.objectKey, LON.position.x, LON.position.y, (int)Mathf.Lerp(0, 100, LON.frequencyEasy), (int)Mathf.Lerp(0, 100, LON.frequencyMedium), (int)Mathf.Lerp(0, 100, LON.frequencyHard)));
+						sw.WriteLine(string.Format(System.Globalization.CultureInfo.InvariantCulture, "[{0}|{1},{2}|{3},{4},{5}]", LON.objectKey, LON.position.x, LON.position.y, (int)Mathf.Lerp(0, 100, LON.frequencyEasy), (int)Mathf.Lerp(0, 100, LON.frequencyMedium), (int)Mathf.Lerp(0, 100, LON.frequencyHard)));
 					}
+					if (set.stageOnly) sw.WriteLine("-StageOnly");
 					sw.WriteLine("");
 				}
+				foreach (LevelDataManager.Stage stage in fileLevelData.stages) sw.WriteLine(stage.Serialize());
 			}
 			LoadTextFiles();
 		}

@@ -62,10 +62,9 @@ namespace SkiGame
                 //Swap an item
                 foreach((int,string) index in lonItemIndices)
                 {
-                    // Compares against the current key, which is already SNOWFLAKE, so this only
-                    // matches when readyItem is a snowflake; the recorded original key is not used
-                    // here.
-                    if(IsKeyMatch(lons[index.Item1].objectKey, readyItem))
+                    // Compares against the recorded original key, as the current key is already
+                    // SNOWFLAKE.
+                    if(IsKeyMatch(index.Item2, readyItem))
                     {
                         lons[index.Item1].objectKey = readyItem;
                         readyItem = null;

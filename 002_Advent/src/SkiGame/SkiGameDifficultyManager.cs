@@ -51,8 +51,8 @@ namespace SkiGame {
 			);
 			
 			runTime += Time.deltaTime;
-			// A runTimeInterval of 0 or less makes this loop never end.
-			while(runTime > runTimeInterval) {
+			// A runTimeInterval of 0 or less adds no per-interval increase.
+			while(runTimeInterval > 0 && runTime > runTimeInterval) {
 				timeBasedRateIncrease += timeBasedRateIncreaseAmount;
 				runTime -= runTimeInterval;
 			} // while :: per-interval updates
