@@ -157,6 +157,34 @@ namespace Advent.Tests.Ski
         }
 
         [Fact]
+        public void TheEditorSetPanelShowsTheLoadedFileAndItsCurrentSet()
+        {
+            Encoder(out var file);
+            var data = Make<HelicopterEditorDataManager>(setup: d => d.pathToLevels = Path.GetDirectoryName(file));
+            var panel = Make<LevelSetControls>(setup: c =>
+            {
+                GameObject Box(string n) => Child(c.transform, n);
+                TMP_Text Text(string n) => Box(n).AddComponent<TextMeshProUGUI>();
+                Button Btn(string n) => Box(n).AddComponent<Button>();
+                c.TitleText = Text("Title"); c.SetIndexText = Text("Index"); c.stageOnlyButtonText = Text("StageOnly"); c.levelObjectCountText = Text("Count");
+                c.dirtyIndicator = Box("Dirty").AddComponent<Image>(); c.LevelSetName = Box("Name").AddComponent<TMP_InputField>();
+                c.LevelSetGroupUpperBox = Box("Upper"); c.LevelSetGroupLowerBox = Box("Lower"); c.SetIndexBox = Box("IndexBox"); c.PlaceableObjectSection = Box("Placeables");
+                c.clearSetButton = Btn("Clear"); c.deleteSetButton = Btn("Delete"); c.stageOnlyButton = Btn("StageOnlyButton");
+            });
+            panel.UpdateLevelSetControls(data);
+            Assert.Equal("Please create or load a file...", panel.TitleText.text);
+            Assert.False(panel.LevelSetGroupUpperBox.activeSelf || panel.dirtyIndicator.gameObject.activeSelf);
+
+            data.LoadFile("Slope");
+            data.PrevSet();
+            panel.UpdateLevelSetControls(data);
+            panel.DisplayCurrentLevelSetName(data);
+            Assert.Equal(("Level File: Slope", "3/3", "Stages Only\nOn", "Object Count: 3", "Hat Hill"),
+                (panel.TitleText.text, panel.SetIndexText.text, panel.stageOnlyButtonText.text, panel.levelObjectCountText.text, panel.LevelSetName.text));
+            Assert.True(panel.PlaceableObjectSection.activeSelf && panel.clearSetButton.interactable);
+        }
+
+        [Fact]
         public void ARunTimeIntervalOfZeroAddsNoTimedIncreaseAndDoesNotHang()
         {
             var difficulty = Make<SkiGameDifficultyManager>(setup: d => { d.runTimeInterval = 0f; d.timeBasedRateIncreaseAmount = 1f; d.currentDifficultyLevelIncreaseOverTime = 6f; });

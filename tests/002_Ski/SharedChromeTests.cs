@@ -62,6 +62,33 @@ namespace Advent.Tests.Ski
         }
 
         [Fact]
+        public void BackFromALevelAsksThenErasesTheBoard_BackFromTheLevelListGoesHome()
+        {
+            var levels = Make<Canvas>("Level select");
+            var modal = Make<ConfirmModal>("Confirm");
+            modal.hideModal();
+            var board = Make<Advent.BoardManager>();
+            Child(board.transform, "Piece");
+            board.board.boardGenerated = true;
+            var back = Make<BackToLevelSelectButton>(setup: b => { Set(b, "confirmModal", modal); Set(b, "levelSelectCanvas", levels); });
+            levels.gameObject.SetActive(false);    // a level is being played
+
+            back.goBackToLevelSelect();
+            Assert.True(modal.gameObject.activeSelf);
+            modal.OnCancelButtonClicked();
+            Assert.True(board.board.boardGenerated && !levels.gameObject.activeSelf);
+            back.goBackToLevelSelect();
+            modal.OnConfirmButtonClicked();
+            StandIn.Step();
+            Assert.False(board.board.boardGenerated);
+            Assert.Equal(0, board.transform.childCount);
+            Assert.True(levels.gameObject.activeSelf);
+
+            back.goBackToLevelSelect();
+            Assert.True(StandIn.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "HomeInterior_Art"));
+        }
+
+        [Fact]
         public void ControlsHintFadesAfterTheFirstMove_OptionsKeepMobileControlsShown()
         {
             Make<UnityEngine.EventSystems.EventSystem>();

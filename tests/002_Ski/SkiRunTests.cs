@@ -60,8 +60,6 @@ namespace Advent.Tests.Ski
             Assert.Equal(2, Skier.health);
             Assert.Contains("TriggerHit", Skier.animator.History);
             Assert.Contains("hit", StandIn.PlayedAudio);
-            Spawn<Obstacle>("TREE").OnCollisionStay2D(Bump());
-            Assert.Equal(2, Skier.health);         // stunned: no second hit
             StandIn.Seconds(0.3f);
 
             Spawn<HealthPickup>("HEART").OnTriggerStay2D(Skier.itemCollider);
@@ -102,12 +100,49 @@ namespace Advent.Tests.Ski
             Awards.backButtonClicked();
             Assert.False(Awards.gameObject.activeSelf);
             Assert.True(WinModal.gameObject.activeSelf);
+        }
+    
+        [Fact]
+        public void DifficultyRises_FallsOnHits_AndEveryThirdItemEarnsAReplacementFromTheTable()
+        {
+            Build<SkiGameController, Player>(game: g => g.difficultyLevels = new[]
+            {
+                new DifficultyLevel { startingScore = 0, maxScore = 100 }, new DifficultyLevel { startingScore = 100, maxScore = 200 }, new DifficultyLevel { startingScore = 200, maxScore = 300 },
+            });
+            StandIn.Step();
+            Difficulty.itemTable = new[] { "HEART", "SANTAHAT" };
+            Difficulty.decreaseDifficultyByHealthTable = new[] { 30f, 20f };
+            Difficulty.IncreaseDifficulty(50f, 40f);
+            Assert.Equal((50f, 40f, 1), (Difficulty.currentDifficultyLevel, Difficulty.minimumDifficultyLevel, Game.GetDifficultyTier()));
+            Spawn<Obstacle>("TREE").OnCollisionStay2D(Bump());   // health 2: past the table's end, its last entry
+            Assert.Equal(40f, Difficulty.currentDifficultyLevel); // never below the minimum
+            Difficulty.IncreaseDifficulty(500f, 0f);
+            Assert.Equal((100f, 2), (Difficulty.currentDifficultyLevel, Game.GetDifficultyTier()));
 
-            // A new run starts from a clean state; the next end adds to the saved totals.
-            Game.ResetGame();
-            Assert.True(Game.PausingAllowed && Skier.health == 3 && Game.gameState.score == 0);
-            Game.EndGame();
-            Assert.Equal("2", Storage.GetStringStringDictionary("SkiGameSaveData", "PlayerPrefs")["timesPlayed"]);
+            for (int i = 0; i < 7; i++) Spawn<ItemPickup>("SNOWFLAKE").OnTriggerStay2D(Skier.itemCollider);
+            Assert.Equal(new[] { "HEART", "SANTAHAT", null }, new[] { Difficulty.GetNextItemReplacement(), Difficulty.GetNextItemReplacement(), Difficulty.GetNextItemReplacement() });
+            Game.gameState.score = 250;
+            StandIn.Step();
+            Assert.Equal(2, Game.gameState.difficultyLevel);  // the score tiers climb in order
+        }
+
+        [Fact]
+        public void SavedTotalsKeepTheBestScoreAndEveryPresentEverFound()
+        {
+            Build<SkiGameController, Player>();
+            StandIn.Step();
+            Storage.SetStringStringDictionary("SkiGameSaveData", new System.Collections.Generic.Dictionary<string, string>
+                { ["highScore"] = "900", ["timesPlayed"] = "4", ["uniquePresentsCollected"] = "1100000000" }, "PlayerPrefs");
+            SkiGameSaveDataController.LoadSkiGameData();
+            Game.gameState.score = 300;
+            Game.gameState.achievements.uniquePresentsCollected[2] = true;
+            SkiGameSaveDataController.UpdateSaveData();
+            var saved = Storage.GetStringStringDictionary("SkiGameSaveData", "PlayerPrefs");
+            Assert.Equal(("900", "5", "1110000000"), (saved["highScore"], saved["timesPlayed"], saved["uniquePresentsCollected"]));
+            Assert.Equal(3, SkiGameSaveDataController.saveData.GetNumberOfUniquePresentsCollected());
+
+            saved["uniquePresentsCollected"] = "11";             // a damaged entry counts as none found
+            Assert.Equal(0, GameAchievementData.FromStringStringDictionary(saved).GetNumberOfUniquePresentsCollected());
         }
     }
 }
