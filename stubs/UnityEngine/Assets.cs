@@ -100,8 +100,9 @@ namespace UnityEngine
         public Texture mainTexture;
         /// <summary>Shader properties set from code, kept by name.</summary>
         readonly System.Collections.Generic.Dictionary<string, object> properties = new System.Collections.Generic.Dictionary<string, object>();
+        public Vector2 mainTextureOffset;
         public Material() { }
-        public Material(Material source) { color = source.color; mainTexture = source.mainTexture; name = source.name; foreach (var kv in source.properties) properties[kv.Key] = kv.Value; }
+        public Material(Material source) { color = source.color; mainTexture = source.mainTexture; mainTextureOffset = source.mainTextureOffset; name = source.name; foreach (var kv in source.properties) properties[kv.Key] = kv.Value; }
         public void SetFloat(string name, float value) => properties[name] = value;
         public float GetFloat(string name) => properties.TryGetValue(name, out var v) && v is float f ? f : 0f;
         public void SetTexture(string name, Texture value) { properties[name] = value; if (name == "_MainTex") mainTexture = value; }

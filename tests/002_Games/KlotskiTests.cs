@@ -13,6 +13,8 @@ using Xunit;
 
 namespace Advent.Tests.Games
 {
+    using BoardManager = Advent.Games.Klotski.BoardManager;
+
     /// <summary>The Klotski scene (board, game manager, stats, level list) on the bundled 10x6 levels; blocks dragged through their pointer handlers.</summary>
     public class KlotskiTests : GamesTest
     {

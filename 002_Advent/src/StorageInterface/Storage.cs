@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
@@ -6,67 +7,81 @@ using UnityEngine;
 namespace StorageInterface
 {
     /// <summary>
-    /// Key/value storage at a named location: "PlayerPrefs" keeps the value as a JSON string in
-    /// PlayerPrefs, "Disk" keeps it as a JSON file named after the key in persistentDataPath/Storage.
+    /// Small key-value store over two locations: PlayerPrefs, or a JSON file per key under
+    /// Application.persistentDataPath ("Disk"). Locations are named by LocationEventData or by its
+    /// name as a string.
     /// </summary>
     public static class Storage
     {
-        public const string PlayerPrefsLocation = "PlayerPrefs";
-        public const string DiskLocation = "Disk";
+        const string DISK_FOLDER = "Storage";
 
-        /// <summary>
-        /// The stored dictionary, or defaultValue when the key is missing or unreadable.
-        /// </summary>
         public static Dictionary<string, string> GetStringStringDictionary(string key, string location, Dictionary<string, string> defaultValue = null)
         {
-            string json = Read(key, location);
-            if (string.IsNullOrEmpty(json))
-            {
-                return defaultValue;
-            }
-
-            try
-            {
-                return JsonConvert.DeserializeObject<Dictionary<string, string>>(json) ?? defaultValue;
-            }
-            catch (JsonException)
-            {
-                Debug.LogWarning("Storage: unreadable value for " + key + " at " + location);
-                return defaultValue;
-            }
+            string json = Read(key, Parse(location));
+            return json == null ? defaultValue : JsonConvert.DeserializeObject<Dictionary<string, string>>(json);
         }
 
         public static void SetStringStringDictionary(string key, Dictionary<string, string> value, string location)
         {
-            Write(key, JsonConvert.SerializeObject(value), location);
+            Write(key, JsonConvert.SerializeObject(value), Parse(location));
         }
 
-        static string FilePath(string key)
+        public static bool GetBool(string key, LocationEventData location, bool defaultValue)
         {
-            return Path.Combine(Application.persistentDataPath, "Storage", key + ".json");
+            string value = Read(key, location);
+            return value == null ? defaultValue : value == "1";
         }
 
-        static string Read(string key, string location)
+        public static void SetBool(string key, bool value, LocationEventData[] locations)
         {
-            if (location == DiskLocation)
+            foreach (var location in locations)
             {
-                return File.Exists(FilePath(key)) ? File.ReadAllText(FilePath(key)) : null;
+                Write(key, value ? "1" : "0", location);
             }
-
-            return PlayerPrefs.GetString(key, null);
         }
 
-        static void Write(string key, string json, string location)
+        public static void DeleteKey(string location, string key)
         {
-            if (location == DiskLocation)
+            if (Parse(location) == LocationEventData.PlayerPrefs)
             {
-                Directory.CreateDirectory(Path.GetDirectoryName(FilePath(key)));
-                File.WriteAllText(FilePath(key), json);
+                PlayerPrefs.DeleteKey(key);
+            }
+            else if (File.Exists(DiskPath(key)))
+            {
+                File.Delete(DiskPath(key));
+            }
+        }
+
+        static LocationEventData Parse(string location)
+        {
+            return (LocationEventData)Enum.Parse(typeof(LocationEventData), location, true);
+        }
+
+        static string DiskPath(string key)
+        {
+            return Path.Combine(Application.persistentDataPath, DISK_FOLDER, key + ".json");
+        }
+
+        /// <summary>The stored text, or null when the key was never written.</summary>
+        static string Read(string key, LocationEventData location)
+        {
+            if (location == LocationEventData.PlayerPrefs)
+            {
+                return PlayerPrefs.HasKey(key) ? PlayerPrefs.GetString(key) : null;
+            }
+            return File.Exists(DiskPath(key)) ? File.ReadAllText(DiskPath(key)) : null;
+        }
+
+        static void Write(string key, string value, LocationEventData location)
+        {
+            if (location == LocationEventData.PlayerPrefs)
+            {
+                PlayerPrefs.SetString(key, value);
+                PlayerPrefs.Save();
                 return;
             }
-
-            PlayerPrefs.SetString(key, json);
-            PlayerPrefs.Save();
+            Directory.CreateDirectory(Path.GetDirectoryName(DiskPath(key)));
+            File.WriteAllText(DiskPath(key), value);
         }
     }
 }
