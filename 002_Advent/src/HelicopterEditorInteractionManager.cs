@@ -195,8 +195,10 @@ public class HelicopterEditorInteractionManager : MonoBehaviour
                     if (string.IsNullOrWhiteSpace(storedObjectKey))
                     {
                         // When dragging an existing object no key is stored, so it is looked up
-                        // from the object's pool.
+                        // from the object's pool; the drag counts as over the scene, so the key
+                        // does not spawn another object on the next frame.
                         storedObjectKey = levelObjectManager.GetNameFromPool(pool);
+                        overScene = true;
                     }
                     if (!string.IsNullOrWhiteSpace(storedObjectKey))
                     {

@@ -1,5 +1,5 @@
 // Stand-in for Unity's EventSystems: the handler interfaces, PointerEventData and EventSystem.current; nothing raycasts
-// the UI by itself (RaycastAll finds nothing), so tests call the handlers.
+// the UI by itself (RaycastAll finds only the UI objects a test puts under the pointer), so tests call the handlers.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -74,7 +74,13 @@ namespace UnityEngine.EventSystems
         public bool alreadySelecting => false;
         public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
         public void SetSelectedGameObject(GameObject selected, BaseEventData data) => currentSelectedGameObject = selected;
-        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults) => raycastResults.Clear();
+        /// <summary>Stand-in only: the UI objects under the pointer, topmost first, as a test sets them.</summary>
+        public readonly List<GameObject> underPointer = new List<GameObject>();
+        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
+        {
+            raycastResults.Clear();
+            raycastResults.AddRange(underPointer.Where(g => g != null && g.activeInHierarchy).Select(g => new RaycastResult { gameObject = g }));
+        }
         public bool IsPointerOverGameObject() => false;
         public bool IsPointerOverGameObject(int pointerId) => false;
     }
