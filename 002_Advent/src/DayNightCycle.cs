@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Advent.Core;
-using DataAccess;
 using FTRuntime;
 
 /// <summary>

@@ -2,7 +2,6 @@ using Advent.Core;
 using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
-using Utilities;
 
 
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Utilities;
 
 /* How this class works:
  * This class takes margins given by a math formula and applies them to the backgrounds and midground

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using Advent.Core;
-using Utilities;
 
 public class SHModal : MonoBehaviour
 {

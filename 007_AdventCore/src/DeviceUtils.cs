@@ -19,6 +19,20 @@ namespace Advent.Core
             return false;
         }
 
+        /// <summary>
+        /// In the editor the value can force the desktop or the mobile answer; a player asks the
+        /// device.
+        /// </summary>
+        public static bool isMobile(AssetManager.CheckConditionality.EditorValues editorValue)
+        {
+            if (Application.isEditor && editorValue != AssetManager.CheckConditionality.EditorValues.NONE)
+            {
+                return editorValue == AssetManager.CheckConditionality.EditorValues.FORCE_MOBILE;
+            }
+
+            return isMobile();
+        }
+
         public static bool isMobileDevice()
         {
             return UnityEngine.Device.SystemInfo.deviceType == DeviceType.Handheld;

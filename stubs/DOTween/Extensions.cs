@@ -18,7 +18,10 @@ namespace DG.Tweening
         public static T SetAutoKill<T>(this T t) where T : Tween { t.autoKill = true; return t; }
         public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion) where T : Tween { t.autoKill = autoKillOnCompletion; return t; }
         public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween { t.ignoreTimeScale = isIndependentUpdate; return t; }
-        public static T SetUpdate<T>(this T t, UpdateType updateType, bool isIndependentUpdate = false) where T : Tween { t.ignoreTimeScale = isIndependentUpdate; return t; }
+        public static T SetUpdate<T>(this T t, UpdateType updateType, bool isIndependentUpdate = false) where T : Tween { t.updateType = updateType; t.ignoreTimeScale = isIndependentUpdate; return t; }
+        public static T SetEase<T>(this T t, EaseFunction customEase) where T : Tween { t.easeFunction = customEase; t.customEase = null; return t; }
+        /// <summary>Takes the settings held by a TweenParams (auto-kill, loops, ease, update type, step-complete callback).</summary>
+        public static T SetAs<T>(this T t, TweenParams tweenParams) where T : Tween { tweenParams.ApplyTo(t); return t; }
         public static T SetRelative<T>(this T t, bool isRelative = true) where T : Tween { t.isRelative = isRelative; return t; }
         public static T SetTarget<T>(this T t, object target) where T : Tween { t.target = target; return t; }
         public static T SetId<T>(this T t, object id) where T : Tween { t.id = id; return t; }
@@ -31,6 +34,14 @@ namespace DG.Tweening
         public static T OnRewind<T>(this T t, TweenCallback action) where T : Tween { t.onRewind = action; return t; }
         public static TweenerCore<T> From<T>(this TweenerCore<T> t) { t.SetFrom(false); return t; }
         public static TweenerCore<T> From<T>(this TweenerCore<T> t, bool isRelative) { t.SetFrom(isRelative); return t; }
+        public static TweenerCore<T> From<T>(this TweenerCore<T> t, T fromValue, bool setImmediately = true, bool isRelative = false) { t.SetFrom(fromValue, setImmediately, isRelative); return t; }
+        /// <summary>A colour tween from the current colour at the given alpha.</summary>
+        public static TweenerCore<Color> From(this TweenerCore<Color> t, float fromAlphaValue, bool setImmediately = true, bool isRelative = false)
+        {
+            var c = t.CurrentValue; c.a = fromAlphaValue;
+            t.SetFrom(c, setImmediately, isRelative);
+            return t;
+        }
 
         public static Sequence Append(this Sequence s, Tween t) => s.Append(t);
         public static Sequence Join(this Sequence s, Tween t) => s.Join(t);
@@ -96,6 +107,14 @@ namespace DG.Tweening
             t.playing = andPlay;
         }
         public static bool IsActive(this Tween t) => t != null && !t.killed;
+        public static bool IsBackwards(this Tween t) => t != null && t.backwards;
+        public static int CompletedLoops(this Tween t) => t.completedLoops;
+        /// <summary>Advances the tween by the given time whatever its update type; a paused tween stays where it is.</summary>
+        public static void ManualUpdate(this Tween t, float deltaTime, float unscaledDeltaTime)
+        {
+            if (t == null || t.killed) return;
+            t.Advance((t.ignoreTimeScale ? unscaledDeltaTime : deltaTime) * t.timeScale);
+        }
         public static bool IsPlaying(this Tween t) => t != null && !t.killed && t.playing;
         public static bool IsComplete(this Tween t) => t != null && t.isComplete;
         public static float Duration(this Tween t, bool includeLoops) => t.Duration(includeLoops);

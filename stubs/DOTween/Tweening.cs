@@ -10,6 +10,7 @@ namespace DG.Tweening
     public delegate void TweenCallback();
     public delegate void TweenCallback<in T>(T value);
     public delegate T DOGetter<out T>();
+    public delegate float EaseFunction(float time, float duration, float overshootOrAmplitude, float period);
     public delegate void DOSetter<in T>(T value);
 
     public enum LoopType { Restart, Yoyo, Incremental }
@@ -34,6 +35,9 @@ namespace DG.Tweening
         internal AnimationCurve customEase;
         internal bool autoKill = DOTween.defaultAutoKill, ignoreTimeScale, isRelative, isFrom, playing = true, started, backwards, killed, isComplete;
         internal Sequence parent;
+        internal UpdateType updateType = UpdateType.Normal;
+        internal EaseFunction easeFunction;
+        public bool isBackwards => backwards;
 
         public abstract float Duration(bool includeLoops = true);
         internal float LoopDuration => Duration(false);
@@ -44,6 +48,7 @@ namespace DG.Tweening
         internal float Eased(float t)
         {
             if (customEase != null) return customEase.Evaluate(t);
+            if (easeFunction != null) return easeFunction(t * LoopDuration, LoopDuration, 0f, 0f);
             return EaseFunctions.Evaluate(ease, t);
         }
 
@@ -101,7 +106,8 @@ namespace DG.Tweening
         readonly DOSetter<T> setter;
         readonly Func<T, T, float, T> lerp;
         readonly Func<T, T, T> add;
-        T endParam, startValue, endValue;
+        T endParam, startValue, endValue, fromValue;
+        bool hasFromValue;
         readonly float duration;
         internal TweenerCore(DOGetter<T> getter, DOSetter<T> setter, T end, float duration, Func<T, T, float, T> lerp, Func<T, T, T> add)
         {
@@ -113,8 +119,16 @@ namespace DG.Tweening
         {
             var current = getter();
             var end = isRelative && add != null ? add(current, endParam) : endParam;
-            if (isFrom) { startValue = end; endValue = current; setter(startValue); }
+            if (hasFromValue) { startValue = isRelative && add != null ? add(current, fromValue) : fromValue; endValue = end; setter(startValue); }
+            else if (isFrom) { startValue = end; endValue = current; setter(startValue); }
             else { startValue = current; endValue = end; }
+        }
+        internal T CurrentValue => getter();
+        /// <summary>From a given value to the tween's end value; setImmediately applies the start value now.</summary>
+        internal void SetFrom(T from, bool setImmediately, bool relative)
+        {
+            hasFromValue = true; fromValue = from; isRelative = relative;
+            if (setImmediately && !started) { started = true; Startup(); }
         }
         internal void SetFrom(bool relative)
         {
@@ -221,6 +235,7 @@ namespace DG.Tweening
             {
                 if (t.killed) { running.Remove(t); continue; }
                 if (t.target is UnityEngine.Object o && o == null) { t.Kill(); continue; }
+                if (t.updateType == UpdateType.Manual) continue;
                 float dt = (t.ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime) * timeScale * t.timeScale;
                 try { t.Advance(dt); }
                 catch (Exception e) { Debug.LogException(e); t.Kill(); }

@@ -63,7 +63,11 @@ namespace UnityEngine
     {
         public Color color = Color.white;
         public Texture mainTexture;
+        /// <summary>Shader properties set from code, kept by name.</summary>
+        readonly System.Collections.Generic.Dictionary<string, object> properties = new System.Collections.Generic.Dictionary<string, object>();
         public Material() { }
-        public Material(Material source) { color = source.color; mainTexture = source.mainTexture; name = source.name; }
+        public Material(Material source) { color = source.color; mainTexture = source.mainTexture; name = source.name; properties = new System.Collections.Generic.Dictionary<string, object>(source.properties); }
+        public void SetColor(string name, Color value) => properties[name] = value;
+        public void SetInt(string name, int value) => properties[name] = value;
     }
 }

@@ -48,4 +48,15 @@ namespace UnityEngine.Events
         public override int GetPersistentEventCount() => 0;
         public void Invoke(T0 arg0, T1 arg1) { foreach (var l in listeners.ToArray()) l(arg0, arg1); }
     }
+
+    [Serializable]
+    public class UnityEvent<T0, T1, T2> : UnityEventBase
+    {
+        readonly List<UnityAction<T0, T1, T2>> listeners = new List<UnityAction<T0, T1, T2>>();
+        public void AddListener(UnityAction<T0, T1, T2> call) => listeners.Add(call);
+        public void RemoveListener(UnityAction<T0, T1, T2> call) => listeners.Remove(call);
+        public override void RemoveAllListeners() => listeners.Clear();
+        public override int GetPersistentEventCount() => 0;
+        public void Invoke(T0 arg0, T1 arg1, T2 arg2) { foreach (var l in listeners.ToArray()) l(arg0, arg1, arg2); }
+    }
 }

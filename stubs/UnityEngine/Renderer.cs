@@ -27,7 +27,15 @@ namespace UnityEngine
         public bool flipX, flipY;
         public SpriteDrawMode drawMode;
         public SpriteMaskInteraction maskInteraction;
-        public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
+        public Sprite sprite
+        {
+            get => m_Sprite;
+            set { bool changed = m_Sprite != value; m_Sprite = value; if (changed) foreach (var cb in spriteChangeCallbacks.ToArray()) cb(this); }
+        }
+        readonly System.Collections.Generic.List<UnityEngine.Events.UnityAction<SpriteRenderer>> spriteChangeCallbacks = new System.Collections.Generic.List<UnityEngine.Events.UnityAction<SpriteRenderer>>();
+        /// <summary>The callback runs each time the shown sprite changes (an animation's next frame sets it).</summary>
+        public void RegisterSpriteChangeCallback(UnityEngine.Events.UnityAction<SpriteRenderer> callback) => spriteChangeCallbacks.Add(callback);
+        public void UnregisterSpriteChangeCallback(UnityEngine.Events.UnityAction<SpriteRenderer> callback) => spriteChangeCallbacks.Remove(callback);
         public Color color { get => m_Color; set => m_Color = value; }
         public Vector2 size { get => drawMode == SpriteDrawMode.Simple && m_Sprite != null ? (Vector2)m_Sprite.bounds.size : m_Size; set => m_Size = value; }
         public override Bounds bounds
