@@ -105,7 +105,7 @@ public class HomebaseHideUntilDay : MonoBehaviour, IAdventEEClickToPlay, Interac
                 {
                     if(sprite)
                     {
-                        HelperAlpha.SetAlphaValue(sprite.color, 1);
+                        sprite.color = HelperAlpha.SetAlphaValue(sprite.color, 1);
                     }
                 }
                 else
