@@ -80,7 +80,7 @@ public class DailyPromptCanvas : MonoBehaviour
         }
         else if (currentDay == 2 || currentDay == 22)
         {
-            todayDate.text = string.Format("Today is the  {0}<sup>nd</sup> of December.",
+            todayDate.text = string.Format("Today is the {0}<sup>nd</sup> of December.",
                 currentDay);
         }
         else if (currentDay == 3 || currentDay == 23)
