@@ -2,6 +2,7 @@ using System.Linq;
 using System.Reflection;
 using Advent.Core;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace Advent.Tests.Homebase
 {
@@ -37,6 +38,13 @@ namespace Advent.Tests.Homebase
 
         protected static SpriteRenderer Sprite(Transform parent, string name, bool active = true)
             => Child(parent, name, active).AddComponent<SpriteRenderer>();
+
+        /// <summary>Leaves for the homebase again: the scene's objects go, PlayerPrefs stay.</summary>
+        protected static void NextVisit()
+        {
+            SceneManager.LoadScene(SceneNavigator.homebaseScene.sceneName);
+            StandIn.Step();
+        }
 
         protected static GameObject[] Named(string name)
             => Object.FindObjectsByType<Transform>(FindObjectsInactive.Include, FindObjectsSortMode.None).Select(t => t.gameObject).Where(g => g.name == name).ToArray();

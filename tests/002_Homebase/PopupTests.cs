@@ -12,29 +12,28 @@ namespace Advent.Tests.Homebase
     {
         static T Window<T>(Transform parent) where T : PopupWindow
         {
-            var go = Child(parent, typeof(T).Name, false);
-            var popup = go.AddComponent<T>();
-            popup.window = go.AddComponent<RectTransform>();
-            popup.message = Child(go.transform, "Message").AddComponent<TextMeshProUGUI>();
+            var popup = Child(parent, typeof(T).Name, false).AddComponent<T>();
+            popup.window = popup.gameObject.AddComponent<RectTransform>();
+            popup.message = Child(popup.transform, "Message").AddComponent<TextMeshProUGUI>();
             return popup;
         }
 
-        static Button Button(Component window, string name, out TextMeshProUGUI text)
+        static Button Button(Component window, out TextMeshProUGUI text)
         {
-            var button = Child(window.transform, name).AddComponent<Button>();
+            var button = Child(window.transform, "Button").AddComponent<Button>();
             text = Child(button.transform, "Text").AddComponent<TextMeshProUGUI>();
             return button;
         }
 
         static GameObject PopUpWindowsPrefab() => StandIn.Prefab("Pop-Up Windows", go =>
         {
-            var windows = go.AddComponent<GlobalPopUpWindows>();
-            windows.background = Child(go.transform, "Background", false).AddComponent<RectTransform>();
-            windows.modalPopup = Window<ModalPopupWindow>(windows.background);
-            windows.modalPopup.button = Button(windows.modalPopup, "Ok", out windows.modalPopup.buttonText);
-            windows.modalTwoOptionPopup = Window<ModalTwoOptionPopupWindow>(windows.background);
-            windows.modalTwoOptionPopup.leftButton = Button(windows.modalTwoOptionPopup, "Left", out windows.modalTwoOptionPopup.leftButtonText);
-            windows.modalTwoOptionPopup.rightButton = Button(windows.modalTwoOptionPopup, "Right", out windows.modalTwoOptionPopup.rightButtonText);
+            var w = go.AddComponent<GlobalPopUpWindows>();
+            w.background = Child(go.transform, "Background", false).AddComponent<RectTransform>();
+            w.modalPopup = Window<ModalPopupWindow>(w.background);
+            w.modalPopup.button = Button(w.modalPopup, out w.modalPopup.buttonText);
+            w.modalTwoOptionPopup = Window<ModalTwoOptionPopupWindow>(w.background);
+            w.modalTwoOptionPopup.leftButton = Button(w.modalTwoOptionPopup, out w.modalTwoOptionPopup.leftButtonText);
+            w.modalTwoOptionPopup.rightButton = Button(w.modalTwoOptionPopup, out w.modalTwoOptionPopup.rightButtonText);
         });
 
         /// <summary>Opens the queued messages, as the update scene's operator does each frame.</summary>
@@ -57,8 +56,7 @@ namespace Advent.Tests.Homebase
             var windows = GlobalPopUpWindows.instance;
             Assert.Equal("Pop-Up Windows", windows.name);
             Assert.True(windows.background.gameObject.activeSelf);
-            Assert.Equal("The calendar was updated.", windows.modalPopup.message.text);
-            Assert.Equal("Great", windows.modalPopup.buttonText.text);
+            Assert.Equal(("The calendar was updated.", "Great"), (windows.modalPopup.message.text, windows.modalPopup.buttonText.text));
             Assert.Equal(("Later", "Restart"), (windows.modalTwoOptionPopup.leftButtonText.text, windows.modalTwoOptionPopup.rightButtonText.text));
             Assert.True(windows.modalPopup.window.gameObject.activeSelf && windows.modalTwoOptionPopup.window.gameObject.activeSelf);
 

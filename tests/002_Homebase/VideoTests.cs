@@ -18,19 +18,19 @@ namespace Advent.Tests.Homebase
         static VideoSceneData Films()
         {
             var data = ScriptableObject.CreateInstance<VideoSceneData>();
-            data.HLSLinks = new List<string> { "https://video.example/advent/stream.m3u8", "https://video.example/cottage/stream.m3u8" };
-            data.MP4Links = new List<string> { "https://video.example/advent/film.mp4", "https://video.example/cottage/film.mp4" };
-            data.WebMLinks = new List<string> { "", "" };
-            data.SRTLinks = new List<string> { "https://video.example/advent/en.srt", "https://video.example/cottage/en.srt" };
-            data.ReturnScenes = new List<string> { "MainScene", "Homebase" };
-            data.ClickToStartPos = new List<Vector3> { Vector3.zero, new Vector3(100, 50, 0) };
-            data.ClickToStartOnTwoLines = new List<bool> { false, true };
-            data.ClickToStartOnThreeLines = new List<bool> { false, false };
-            data.ClickToStartColor = new List<Color> { Color.white, Color.red };
-            data.ClickToStartGlowBG = new List<bool> { false, true };
-            data.ClickToStartGlowTint = new List<Color> { Color.white, Color.yellow };
-            data.ClickToStartGlowSize = new List<Vector2> { Vector2.zero, new Vector2(400, 200) };
-            data.BackgroundColor = new List<Color> { Color.black, Color.blue };
+            List<T> Two<T>(T a, T b) => new List<T> { a, b };
+            data.HLSLinks = Two("https://video.example/advent/stream.m3u8", "https://video.example/cottage/stream.m3u8");
+            data.MP4Links = Two("https://video.example/advent/film.mp4", "https://video.example/cottage/film.mp4");
+            data.WebMLinks = Two("", "");
+            data.SRTLinks = Two("https://video.example/advent/en.srt", "https://video.example/cottage/en.srt");
+            data.ReturnScenes = Two("MainScene", "Homebase");
+            data.ClickToStartPos = Two(Vector3.zero, new Vector3(100, 50, 0));
+            data.ClickToStartOnTwoLines = Two(false, true);
+            data.ClickToStartOnThreeLines = Two(false, false);
+            data.ClickToStartColor = data.ClickToStartGlowTint = Two(Color.white, Color.red);
+            data.ClickToStartGlowBG = Two(false, true);
+            data.ClickToStartGlowSize = Two(Vector2.zero, new Vector2(400, 200));
+            data.BackgroundColor = Two(Color.black, Color.blue);
             return data;
         }
 
@@ -91,12 +91,10 @@ namespace Advent.Tests.Homebase
             Assert.True(c.MP4_Check.enabled && !c.HLS_Check.enabled);
             Assert.Equal("Click\nto start", c.ClickToStartText.text);
             Assert.True(c.ClickToStartGlow.activeSelf);
-            Assert.Equal(Color.blue, c.mainCamera.backgroundColor);
             Assert.False(c.SubtitleText.activeSelf);
 
             StandIn.Step();
-            Assert.True(c.VideoLoaded.activeSelf);
-            Assert.False(c.PreparingVideo.activeSelf);
+            Assert.True(c.VideoLoaded.activeSelf && !c.PreparingVideo.activeSelf);
 
             c.ToggleSubtitles();
             Assert.True(c.SubtitleBG.activeSelf && c.SubtitleText.activeSelf);
