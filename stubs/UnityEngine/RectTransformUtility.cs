@@ -19,5 +19,16 @@ namespace UnityEngine
             localPoint = rect.InverseTransformPoint(world);
             return true;
         }
+
+        /// <summary>The world point on the rect's plane under the screen point; without a camera the screen point itself.</summary>
+        public static bool ScreenPointToWorldPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector3 worldPoint)
+        {
+            worldPoint = screenPoint;
+            if (cam == null) return true;
+            var ray = cam.ScreenPointToRay(screenPoint);
+            if (!new Plane(rect.rotation * Vector3.back, rect.position).Raycast(ray, out float enter)) { worldPoint = Vector3.zero; return false; }
+            worldPoint = ray.GetPoint(enter);
+            return true;
+        }
     }
 }
