@@ -12,8 +12,6 @@ namespace UnityEngine.AddressableAssets
         public AssetReference() { }
         public AssetReference(string guid) { m_AssetGUID = guid; }
         public string AssetGUID => m_AssetGUID;
-        public object RuntimeKey => m_AssetGUID;
-        public bool RuntimeKeyIsValid() => !string.IsNullOrEmpty(m_AssetGUID);
     }
 
     public static class Addressables

@@ -116,10 +116,8 @@ namespace DG.Tweening
             t.Advance((t.ignoreTimeScale ? unscaledDeltaTime : deltaTime) * t.timeScale);
         }
         public static bool IsPlaying(this Tween t) => t != null && !t.killed && t.playing;
-        public static bool IsComplete(this Tween t) => t != null && t.isComplete;
         public static float Duration(this Tween t, bool includeLoops) => t.Duration(includeLoops);
         public static float Elapsed(this Tween t, bool includeLoops = true) => t.position;
-        public static float ElapsedPercentage(this Tween t, bool includeLoops = true) => t.Duration(includeLoops) <= 0 ? 1f : t.position / t.Duration(includeLoops);
         public static YieldInstruction WaitForCompletion(this Tween t) => new ConditionYield(() => !t.active || t.isComplete);
         public static CustomYieldInstruction WaitForCompletion(this Tween t, bool returnCustomYieldInstruction) => new WaitForCompletionYield(t);
     }
@@ -130,8 +128,6 @@ namespace DG.Tweening
 
         public static TweenerCore<Vector3> DOMove(this Transform t, Vector3 endValue, float duration, bool snapping = false)
             => On(DOTween.To(() => t.position, v => t.position = v, endValue, duration), t);
-        public static TweenerCore<Vector3> DOMoveX(this Transform t, float endValue, float duration, bool snapping = false)
-            => On(DOTween.To(() => t.position, v => t.position = v, new Vector3(endValue, t.position.y, t.position.z), duration), t);
         public static TweenerCore<Vector3> DOMoveY(this Transform t, float endValue, float duration, bool snapping = false)
             => On(DOTween.To(() => t.position, v => t.position = v, new Vector3(t.position.x, endValue, t.position.z), duration), t);
         public static TweenerCore<Vector3> DOMoveZ(this Transform t, float endValue, float duration, bool snapping = false)
@@ -170,7 +166,6 @@ namespace DG.Tweening
         }
         public static int DOKill(this Component c, bool complete = false) => DOTween.Kill(c, complete);
         public static int DOKill(this Material m, bool complete = false) => DOTween.Kill(m, complete);
-        public static int DOComplete(this Component c, bool withCallbacks = false) => DOTween.Complete(c, withCallbacks);
 
         public static TweenerCore<float> DOOrthoSize(this Camera c, float endValue, float duration)
             => On(DOTween.To(() => c.orthographicSize, v => c.orthographicSize = v, endValue, duration), c);

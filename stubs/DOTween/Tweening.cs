@@ -113,7 +113,6 @@ namespace DG.Tweening
         {
             this.getter = getter; this.setter = setter; endParam = end; this.duration = duration; this.lerp = lerp; this.add = add;
         }
-        public T startValueGet => startValue;
         public override float Duration(bool includeLoops = true) => includeLoops ? (loops < 0 ? float.PositiveInfinity : duration * loops) : duration;
         protected internal override void Startup()
         {
@@ -282,17 +281,10 @@ namespace DG.Tweening
             foreach (var t in Matching(targetOrId)) { t.Complete(withCallbacks); n++; }
             return n;
         }
-        public static int CompleteAll(bool withCallbacks = false)
-        {
-            int n = 0;
-            foreach (var t in running.ToArray()) { t.Complete(withCallbacks); n++; }
-            return n;
-        }
         public static bool IsTweening(object targetOrId, bool alsoCheckIfIsPlaying = false)
             => Matching(targetOrId).Any(t => !alsoCheckIfIsPlaying || t.playing);
         public static int Pause(object targetOrId) { int n = 0; foreach (var t in Matching(targetOrId)) { t.playing = false; n++; } return n; }
         public static int Play(object targetOrId) { int n = 0; foreach (var t in Matching(targetOrId)) { t.playing = true; n++; } return n; }
-        public static int TotalPlayingTweens() => running.Count(t => t.playing && !t.killed);
     }
 
     public enum LogBehaviour { Default, Verbose, ErrorsOnly }

@@ -10,7 +10,6 @@ using UnityEngine.UI;
 namespace TMPro
 {
     public enum TextAlignmentOptions { TopLeft = 257, Top = 258, TopRight = 260, Left = 513, Center = 514, Right = 516, BottomLeft = 1025, Bottom = 1026, BottomRight = 1028 }
-    public enum FontStyles { Normal = 0, Bold = 1, Italic = 2, Underline = 4, LowerCase = 8, UpperCase = 16, SmallCaps = 32, Strikethrough = 64 }
 
     public class TMP_FontAsset : ScriptableObject { }
 
@@ -18,12 +17,8 @@ namespace TMPro
     {
         [SerializeField] protected string m_text = "";
         public float fontSize = 36f;
-        public FontStyles fontStyle;
         public TextAlignmentOptions alignment = TextAlignmentOptions.TopLeft;
         public TMP_FontAsset font;
-        public bool enableAutoSizing;
-        public bool richText = true;
-        public int maxVisibleCharacters = 99999;
         public virtual string text { get => m_text; set => m_text = value ?? ""; }
         public void SetText(string sourceText) => text = sourceText;
         public void SetText(string format, float arg0) => text = Format(format, arg0);
@@ -42,7 +37,6 @@ namespace TMPro
         }
         public TMP_TextInfo textInfo => TMP_TextInfo.Parse(m_text);
         public string GetParsedText() => System.Text.RegularExpressions.Regex.Replace(m_text, "<[^>]+>", "");
-        public void ForceMeshUpdate() { }
         public float preferredWidth => GetParsedText().Length * fontSize * 0.5f;
         public float preferredHeight => fontSize * 1.2f * (GetParsedText().Count(c => c == '\n') + 1);
     }
@@ -63,7 +57,6 @@ namespace TMPro
         public Graphic placeholder;
         public OnChangeEvent onValueChanged = new OnChangeEvent();
         public SubmitEvent onEndEdit = new SubmitEvent();
-        public SubmitEvent onSubmit = new SubmitEvent();
         public SelectionEvent onSelect = new SelectionEvent();
         public SelectionEvent onDeselect = new SelectionEvent();
         public bool isFocused { get; private set; }

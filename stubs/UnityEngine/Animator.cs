@@ -28,7 +28,6 @@ namespace UnityEngine
         readonly Dictionary<int, int> layerState = new Dictionary<int, int>();
         public float speed = 1f;
         public RuntimeAnimatorController runtimeAnimatorController;
-        public bool applyRootMotion;
         /// <summary>Stand-in only: the names of the triggers set and the states played, in order.</summary>
         public readonly List<string> History = new List<string>();
 
@@ -51,10 +50,8 @@ namespace UnityEngine
         public bool GetTrigger(string name) => parameters.TryGetValue(StringToHash(name), out var v) && v is bool b && b;
         public void Play(string stateName, int layer = -1, float normalizedTime = 0f) { layerState[System.Math.Max(layer, 0)] = StringToHash(stateName); History.Add(stateName); }
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f) => layerState[System.Math.Max(layer, 0)] = stateNameHash;
-        public void CrossFade(string stateName, float duration, int layer = -1) => Play(stateName, layer);
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
             => new AnimatorStateInfo { hash = layerState.TryGetValue(layerIndex, out var h) ? h : 0, time = 0f };
-        public void Rebind() { parameters.Clear(); layerState.Clear(); }
         public void Update(float deltaTime) { }
     }
 }

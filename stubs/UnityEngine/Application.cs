@@ -11,7 +11,6 @@ namespace UnityEngine
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
     public enum OperatingSystemFamily { Other, MacOSX, Windows, Linux }
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum SystemLanguage { English = 10, Unknown = 42 }
     public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
     public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
 
@@ -36,15 +35,10 @@ namespace UnityEngine
         public static bool isEditor => false;
         public static bool isFocused => true;
         public static bool isMobilePlatform => !Platform.Desktop;
-        public static bool runInBackground;
-        public static int targetFrameRate = -1;
         public static string version = "1.0.0";
         public static string productName => "Advent";
-        public static string companyName => "Advent";
         public static string identifier => "com.advent.calendar";
-        public static string unityVersion => "6000.0.0f1";
         public static string absoluteURL => "";
-        public static SystemLanguage systemLanguage => SystemLanguage.English;
         public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
         public static RuntimePlatform platform => Platform.Desktop ? RuntimePlatform.LinuxPlayer : RuntimePlatform.Android;
         public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
@@ -107,9 +101,7 @@ namespace UnityEngine
         public static int height { get { Init(); return h; } }
         public static float dpi => Platform.Desktop ? 96f : 440f;
         public static bool fullScreen { get { Init(); return full; } set { Init(); full = value; } }
-        public static FullScreenMode fullScreenMode { get => fullScreen ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed; set => fullScreen = value != FullScreenMode.Windowed; }
         public static ScreenOrientation orientation = ScreenOrientation.Portrait;
-        public static int sleepTimeout;
         public static Rect safeArea => new Rect(0, 0, width, height);
         public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
         public static Resolution[] resolutions => Platform.Desktop
@@ -129,12 +121,8 @@ namespace UnityEngine
     {
         public static DeviceType deviceType => Platform.Desktop ? DeviceType.Desktop : DeviceType.Handheld;
         public static string deviceModel => Platform.Desktop ? "PC" : "Phone";
-        public static string deviceName => "stand-in";
-        public static string deviceUniqueIdentifier => "stand-in-device";
         public static string operatingSystem => Platform.Desktop ? "Linux" : "Android OS";
         public static OperatingSystemFamily operatingSystemFamily => Platform.Desktop ? OperatingSystemFamily.Linux : OperatingSystemFamily.Other;
-        public static int systemMemorySize => 8192;
-        public static bool supportsVibration => !Platform.Desktop;
     }
 }
 

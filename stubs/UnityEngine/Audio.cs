@@ -10,7 +10,6 @@ namespace UnityEngine
         public bool loop;
         public bool mute;
         public bool playOnAwake = true;
-        public float spatialBlend;
         public UnityEngine.Audio.AudioMixerGroup outputAudioMixerGroup;
         float endTime = -1f;
         bool paused;
@@ -26,13 +25,11 @@ namespace UnityEngine
             endTime = m_Clip == null ? -1f : Time.unscaledTime + m_Clip.length / Mathf.Max(0.01f, Mathf.Abs(pitch));
             if (m_Clip != null) StandIn.PlayedAudio.Add(m_Clip.name);
         }
-        public void PlayDelayed(float delay) => Play();
         public void Stop() { endTime = -1f; paused = false; }
         public void Pause() { if (isPlaying) { paused = true; pausedLeft = endTime - Time.unscaledTime; } }
         public void UnPause() { if (paused) { paused = false; endTime = Time.unscaledTime + pausedLeft; } }
         public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
         public void PlayOneShot(AudioClip clip, float volumeScale) { if (clip != null) StandIn.PlayedAudio.Add(clip.name); }
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { if (clip != null) StandIn.PlayedAudio.Add(clip.name); }
     }
 }
 

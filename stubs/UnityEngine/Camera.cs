@@ -12,7 +12,6 @@ namespace UnityEngine
         public float orthographicSize = 5f;
         public float fieldOfView = 60f;
         public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
         public float depth;
         public int cullingMask = -1;
         public Color backgroundColor = Color.black;
@@ -23,7 +22,6 @@ namespace UnityEngine
         public void Render() { }
 
         public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
-        public static Camera[] allCameras => Object.FindObjectsOfType<Camera>().Where(c => c.enabled).ToArray();
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
         public float aspect { get => m_Aspect ?? (float)pixelWidth / pixelHeight; set => m_Aspect = value; }
@@ -85,11 +83,7 @@ namespace UnityEngine
         public Camera worldCamera;
         public int sortingOrder;
         public string sortingLayerName = "Default";
-        public bool overrideSorting;
         public float scaleFactor = 1f;
-        public float planeDistance = 100f;
-        public Canvas rootCanvas { get { var c = this; foreach (var p in GetComponentsInParent<Canvas>(true)) c = p; return c; } }
-        public bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>(true) == null;
         public static void ForceUpdateCanvases() { }
     }
 
@@ -98,6 +92,5 @@ namespace UnityEngine
         public float alpha = 1f;
         public bool interactable = true;
         public bool blocksRaycasts = true;
-        public bool ignoreParentGroups;
     }
 }

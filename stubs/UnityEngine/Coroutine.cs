@@ -119,7 +119,6 @@ namespace UnityEngine
         bool isDoneFlag;
         public bool isDone => isDoneFlag;
         public float progress => isDoneFlag ? 1f : 0f;
-        public bool allowSceneActivation = true;
         public int priority;
         public event Action<AsyncOperation> completed;
         protected internal void Complete()

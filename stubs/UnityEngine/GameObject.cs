@@ -15,7 +15,6 @@ namespace UnityEngine
         internal string sceneName;
         string tagName = "Untagged";
         public int layer;
-        public bool isStatic;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, new Type[0]) { }
@@ -118,9 +117,7 @@ namespace UnityEngine
             }
             return StandIn.LiveGameObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
         public static GameObject FindGameObjectWithTag(string tag) => StandIn.LiveGameObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => StandIn.LiveGameObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
     }
 
 }

@@ -10,9 +10,7 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
     }
 
     public static class Input
@@ -21,8 +19,6 @@ namespace UnityEngine
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         static readonly List<Touch> touchList = new List<Touch>();
         public static Vector3 mousePosition { get; set; }
-        public static bool multiTouchEnabled = true;
-        public static bool touchSupported => !Platform.Desktop;
 
         /// <summary>Stand-in only: presses or releases a key (mouse buttons are KeyCode.Mouse0..6).</summary>
         public static void SetKey(KeyCode key, bool pressed)
@@ -37,18 +33,14 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => up.Contains(key);
         public static bool GetKey(string name) => held.Any(k => k.ToString().ToLowerInvariant() == name.ToLowerInvariant());
         public static bool GetKeyDown(string name) => down.Any(k => k.ToString().ToLowerInvariant() == name.ToLowerInvariant());
         public static bool GetMouseButton(int button) => held.Contains(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => down.Contains(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => up.Contains(KeyCode.Mouse0 + button);
         public static bool GetButton(string name) => axes.TryGetValue(name, out var v) && v != 0f;
-        public static bool GetButtonDown(string name) => GetButton(name);
         public static float GetAxis(string name) => axes.TryGetValue(name, out var v) ? v : 0f;
-        public static float GetAxisRaw(string name) => GetAxis(name);
         public static bool anyKey => held.Count > 0;
-        public static bool anyKeyDown => down.Count > 0;
         public static Vector2 mouseScrollDelta => new Vector2(0, GetAxis("Mouse ScrollWheel"));
         public static int touchCount => touchList.Count;
         public static Touch[] touches => touchList.ToArray();

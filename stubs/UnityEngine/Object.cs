@@ -7,7 +7,6 @@ namespace UnityEngine
 {
     public enum FindObjectsSortMode { None, InstanceID }
     public enum FindObjectsInactive { Exclude, Include }
-    public enum HideFlags { None = 0, HideInHierarchy = 1, DontSave = 52, HideAndDontSave = 61 }
 
     public partial class Object
     {
@@ -15,7 +14,6 @@ namespace UnityEngine
         readonly int instanceId = nextId++;
         string objectName;
         internal bool destroyed;
-        public HideFlags hideFlags;
 
         public virtual string name { get => objectName ?? ""; set => objectName = value; }
         public int GetInstanceID() => instanceId;

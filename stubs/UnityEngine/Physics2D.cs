@@ -71,18 +71,14 @@ namespace UnityEngine
         public float friction = 0.4f, bounciness;
     }
 
-    public enum RigidbodyType2D { Dynamic, Kinematic, Static }
 
     public class Rigidbody2D : Component
     {
         public Vector2 velocity;
         public float angularVelocity, mass = 1f, gravityScale = 1f, drag, angularDrag = 0.05f;
         public bool isKinematic, simulated = true;
-        public RigidbodyType2D bodyType;
         public Vector2 position { get => transform.position; set => transform.position = new Vector3(value.x, value.y, transform.position.z); }
         public float rotation { get => transform.eulerAngles.z; set => transform.eulerAngles = new Vector3(0, 0, value); }
-        public void MovePosition(Vector2 p) => position = p;
-        public void MoveRotation(float angle) => rotation = angle;
         public RigidbodyConstraints2D constraints;
         public void AddForce(Vector2 force) => velocity += force / Mathf.Max(mass, 0.0001f) * Time.fixedDeltaTime;
         /// <summary>An impulse changes the velocity at once, a force over one physics step; no torque is kept.</summary>
@@ -160,7 +156,6 @@ namespace UnityEngine
             results.AddRange(Filtered(contactFilter).Where(c => BoundsOverlap2D(c.bounds, box)));
             return results.Count;
         }
-        public static Collider2D[] OverlapPointAll(Vector2 point) => Colliders(DefaultRaycastLayers).Where(c => c.OverlapPoint(point)).ToArray();
 
         /// <summary>Colliders touching the box (angle 0: axis-aligned); polygons are tested by their real outline.</summary>
         public static Collider2D[] OverlapBoxAll(Vector2 point, Vector2 size, float angle)

@@ -10,12 +10,10 @@ namespace UnityEngine
         [SerializeField] Material m_Material;
         public int sortingOrder;
         public string sortingLayerName = "Default";
-        public int sortingLayerID;
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         public bool isVisible => m_Enabled && gameObject.activeInHierarchy;
         public Material material { get => m_Material != null ? m_Material : m_Material = new Material(); set => m_Material = value; }
         public Material sharedMaterial { get => m_Material; set => m_Material = value; }
-        public Material[] materials { get => new[] { material }; set => m_Material = value.Length > 0 ? value[0] : null; }
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
     }
 
@@ -35,7 +33,6 @@ namespace UnityEngine
         readonly System.Collections.Generic.List<UnityEngine.Events.UnityAction<SpriteRenderer>> spriteChangeCallbacks = new System.Collections.Generic.List<UnityEngine.Events.UnityAction<SpriteRenderer>>();
         /// <summary>The callback runs each time the shown sprite changes (an animation's next frame sets it).</summary>
         public void RegisterSpriteChangeCallback(UnityEngine.Events.UnityAction<SpriteRenderer> callback) => spriteChangeCallbacks.Add(callback);
-        public void UnregisterSpriteChangeCallback(UnityEngine.Events.UnityAction<SpriteRenderer> callback) => spriteChangeCallbacks.Remove(callback);
         public Color color { get => m_Color; set => m_Color = value; }
         public Vector2 size { get => drawMode == SpriteDrawMode.Simple && m_Sprite != null ? (Vector2)m_Sprite.bounds.size : m_Size; set => m_Size = value; }
         /// <summary>The sprite's box in the renderer's own space (before the transform).</summary>

@@ -29,7 +29,6 @@ namespace UnityEngine
         internal TextAsset(byte[] bytes) { data = bytes; }
         public string text => System.Text.Encoding.UTF8.GetString(data);
         public byte[] bytes => data;
-        public long dataSize => data.Length;
         public override string ToString() => text;
     }
 
@@ -108,7 +107,5 @@ namespace UnityEngine
             r.Complete();
             return r;
         }
-        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
-        public static void UnloadAsset(Object asset) { }
     }
 }

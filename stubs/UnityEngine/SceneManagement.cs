@@ -15,9 +15,7 @@ namespace UnityEngine.SceneManagement
         public string name => sceneName ?? "";
         public string path => "Assets/Scenes/" + name + ".unity";
         public int buildIndex => SceneManager.BuildIndex(name);
-        public bool isLoaded => sceneName != null && SceneManager.IsLoaded(name);
         public bool IsValid() => sceneName != null;
-        public int rootCount => GetRootGameObjects().Length;
         public GameObject[] GetRootGameObjects() => StandIn.RootsOfScene(name).ToArray();
         public bool Equals(Scene o) => name == o.name;
         public override bool Equals(object o) => o is Scene s && Equals(s);
@@ -44,12 +42,7 @@ namespace UnityEngine.SceneManagement
         {
             active = FirstScene; loaded.Clear(); loaded.Add(FirstScene); known.Clear(); known.Add(FirstScene); pending.Clear();
         }
-        public static int sceneCount => loaded.Count;
-        public static int sceneCountInBuildSettings => known.Count;
         public static Scene GetActiveScene() => new Scene(active);
-        public static bool SetActiveScene(Scene scene) { if (!loaded.Contains(scene.name)) return false; var old = GetActiveScene(); active = scene.name; activeSceneChanged?.Invoke(old, scene); return true; }
-        public static Scene GetSceneByName(string name) => loaded.Contains(name) ? new Scene(name) : default;
-        public static Scene GetSceneAt(int index) => new Scene(loaded[index]);
 
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
         public static void LoadScene(int buildIndex) => LoadScene(known[buildIndex], LoadSceneMode.Single);

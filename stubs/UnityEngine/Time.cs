@@ -5,20 +5,12 @@ namespace UnityEngine
     {
         public static float timeScale = 1f;
         public static float fixedDeltaTime = 0.02f;
-        public static float maximumDeltaTime = 1f / 3f;
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float smoothDeltaTime => deltaTime;
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float fixedTime => time;
-        public static float timeSinceLevelLoad => time - levelLoadTime;
         public static float realtimeSinceStartup => unscaledTime;
-        public static double timeAsDouble => time;
-        public static double realtimeSinceStartupAsDouble => unscaledTime;
         public static int frameCount => StandIn.FrameCount;
-        public static bool inFixedTimeStep => false;
         static float levelLoadTime;
 
         internal static void Advance(float step)

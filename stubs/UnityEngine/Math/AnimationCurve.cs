@@ -57,21 +57,6 @@ namespace UnityEngine
 
         // Adds a key with smooth (central difference) tangents, flat at the ends.
         // Returns the key index, or -1 if a key already exists at that time.
-        public int AddKey(float time, float value)
-        {
-            for (int j = 0; j < m_Keys.Count; j++)
-                if (m_Keys[j].time == time) return -1;
-            int index = 0;
-            while (index < m_Keys.Count && m_Keys[index].time < time) index++;
-            float tangent = 0f;
-            if (index > 0 && index < m_Keys.Count)
-            {
-                Keyframe prev = m_Keys[index - 1], next = m_Keys[index];
-                tangent = (next.value - prev.value) / (next.time - prev.time);
-            }
-            m_Keys.Insert(index, new Keyframe(time, value, tangent, tangent));
-            return index;
-        }
 
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {
@@ -80,13 +65,6 @@ namespace UnityEngine
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
         }
 
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-        }
 
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-            => new AnimationCurve(new Keyframe(timeStart, value, 0f, 0f), new Keyframe(timeEnd, value, 0f, 0f));
     }
 }

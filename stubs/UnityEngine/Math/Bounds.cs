@@ -56,11 +56,6 @@ namespace UnityEngine
 
         public void Expand(Vector3 amount) => m_Extents += amount * 0.5f;
 
-        public bool Intersects(Bounds bounds)
-        {
-            Vector3 mn = min, mx = max, bmn = bounds.min, bmx = bounds.max;
-            return mn.x <= bmx.x && mx.x >= bmn.x && mn.y <= bmx.y && mx.y >= bmn.y && mn.z <= bmx.z && mx.z >= bmn.z;
-        }
 
         public Vector3 ClosestPoint(Vector3 point)
         {

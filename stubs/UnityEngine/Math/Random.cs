@@ -30,7 +30,6 @@ namespace UnityEngine
             }
         }
 
-        public static Vector3 insideUnitSphere => onUnitSphere * MathF.Cbrt(value);
 
         public static Vector3 onUnitSphere
         {

@@ -80,7 +80,6 @@ namespace UnityEngine
             return new Vector2(factor * inNormal.x + inDirection.x, factor * inNormal.y + inDirection.y);
         }
 
-        public static Vector2 Perpendicular(Vector2 inDirection) => new Vector2(-inDirection.y, inDirection.x);
 
         public static float Angle(Vector2 from, Vector2 to)
         {
