@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using System.Reflection;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -51,6 +53,35 @@ namespace Advent.Tests
             go.transform.SetParent(parent, false);
             go.SetActive(active);
             return go;
+        }
+
+        /// <summary>The global pop-up windows prefab (Resources "Prefabs/Pop-Up Windows"): a background with a one- and a two-button window.</summary>
+        protected static GameObject PopUpWindowsPrefab() => StandIn.Prefab("Pop-Up Windows", go =>
+        {
+            var windows = go.AddComponent<GlobalPopUpWindows>();
+            windows.background = Child(go.transform, "Background", false).AddComponent<RectTransform>();
+            windows.modalPopup = Window<ModalPopupWindow>(windows.background);
+            windows.modalPopup.button = WindowButton(windows.modalPopup, out windows.modalPopup.buttonText);
+            windows.modalTwoOptionPopup = Window<ModalTwoOptionPopupWindow>(windows.background);
+            windows.modalTwoOptionPopup.leftButton = WindowButton(windows.modalTwoOptionPopup, out windows.modalTwoOptionPopup.leftButtonText);
+            windows.modalTwoOptionPopup.rightButton = WindowButton(windows.modalTwoOptionPopup, out windows.modalTwoOptionPopup.rightButtonText);
+        });
+
+        static T Window<T>(Transform parent) where T : PopupWindow
+        {
+            var go = Child(parent, typeof(T).Name, false);
+            var window = go.AddComponent<RectTransform>();
+            var popup = go.AddComponent<T>();
+            popup.window = window;
+            popup.message = Child(go.transform, "Message").AddComponent<TextMeshProUGUI>();
+            return popup;
+        }
+
+        static Button WindowButton(Component window, out TextMeshProUGUI text)
+        {
+            var button = Child(window.transform, "Button").AddComponent<Button>();
+            text = Child(button.transform, "Text").AddComponent<TextMeshProUGUI>();
+            return button;
         }
 
         /// <summary>Reads or writes a private field or property, as the inspector or the scene would have set it.</summary>

@@ -10,32 +10,6 @@ namespace Advent.Tests.Homebase
     /// <summary>The global pop-up windows: queued messages open one window each over a shared background, kept across scenes.</summary>
     public class PopupTests : HomebaseTest
     {
-        static T Window<T>(Transform parent) where T : PopupWindow
-        {
-            var popup = Child(parent, typeof(T).Name, false).AddComponent<T>();
-            popup.window = popup.gameObject.AddComponent<RectTransform>();
-            popup.message = Child(popup.transform, "Message").AddComponent<TextMeshProUGUI>();
-            return popup;
-        }
-
-        static Button Button(Component window, out TextMeshProUGUI text)
-        {
-            var button = Child(window.transform, "Button").AddComponent<Button>();
-            text = Child(button.transform, "Text").AddComponent<TextMeshProUGUI>();
-            return button;
-        }
-
-        static GameObject PopUpWindowsPrefab() => StandIn.Prefab("Pop-Up Windows", go =>
-        {
-            var w = go.AddComponent<GlobalPopUpWindows>();
-            w.background = Child(go.transform, "Background", false).AddComponent<RectTransform>();
-            w.modalPopup = Window<ModalPopupWindow>(w.background);
-            w.modalPopup.button = Button(w.modalPopup, out w.modalPopup.buttonText);
-            w.modalTwoOptionPopup = Window<ModalTwoOptionPopupWindow>(w.background);
-            w.modalTwoOptionPopup.leftButton = Button(w.modalTwoOptionPopup, out w.modalTwoOptionPopup.leftButtonText);
-            w.modalTwoOptionPopup.rightButton = Button(w.modalTwoOptionPopup, out w.modalTwoOptionPopup.rightButtonText);
-        });
-
         /// <summary>Opens the queued messages, as the update scene's operator does each frame.</summary>
         static void DrainQueue()
         {

@@ -93,34 +93,6 @@ namespace Advent.Tests.Updater
             base.Dispose();
         }
 
-        static GameObject PopUpWindowsPrefab() => StandIn.Prefab("Pop-Up Windows", go =>
-        {
-            var windows = go.AddComponent<GlobalPopUpWindows>();
-            windows.background = Child(go.transform, "Background", false).AddComponent<RectTransform>();
-            windows.modalPopup = Window<ModalPopupWindow>(windows.background);
-            windows.modalPopup.button = MakeButton(windows.modalPopup, out windows.modalPopup.buttonText);
-            windows.modalTwoOptionPopup = Window<ModalTwoOptionPopupWindow>(windows.background);
-            windows.modalTwoOptionPopup.leftButton = MakeButton(windows.modalTwoOptionPopup, out windows.modalTwoOptionPopup.leftButtonText);
-            windows.modalTwoOptionPopup.rightButton = MakeButton(windows.modalTwoOptionPopup, out windows.modalTwoOptionPopup.rightButtonText);
-        });
-
-        static T Window<T>(Transform parent) where T : PopupWindow
-        {
-            var go = Child(parent, typeof(T).Name, false);
-            var window = go.AddComponent<RectTransform>();
-            var popup = go.AddComponent<T>();
-            popup.window = window;
-            popup.message = Child(go.transform, "Message").AddComponent<TextMeshProUGUI>();
-            return popup;
-        }
-
-        static Button MakeButton(Component window, out TextMeshProUGUI text)
-        {
-            var button = Child(window.transform, "Button").AddComponent<Button>();
-            text = Child(button.transform, "Text").AddComponent<TextMeshProUGUI>();
-            return button;
-        }
-
         static string Md5(string text) => Convert.ToHexString(MD5.HashData(Encoding.ASCII.GetBytes(text))).ToLowerInvariant();
 
         void Install(string path, string text)
