@@ -226,7 +226,6 @@ namespace Advent.Tests.Codebreaker
         [Fact]
         public void ExitGoesBackToTheLastHubAskingOnlyOnceAPieceWasPlaced()
         {
-            AccessControl.Initialize();
             SceneNavigator.GoToHomebase();
             StandIn.Step();
             SceneManager.LoadScene("Codebreaker");

@@ -28,7 +28,6 @@ namespace Advent.Tests.WhimsicalPuzzle
 
         protected PuzzleTest()
         {
-            Set(EventManager.instance, "eventManager", null);
             Templates.Games.Puzzle.GameStateMachine.DiscardSelectedGameType();
         }
 

@@ -34,7 +34,6 @@ namespace Advent.Tests.Core
         public void DesktopPassesTheFreemiumRule()
         {
             Device("Desktop");
-            AccessControl.Initialize();
             Assert.True(AccessControl.SceneTraversalFreemiumCheck("Day10Game"));
         }
 

@@ -166,7 +166,6 @@ namespace Advent.Tests.Mahjong
         [Fact]
         public void ClearingTheBoardSavesTheBestTimeAndShowsTheWinPanel()
         {
-            AccessControl.Initialize();
             SceneNavigator.GoToScene(SceneNavigator.mainScene.sceneName);
             StandIn.Step();
             SceneManager.LoadScene("Mahjong");
