@@ -379,8 +379,7 @@ namespace Advent.Tests.Builder
                     s.MobileSaveButton = new GameObject("MobileSave");
                     s.captureMask = new GameObject("Mask").AddComponent<SpriteMask>();
                 });
-                int shared = 0;
-                EventManager.instance.AddEventListener(BuilderShare.BUILDER_SHARED_EVENT, _ => shared++);
+                Make<Analytics.Analytics>();
                 StandIn.Step();
                 share.OpenShareCanvas();
                 StandIn.Frames(2);
@@ -403,7 +402,7 @@ namespace Advent.Tests.Builder
                 }
                 Assert.Equal("saveimage_objectbuilder.png", Path.GetFileName(path));
                 Assert.True(File.Exists(path));
-                Assert.Equal(1, shared);
+                Assert.Equal(1, DreamTeamMobile.GoogleAnalytics.Instance.Events.Count(e => e.name == "BuilderShared"));
                 share.CloseShareCanvas();
                 StandIn.Step();
                 Assert.False(share.ShareCanvas.activeSelf);

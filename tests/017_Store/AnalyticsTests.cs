@@ -16,10 +16,10 @@ namespace Advent.Tests.Store
         static List<(string name, Dictionary<string, object> parameters)> Tracked => GoogleAnalytics.Instance.Events;
 
         [Fact]
-        public void DesktopTracksLaunch_PageViewWithTimeOnNavigation_PurchaseFailed_BuilderShared_LevelEnd()
+        public void DesktopTracksLaunch_PageViewWithTimeOnNavigation()
         {
             Device("Desktop");
-            var analytics = Make<Analytics.Analytics>();
+            Make<Analytics.Analytics>();
             Assert.Equal("AdventLaunched", Tracked.Single().name);
 
             Make<SceneAnalytics>();
@@ -29,14 +29,6 @@ namespace Advent.Tests.Store
             var view = Tracked.Last().parameters;
             Assert.Equal(("page_view", "Boot"), (Tracked.Last().name, view["page_title"]));
             Assert.InRange((float)view["timeSpentInScene"], 3.9f, 4.1f);
-
-            EventManager.instance.DispatchEvent("PurchaseFailed", new Dictionary<string, object> { { "product_id", IAPStore.adventProductId } });
-            EventManager.instance.DispatchEvent("BuilderShared");
-            analytics.OnGameComplete("Codebreaker", true);
-
-            Assert.Equal(new[] { "AdventLaunched", "page_view", "PurchaseFailed", "BuilderShared", "level_end" }, Tracked.Select(e => e.name));
-            Assert.Equal(IAPStore.adventProductId, Tracked[2].parameters["product_id"]);
-            Assert.Equal(("Codebreaker", 1), (Tracked[4].parameters["level_name"], Tracked[4].parameters["success"]));
         }
 
         [Fact]

@@ -72,8 +72,9 @@ namespace Advent.Tests.Store
         }
 
         [Fact]
-        public void BuyingOnThePhoneIsUnpaidByDefault_FailureShownNothingUnlocked()
+        public void BuyingOnThePhoneIsUnpaidByDefault_FailureShownAndTrackedNothingUnlocked()
         {
+            Make<Analytics.Analytics>();
             MakeStore();
             var label = new GameObject("Label").AddComponent<TextMeshProUGUI>();
             var buy = Make<BuyAdventUnlockButton>(setup: b => { b.gameObject.AddComponent<Button>(); Set(b, "buttonLabel", label); });
@@ -89,6 +90,8 @@ namespace Advent.Tests.Store
             Assert.False(proceed.activeSelf || wait.activeSelf);
             Assert.False(AccessControl.FullCalendarExperienceUnlocked());
             Assert.False(iap.AdventIsPurchased);
+            var failed = DreamTeamMobile.GoogleAnalytics.Instance.Events.Single(e => e.name == "PurchaseFailed");
+            Assert.Equal(IAPStore.adventProductId, failed.parameters["product_id"]);
         }
 
         [Fact]

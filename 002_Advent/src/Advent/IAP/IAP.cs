@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Advent.API.Models.Args;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -165,6 +166,7 @@ namespace Advent.IAP
         void OnPurchaseFailed(string productId)
         {
             purchaseFlowStarted = false;
+            EventManager.instance.DispatchEvent(Analytics.AnalyticsEvents.PurchaseFailed, new Dictionary<string, object> { { "product_id", productId } });
             ShowPurchaseFailedView();
         }
 
