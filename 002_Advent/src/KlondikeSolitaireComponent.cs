@@ -1,6 +1,7 @@
 using Advent.Core;
 using System;
 using Advent;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -75,7 +76,7 @@ public class KlondikeSolitaireComponent : SolitaireComponent
 
     void LogWinAnalytics()
     {
-
+        Advent.Analytics.Analytics.instance.OnGameComplete("Klondike Solitaire", true, new Dictionary<string, object> { { "game_mode", GetCurrentSuitModeString() } });
     }
 
     string GetCurrentSuitModeString()

@@ -1,5 +1,6 @@
 using Advent.Core;
 using Advent;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using TMPro;
@@ -73,7 +74,7 @@ public class SpiderSolitaireComponent : SolitaireComponent
 
     void LogWinAnalytics()
     {
-
+        Advent.Analytics.Analytics.instance.OnGameComplete("Spider Solitaire", true, new Dictionary<string, object> { { "game_mode", GetCurrentSuitModeString() } });
     }
 
     string GetCurrentSuitModeString()

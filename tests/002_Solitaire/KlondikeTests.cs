@@ -53,8 +53,9 @@ namespace Advent.Tests.Solitaire
         }
 
         [Fact]
-        public void PlayUndoHintAndAutoCompleteToAWinThatSavesMovesAndTime()
+        public void PlayUndoHintAndAutoCompleteToAWinThatSavesMovesAndTimeAndIsReported()
         {
+            Make<Analytics.Analytics>();
             var k = Klondike();
             var g = k.game;
             Position(k, "?QH", "EMPTY", new[] { Run('C', 13), Run('D', 12), Run('S', 11), Run('H', 11) }, "KH", "?KS,QS", "KD");
@@ -84,6 +85,8 @@ namespace Advent.Tests.Solitaire
             Assert.Equal(g.Moves, PlayerPrefs.GetInt("Klondike_BestMoveCount"));
             Assert.True(PlayerPrefs.GetFloat("Klondike_BestTime") > 0);
             Assert.Contains("Score: " + g.Moves.ToString("0000"), k.gameWinScoreText.text);
+            var won = DreamTeamMobile.GoogleAnalytics.Instance.Events.Single(e => e.name == "level_end");
+            Assert.Equal(("Klondike Solitaire", 1, "Single Deal"), (won.parameters["level_name"], won.parameters["success"], won.parameters["game_mode"]));
             NoErrors();
         }
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using SolitaireEngine;
 using UnityEngine;
 using Xunit;
@@ -8,8 +9,9 @@ namespace Advent.Tests.Solitaire
     public class VictoryAndStatsTests : SolitaireTest
     {
         [Fact]
-        public void WinningSpiderShowsTheResultPlaysTheParticlesAndSavesBestTimeMovesAndTheWin()
+        public void WinningSpiderShowsTheResultPlaysTheParticlesSavesBestTimeMovesAndTheWinAndReportsIt()
         {
+            Make<Analytics.Analytics>();
             var particles = new GameObject("Sparks").AddComponent<ParticleSystem>();
             Make<games_particleSequencer>("Particles", p => p.ParticlesToPlay = new List<ParticleSystem> { particles });
             Make<VictoryAnimationController>("Victory");
@@ -26,6 +28,8 @@ namespace Advent.Tests.Solitaire
             Assert.True(s.gameResultPopup.activeSelf);
             Assert.Equal(s.game.Moves, PlayerPrefs.GetFloat("Spider0_BestMoveCount"));
             Assert.True(PlayerPrefs.HasKey("Spider0_BestTime"));
+            var won = DreamTeamMobile.GoogleAnalytics.Instance.Events.Single(e => e.name == "level_end");
+            Assert.Equal(("Spider Solitaire", 1, "One Suit"), (won.parameters["level_name"], won.parameters["success"], won.parameters["game_mode"]));
             NoErrors();
         }
     }
