@@ -113,5 +113,14 @@ namespace Advent.Core
         {
             PlayerPrefs.SetInt(OPENED_PRESENT_KEY_PREFIX + day, 1);
         }
+
+        public void resetCalendar()
+        {
+            for (int day = 1; day <= DateModelConfig.MAX_DAYS; day++)
+            {
+                PlayerPrefs.DeleteKey(VISITED_ACTIVITY_KEY_PREFIX + day);
+                PlayerPrefs.DeleteKey(OPENED_PRESENT_KEY_PREFIX + day);
+            }
+        }
     }
 }

@@ -65,6 +65,7 @@ namespace Advent.Core
             settingsMenu.GetComponent<SettingsMenu>()?.Init();
             settingsMenu.SetActive(false);
             EventManager.instance.AddEventListener("logout", Logout);
+            EventManager.instance.AddEventListener("ResetCalendarFlow", e => DateModel.instance.resetCalendar());
         }
 
         void Update()

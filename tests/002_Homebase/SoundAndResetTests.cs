@@ -39,12 +39,21 @@ namespace Advent.Tests.Homebase
         }
 
         [Fact]
-        public void ResetCalendarButtonStartsTheResetFlow()
+        public void ResetCalendarButtonInTheSettingsMenuClearsVisitedDaysAndOpenedPresents()
         {
-            var heard = 0;
-            EventManager.instance.AddEventListener("ResetCalendarFlow", e => { Assert.Null(e); heard++; });
-            Make<ResetFlowButton>("Reset Calendar").onResetCalendarClicked();
-            Assert.Equal(1, heard);
+            Make<SettingsManager>("SettingsManager", m =>
+            {
+                m.overlay = Child(m.transform, "Overlay");
+                m.mobileSettingsMenu = StandIn.Prefab("Mobile Settings", go => Child(go.transform, "Reset Calendar").AddComponent<ResetFlowButton>());
+            });
+            DateModel.instance.visitedActivity(1);
+            DateModel.instance.visitedActivity(3);
+            DateModel.instance.openedPresent(25);
+            NextVisit();
+
+            Object.FindObjectOfType<ResetFlowButton>(true).onResetCalendarClicked();
+            Assert.DoesNotContain(true, DateModel.instance.VisitedActivities);
+            Assert.False(DateModel.instance.HasPresentBeenOpened(25));
         }
     }
 }
