@@ -63,13 +63,16 @@ public class MainSceneScrollingCamera : ScrollingSceneCamera
                 //otherwise zoom out
                 foreach (GameObject g in ObjectsToHideOnZoom)
                 {
-                    // The upsell button is never re-shown here. It is hidden on desktop or once
-                    // the full calendar is unlocked, and otherwise left as it is.
+                    // The upsell button is shown again unless on desktop or once the full calendar
+                    // is unlocked; then it stays hidden.
                     if (g.name == "UpsellButton")
                     {
                         //Edge case In-App purchase
                         if (SystemInfo.deviceType == DeviceType.Desktop || AccessControl.FullCalendarExperienceUnlocked()) {
                             g.SetActive(false);
+                        }
+                        else {
+                            g.SetActive(true);
                         }
                     }
                     else

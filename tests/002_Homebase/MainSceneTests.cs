@@ -127,6 +127,19 @@ namespace Advent.Tests.Homebase
             Assert.Equal(0.48f, m.paralax.level1multiplier, 3);
         }
 
+        [Fact]
+        public void ZoomingOutOnALockedPhoneBringsTheUpsellButtonBack()
+        {
+            Sfx();
+            var m = BuildCamera();
+            StandIn.Step();
+            m.scroll.Zoom();
+            StandIn.Seconds(1.1f);
+            Assert.False(m.upsell.activeSelf);
+            m.scroll.Zoom();
+            Assert.True(m.menu.activeSelf && m.upsell.activeSelf);
+        }
+
         static DailyPromptCanvas Prompt() => Make<DailyPromptCanvas>("Daily Prompt", c =>
         {
             c.menuButton = Make<ExpandUI>("Menu Button");
