@@ -165,6 +165,10 @@ public class UpsellManager : MonoBehaviour, IActivatable
 
     private void DisplayInternetError()
     {
+        MobileCheckAgainFailure.SetActive(true);
+        CheckAgainMobileButton.interactable = true;
+        CheckAgainMobileButtonText.text = "Check my account";
+        activateModal.GetComponent<ActivatePage>().OnLoginError(new LoginErrorMessageEvent("Please check your internet connection and try again."));
     }
 
     public void CheckAgainMobile()

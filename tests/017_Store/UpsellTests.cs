@@ -90,6 +90,20 @@ namespace Advent.Tests.Store
         }
 
         [Fact]
+        public void CheckingTheAccountWithTheServerDownShowsTheFailureAndFreesTheButton()
+        {
+            MakeStore();
+            SignIn();
+            var upsell = OpenUpsell();
+            server.Dispose();
+
+            upsell.CheckAgainMobile();
+            Assert.True(StandIn.Until(() => { Thread.Sleep(1); return upsell.CheckAgainMobileButton.interactable; }, 2000));
+            Assert.Equal(("Check my account", true), (upsell.CheckAgainMobileButtonText.text, upsell.MobileCheckAgainFailure.activeSelf));
+            Assert.Contains("internet connection", Object.FindFirstObjectByType<ActivatePage>(FindObjectsInactive.Include).GetComponentInChildren<LoginUIErrorMessage>(true).GetComponentInChildren<TextMeshProUGUI>(true).text);
+        }
+
+        [Fact]
         public void UpsellForAnAnonymousPlayer_LearnMoreOpensTheLink_BuyingClosesIt_UnlockedScenesHaveNoButton()
         {
             StandInStore.appStore = AppStore.AppleAppStore;
