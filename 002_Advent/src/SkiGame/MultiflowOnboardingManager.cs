@@ -140,7 +140,13 @@ namespace SkiGame
 
         private void SetAllStepsInactive()
         {
-
+            foreach (OnboardingStep step in OnboardingSteps)
+            {
+                if (step != null)
+                {
+                    step.gameObject.SetActive(false);
+                }
+            }
         }   
     }
 
