@@ -65,6 +65,7 @@ namespace Advent.Core
 
         [HideInInspector]
         public bool ScrollingToAnimationActive = false;
+        private Coroutine scrollToRoutine;
 
         void Start()
         {
@@ -457,8 +458,8 @@ namespace Advent.Core
         // Scrolls to a position over a set amount of time.
         public void ScrollTo(Vector3 position, float timeInSeconds = 0.5f)
         {
-            StopCoroutine("scrollToOverTime");
-            StartCoroutine(scrollToOverTime(position, timeInSeconds));
+            if (scrollToRoutine != null) StopCoroutine(scrollToRoutine);
+            scrollToRoutine = StartCoroutine(scrollToOverTime(position, timeInSeconds));
         }
 
         IEnumerator scrollToOverTime(Vector3 position, float timeInSeconds)

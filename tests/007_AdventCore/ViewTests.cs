@@ -57,6 +57,18 @@ namespace Advent.Tests.Core
         }
 
         [Fact]
+        public void ASecondScrollDuringAScrollEndsAtTheSecondTarget() // ★ StopCoroutine by name left the first scroll running
+        {
+            var cam = MapCamera();
+            StandIn.Step();
+            cam.ScrollTo(new Vector3(9, 5, -10), 1f);
+            StandIn.Step();
+            cam.ScrollTo(new Vector3(-3, 2, -10), 0.2f);
+            StandIn.Seconds(1.2f);
+            Assert.Equal(new Vector3(-3, 2, -10), cam.transform.position);
+        }
+
+        [Fact]
         public void AReturnPositionOutsideTheMapIsHeldInsideIt()
         {
             var cam = MapCamera();
