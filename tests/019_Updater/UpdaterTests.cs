@@ -106,6 +106,7 @@ namespace Advent.Tests.Updater
         {
             op.nextSceneAfterUpdate = "LoginScreen";
             op.updateStatusText = Child(op.transform, "Status").AddComponent<TextMeshProUGUI>();
+            op.windowsBatchFileText = Resources.Load<TextAsset>("WindowsUpdateBatch");
             var s = op.windowsUpdateOperatorSettings;
             (s.serverFileListURL, s.serverDeadVersionListURL) = (server.Url + "fileList.txt", server.Url + "dead.json");
             (s.gameFullExe, s.patcherFullExe, s.buildOperatingSystem) = ("Advent", "Patcher/Patcher", OS.Linux);
@@ -184,6 +185,27 @@ namespace Advent.Tests.Updater
             Assert.True(Popups.modalPopup.window.gameObject.activeSelf);
             Assert.Equal("Restart", Popups.modalPopup.buttonText.text);
             Popups.modalPopup.button.onClick.Invoke(); // a Linux build's hand-over starts no process
+            Assert.True(StandIn.QuitRequested);
+        }
+
+        [Fact]
+        public void RestartOnWindowsWritesTheShippedBatchAndHandsItOverToCmd() // ★ no batch text was shipped
+        {
+            Install("Advent", "old game");
+            var fileList = "advent\tv0\nAdvent\t" + Md5("new game") + "\n";
+            server.Add("fileList.txt", fileList);
+            server.Add("Advent", "new game");
+            Run(s => (s.patcherFullExe, s.buildOperatingSystem) = ("update.bat", OS.Windows));
+            // Windows' cmd, found in the working directory: logs its arguments, answers the write check with 0 (no admin)
+            Install("cmd", "#!/bin/sh\necho \"$*\" >> cmd.log\necho 0\n");
+            File.SetUnixFileMode(Path.Combine(root, "cmd"), UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+
+            Popups.modalPopup.button.onClick.Invoke(); // Restart
+            var log = Path.Combine(root, "cmd.log");
+            Assert.True(SpinWait.SpinUntil(() => File.Exists(log) && File.ReadAllLines(log).Length == 2, 5000));
+
+            Assert.Equal(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "WindowsUpdateBatch.txt")), File.ReadAllText(Path.Combine(cache, "update.bat")));
+            Assert.Equal($"/c {cache}/update.bat {Environment.ProcessId} {cache} {root} {root}/Advent {Md5(fileList)} 9999", File.ReadAllLines(log)[1]);
             Assert.True(StandIn.QuitRequested);
         }
 
