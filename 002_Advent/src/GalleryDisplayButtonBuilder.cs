@@ -34,6 +34,7 @@ public class GalleryDisplayButtonBuilder : MonoBehaviour
         if (setValue)
         {
             PlayerPrefs.SetString(OnDisplayPlayerPrefKey, filename);
+            SnowflakeLineDrawer.grabTexture = null; // the hub reloads the picture of the flake now on display
         }
     }
 

@@ -22,11 +22,11 @@ namespace Advent.Tests.Builder
         List<GameObject> wedges;
         ConfirmModal modal;
 
-        SnowflakeLineDrawer Maker()
+        SnowflakeLineDrawer Maker(string flake = "Snowflake1")
         {
             MainCamera();
             Sfx();
-            PlayerPrefs.SetString("SnowflakeToEdit", "Snowflake1");
+            PlayerPrefs.SetString("SnowflakeToEdit", flake);
             var linePrefab = StandIn.Prefab("SnowflakeLine", g =>
             {
                 var proxy = new GameObject("Proxy");
@@ -128,9 +128,15 @@ namespace Advent.Tests.Builder
         public void GalleryPicksTheSnowflakeOnDisplayThatTheHubShowsAndOpensOneInTheMaker()
         {
             Device("Desktop");
+            foreach (var flake in new[] { "Snowflake1", "Snowflake2" }) // saved in the maker, flake 2 last
+            {
+                var drawer = Maker(flake);
+                Stroke(new Vector2(0, 1), new Vector2(1, 3));
+                drawer.SaveSnowflake();
+                StandIn.Reset();
+            }
+            var second = SnowflakeLineDrawer.grabTexture;
             MainCamera();
-            File.WriteAllText(Path.Combine(Application.persistentDataPath, "Snowflake1.json"), "{\"lines\":[{\"wedgeId\":0,\"lineWidth\":13.5,\"points\":[]}]}");
-            File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "Snowflake1.png"), new byte[] { 137, 80, 78, 71 });
             var edit = Tile("EditSnowflake1", new Vector2(2, 0));
             edit.AddComponent<GalleryEditObject>().objectToEdit = "Snowflake1";
             edit.AddComponent<SpriteRenderer>();
@@ -153,7 +159,6 @@ namespace Advent.Tests.Builder
             Assert.Equal("Snowflake1", PlayerPrefs.GetString("SnowflakeOnDisplay"));
             Assert.True(display.transform.Find("On").gameObject.activeSelf);
 
-            SnowflakeLineDrawer.grabTexture = null; // a fresh start: nothing captured this session
             var def = Sprite.Create(new Texture2D(500, 100), new Rect(0, 0, 500, 100), Vector2.zero);
             var hub = Make<SnowflakeHomebase>(setup: h =>
             {
@@ -163,9 +168,10 @@ namespace Advent.Tests.Builder
                 h.SnowflakeFilename = "Snowflake1";
             });
             Assert.NotSame(def, hub.Snowflake.GetComponent<SpriteRenderer>().sprite);
+            Assert.NotSame(second, hub.Snowflake.GetComponent<SpriteRenderer>().sprite.texture); // flake 1, on display
             var particles = new GameObject("Particles").AddComponent<ParticleSystemRenderer>();
             Make<SnowflakeMakerParticleSet>(setup: p => p.myParticles = particles);
-            Assert.Same(SnowflakeLineDrawer.grabTexture, particles.material.GetTexture("_MainTex"));
+            Assert.Same(hub.Snowflake.GetComponent<SpriteRenderer>().sprite.texture, particles.material.GetTexture("_MainTex"));
 
             Click(new Vector2(2, 0));
             Assert.Equal(1, opened);
