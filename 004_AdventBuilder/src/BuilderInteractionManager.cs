@@ -501,6 +501,8 @@ namespace Advent.Builder
         }
         public virtual void LoadButton()
         {
+            DisableEditModeIfActive(); // the edited item is replaced by the loaded one
+            builderManager.ClearDesign(savefile: false);
             builderManager.BuildFromFile();
         }
         public virtual void ClearButton()

@@ -284,9 +284,9 @@ namespace Advent.Builder
 
             if (showButtonOn)
             {
-                if (categoryToggleButtons.ContainsKey(category) && categoryToggleButtons[category] != null)
+                if (categoryToggleButtons.ContainsKey(category) && categoryToggleButtons[category] != null && categoryToggleButtons[category] != tb)
                 {
-                    // Turns off the category's previous button before recording the new one.
+                    // Turns off the category's previous button, if another, before recording the new one.
                     HelperChildren.GetChildren(categoryToggleButtons[category])[0].SetActive(false);
                 }
 

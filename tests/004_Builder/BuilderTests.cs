@@ -220,7 +220,8 @@ namespace Advent.Tests.Builder
             Assert.Empty(builder.CurrentActiveToggles);
             Assert.False(Tray("Lights1").transform.GetChild(0).gameObject.activeSelf);
             Press("Toppers1");
-            Press("Toppers1"); // select mode keeps it on, and another item replaces it
+            Press("Toppers1"); // select mode keeps it on, marker too, and another item replaces it
+            Assert.True(Tray("Toppers1").transform.GetChild(0).gameObject.activeSelf);
             Press("Toppers0");
             Assert.Equal("Toppers0", builder.CurrentActiveToggles.Single().Key.PrefabName);
             im.ChangeTray("Toppers");
@@ -233,6 +234,8 @@ namespace Advent.Tests.Builder
             im.FlipModify(false);
             im.SaveButton();
             Assert.False(BuilderInteractionManager.isDirty);
+            im.LoadButton(); // shows the saved design, not a second copy on top
+            Assert.True(builder.CurrentActivePlaceables.Count == 1 && !im.EditModePanel.activeSelf);
             PlayerPrefs.SetString("ObjectOnDisplay", "TreeDesign1"); // shown elsewhere by a display builder
             var display = Manager<BuilderManager, BuilderPlaceableHandler, BuilderToggleHandler>(Info("Other"), b => Set(b, "DisplayMode", true));
             StandIn.Step();
