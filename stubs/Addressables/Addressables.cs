@@ -1,5 +1,5 @@
 // Stand-in for Unity Addressables: no asset bundles; a load answers on the next frame with a blank placeholder of the
-// asked art type (nothing for other types).
+// asked art type, named after the last part of the key (nothing for other types).
 using System;
 using UnityEngine.ResourceManagement.AsyncOperations;
 
@@ -21,7 +21,7 @@ namespace UnityEngine.AddressableAssets
             var name = key is AssetReference r ? r.AssetGUID : key?.ToString() ?? "";
             var handle = new AsyncOperationHandle<T>(new AsyncOperationHandle<T>.Op());
             object asset = Resources.artTypes.Contains(typeof(T)) ? Activator.CreateInstance(typeof(T), true) : null;
-            if (asset is Object o) o.name = name;
+            if (asset is Object o) o.name = System.IO.Path.GetFileName(name);
             StandIn.Context.Post(_ => handle.op.Finish(asset == null ? default : (T)asset), null);
             return handle;
         }

@@ -134,7 +134,6 @@ namespace Advent.Tests.Builder
             book.OpenAddressable("Recipes/Gingerbread");
             StandIn.Frames(2);
             Assert.True(book.mobileUI.activeSelf && book.overlay.activeSelf && !book.desktopUI.activeSelf);
-            book.imageToShare.name = "Gingerbread";
             book.ShareImage();
             Assert.Equal(Path.Combine(Application.temporaryCachePath, "Gingerbread.png"), NativeShare.Shared.Single().Files.Single());
             Assert.Contains("recipe", NativeShare.Shared[0].Text);
