@@ -49,6 +49,21 @@ namespace Advent.Tests.WhimsicalPuzzle
         }
 
         [Fact]
+        public void TheSelectPopupReopenedAfterAWinListsEachPuzzleOnce()
+        {
+            StartScene("Forest", "Lake");
+            Game.GameSelect();
+            StandIn.Step();
+            SelectPopup.GetComponentsInChildren<Button>()[1].onClick.Invoke();
+            Drag(Piece("A"), new Vector3(100, 100));
+            Drag(Piece("B"), new Vector3(200, 100));
+
+            EndPopup.OnSelectPuzzleClicked();
+            StandIn.Step();
+            Assert.Equal(2, SelectPopup.GetComponentsInChildren<Button>().Length);
+        }
+
+        [Fact]
         public void FlashHintFadesTheGuideImageInAndHidesItAgain()
         {
             StartScene("Forest");

@@ -29,12 +29,12 @@ namespace Templates.Games.Puzzle
 
         public virtual void OnGameTypeSelected(GameTypeAssetsDTO gameType)
         {
-            // The callback runs before the buttons are destroyed, so a reopened popup builds a
-            // fresh set in GenerateGameTypes.
+            // The callback may already hide the popup, so inactive buttons are found too and a
+            // reopened popup builds a fresh set in GenerateGameTypes.
             _dto?.OnGameTypeSelected?.Invoke(gameType);
 
             // Every Button under the container is destroyed, not only the generated ones.
-            var btns = _gameTypesContainer.GetComponentsInChildren<UnityEngine.UI.Button>();
+            var btns = _gameTypesContainer.GetComponentsInChildren<UnityEngine.UI.Button>(true);
             foreach (var btn in btns)
             {
                 GameObject.Destroy(btn.gameObject);
