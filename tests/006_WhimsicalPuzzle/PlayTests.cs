@@ -1,5 +1,6 @@
 using Advent.Core;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using WhimsicalPuzzle;
 using Xunit;
 
@@ -123,6 +124,23 @@ namespace Advent.Tests.WhimsicalPuzzle
             Assert.True(EndPopup.gameObject.activeSelf);
             Assert.Equal("Time: 00:02 | Best Time: 00:02", EndText);
             Assert.Equal(2, PlayerPrefs.GetInt("Whimsy_Forest"));
+        }
+
+        [Fact]
+        public void PlayAgainAfterAWinStartsAnUnzoomedBoard()
+        {
+            StartScene("Forest");
+            Make<EventSystem>();
+            var zoom = Make<ZoomController>(setup: z => z._boardContainer = BoardContainer);
+            StandIn.Step();
+            zoom.ZoomIn();
+            Drag(Piece("A"), new Vector3(100, 100));
+            Drag(Piece("B"), new Vector3(200, 100));
+            StandIn.Seconds(1f);                    // the win zoom is under way
+
+            EndPopup.OnPlayAgainClicked();
+            StandIn.Seconds(2f);
+            Assert.Equal((1f, 1f), (BoardContainer.localScale.x, zoom.currentZoom));
         }
     }
 }

@@ -33,6 +33,7 @@ namespace WhimsicalPuzzle
         {
             // Panning is turned off while a piece is dragged so that moving a piece does not also
             // move the board.
+            EventManager.instance.AddEventListener(TemplatePuzzleEvents.PlayStateStarted, OnGameStarted);
             EventManager.instance.AddEventListener(TemplatePuzzleEvents.PlayStateEnded, OnGameEnded);
             EventManager.instance.AddEventListener(TemplatePuzzleEvents.PuzzlePieceDragStarted, OnDragStarted);
             EventManager.instance.AddEventListener(TemplatePuzzleEvents.PuzzlePieceDragEnded, OnDragEnded);
@@ -78,6 +79,15 @@ namespace WhimsicalPuzzle
         private void OnDragStarted(object e)
         {
             _canPan = false;
+        }
+
+        private void OnGameStarted(object e)
+        {
+            // A new round (Play again) ends the win animation and starts unzoomed, with panning on.
+            _boardContainer.DOKill(true);
+            currentZoom = 1f;
+            _boardContainer.localScale = Vector3.one;
+            _canPan = true;
         }
 
         private void OnGameEnded(object e)
