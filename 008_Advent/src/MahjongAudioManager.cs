@@ -18,6 +18,7 @@ public class MahjongAudioManager : MonoBehaviour
 
     public void PlayWinSound()
     {
+        MusicPlayer.instance.sfxPlayer.PlayOneShot(win);
     }
 
     public void PlayOnboardSelect()

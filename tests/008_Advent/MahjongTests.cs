@@ -27,7 +27,7 @@ namespace Advent.Tests.Mahjong
             Make<Camera>("Main Camera", c => { c.tag = "MainCamera"; c.orthographicSize = 12f; c.transform.position = new Vector3(8, 10, 6); c.transform.rotation = Quaternion.Euler(90, 0, 0); });
             Make<SFXPlayer>("SFX Player", s => { Set(s, "sfxSource", s.gameObject.AddComponent<AudioSource>()); Set(s, "interruptableSFXPrefab", StandIn.Prefab("Source", g => g.AddComponent<AudioSource>())); });
             Make<MusicPlayer>("Music Player", m => m.musicSource = m.gameObject.AddComponent<AudioSource>());
-            Make<MahjongAudioManager>("Audio", a => { Set(a, "clipSelect", Clip("select")); Set(a, "clipMatch", Clip("match")); Set(a, "clipIncorrect", Clip("mismatch")); });
+            Make<MahjongAudioManager>("Audio", a => { Set(a, "clipSelect", Clip("select")); Set(a, "clipMatch", Clip("match")); Set(a, "clipIncorrect", Clip("mismatch")); Set(a, "win", Clip("win")); });
             win = EndPanel("Win");
             lose = EndPanel("Lose");
             selection = Make<GameboardSelectionPanel>("Boards", p =>
@@ -361,6 +361,17 @@ namespace Advent.Tests.Mahjong
         }
 
         // ---------------------------------------------------------------- mended slips
+
+        [Fact]
+        public void WinningABoardPlaysTheWinSound()
+        {
+            Scene(1);
+            Leave((0, 0, 0, MahjongTileType.tile3), (13, 0, 0, MahjongTileType.tile3));
+
+            Click(At(0, 0, 0));
+            Click(At(13, 0, 0));
+            Assert.Contains("win", StandIn.PlayedAudio);
+        }
 
         [Fact]
         public void ASlowerWinKeepsTheSavedBestTime()
