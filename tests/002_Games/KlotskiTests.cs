@@ -58,7 +58,7 @@ namespace Advent.Tests.Games
         {
             EventManager.instance.AddEventListener("VictoryAnimationTriggered", e => victories.Add("won"));
             Sfx();
-            Stats = Make<Stats>(setup: s => s.MoveCounter = Text("Moves"));
+            Stats = Make<Stats>(setup: s => { s.MoveCounter = Text("Moves"); s.TimeCounter = Text("Time"); });
             Board = MakeBoard();
             Sparkles = new GameObject("Sparkles").AddComponent<Animator>();
             Game = Make<GameManager>(setup: g => { g.GameStats = Stats; g.animator = Sparkles; g.WinSfx = Clip("win"); g.SlideSfx = Clip("slide"); });
@@ -172,6 +172,23 @@ namespace Advent.Tests.Games
             Drag(BlockAt(4, 2), 0, -2);
             Drag(BlockAt(0, 3), 10, 0);
             Assert.Equal(2, Progress().levelTotalMoves["Level01"]);
+        }
+
+        [Fact]
+        public void TheClockRunsDuringPlayAndAResumedLevelGoesOnFromItsSavedTime()
+        {
+            Build();
+            UI.SelectLevel("Level01");
+            StandIn.Seconds(65f);
+            Assert.Equal("01:05", Stats.TimeCounter.text);
+            Drag(BlockAt(4, 2), 0, 2);              // the move saves the unfinished level
+
+            StandIn.Reset();                        // the scene is left and opened again
+            Build();
+            Assert.InRange(JsonUtility.FromJson<BlockDataWrapper>(File.ReadAllText(Path.Combine(SaveDir, "TempSave.fun"))).elapsedTime, 65f, 65.1f);
+            UI.ResumeLevel();
+            StandIn.Seconds(10f);
+            Assert.Equal("01:15", Stats.TimeCounter.text);
         }
 
         [Fact]

@@ -94,6 +94,11 @@ namespace Advent.Games.Klotski
 
         void Update()
         {
+            if (isRunning)
+            {
+                elapsedTime = Time.time - startTime;
+                UpdateTimeCounter(elapsedTime);
+            }
         }
 
         public void ResetStats()
@@ -115,10 +120,15 @@ namespace Advent.Games.Klotski
 
         public void StartTimer()
         {
+            // Counts on from the current elapsed time: zero after ResetStats, the saved time
+            // after SetTime.
+            startTime = Time.time - elapsedTime;
+            isRunning = true;
         }
 
         public void StopTimer()
         {
+            isRunning = false;
         }
     }
 }
