@@ -287,6 +287,19 @@ namespace Advent.Tests.Games
         }
 
         [Fact]
+        public void SlipTheFirstClickOnTheNextPuzzleAfterAWinCounts()
+        {
+            Play(0);
+            Input.SetKey(KeyCode.Mouse0, true);
+            FillSolution(Puzzles[0]);
+            Release();
+
+            Game.NextPuzzle();
+            Click(2, 0);
+            Assert.Equal(NonogramCell.CellState.Filled, Cell(2, 0).State);
+        }
+
+        [Fact]
         public void SlipAHintWithNoneLeftCostsNoStar()
         {
             Set(Game, "maxHints", 0);

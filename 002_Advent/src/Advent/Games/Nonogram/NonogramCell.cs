@@ -53,9 +53,10 @@ namespace Advent.Games.Nonogram
             X = x;
             Y = y;
             State = CellState.Empty;
-            // Setting up any cell clears the grid-wide solved flag, which lets a new puzzle take
-            // input again.
+            // Setting up any cell clears the grid-wide solved and penalty flags, which lets a new
+            // puzzle take input again.
             puzzleSolved = false;
+            penaltyActive = false;
             UpdateVisuals();
             SetupSequences();
         }
