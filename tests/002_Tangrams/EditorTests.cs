@@ -118,6 +118,20 @@ namespace Advent.Tests.Tangrams
         }
 
         [Fact]
+        public void ASecondDuplicateOfALevelOpensAndSavesItsOwnCopy()
+        {
+            BuildEditor();
+            Top.Duplicate();
+            Top.NextLevel();                        // round to the first level again
+            Top.Duplicate();
+            Assert.Equal("6/6", Top.levelCount.text);
+
+            Top.inputField.text = "Diamond 3";
+            Top.SaveLevel();
+            Assert.Equal(new[] { "Diamond(Copy)", "Diamond 3" }, Levels.levels.Skip(4).Select(l => l.name));
+        }
+
+        [Fact]
         public void DeletingTheOnlyLevelLeavesAnEmptyEditorReadyForANewOne()
         {
             Levels.levels.RemoveRange(1, 3);

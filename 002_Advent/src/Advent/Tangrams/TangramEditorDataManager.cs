@@ -100,7 +100,7 @@ namespace Advent.Tangrams {
         }
 
         public int GetLevelIndex(TangramLevel levelData) {
-            return GetLevelIndex(levelData.name);
+            return tangramLevels.levels.IndexOf(levelData);
         }
 
         public int GetLevelIndex(string name) {

@@ -89,8 +89,7 @@ namespace Advent.Tangrams {
             SaveCurrentLevel();
 
             if(editorDataManager.CreateNewPuzzle(out TangramLevel newLevel)) {
-                // The index is found by name lookup, which returns the first level with that name,
-                // so duplicate names can resolve to an earlier level.
+                // The index is found by reference, so a level sharing its name is never taken for it.
                 currentLevelIndex = editorDataManager.GetLevelIndex(newLevel);
                 editorDataManager.LoadPuzzle(newLevel);
                 UpdateLevelDisplay();
