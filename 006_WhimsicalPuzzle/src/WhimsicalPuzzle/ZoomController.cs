@@ -83,11 +83,10 @@ namespace WhimsicalPuzzle
 
         private void OnGameStarted(object e)
         {
-            // A new round (Play again) ends the win animation and starts unzoomed, with panning on.
+            // A new round (Play again) ends the win animation and starts unzoomed.
             _boardContainer.DOKill(true);
             currentZoom = 1f;
             _boardContainer.localScale = Vector3.one;
-            _canPan = true;
         }
 
         private void OnGameEnded(object e)
