@@ -7,8 +7,8 @@ namespace Advent.Games.Codebreaker
 {
     public class CodebreakerSlot : MonoBehaviour
     {
-        static Color currentSlotColor = new Color(231, 229, 221);
-        Color inactiveColor = new Color(220, 218, 198);
+        static Color currentSlotColor = new Color32(231, 229, 221, 255);
+        Color inactiveColor = new Color32(220, 218, 198, 255);
 
         [SerializeField] Image slotImage;
 
