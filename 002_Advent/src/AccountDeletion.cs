@@ -49,6 +49,9 @@ public class AccountDeletion : MonoBehaviour
 
     private void OnDeleteButtonClicked()
     {
+        deleteButton.interactable = false;
+        cancelButton.interactable = false;
+        emailField.interactable = false;
         SendAccountDeletionRequest();
     }
 
