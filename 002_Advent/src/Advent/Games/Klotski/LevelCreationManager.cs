@@ -237,10 +237,14 @@ namespace Advent.Games.Klotski
         {
             blockList.Clear();
             // Every child of BlockParent must carry a BlockController, or GetComponent returns
-            // null and the next line throws.
+            // null and GetGridLocation throws.
             foreach (Transform t in BoardManager.instance.BlockParent)
             {
                 var block = t.GetComponent<BlockController>();
+                if (DroppingBlock != null && block == DroppingBlock)
+                {
+                    continue;
+                }
                 var gridCoords = block.GetGridLocation();
 
                 BlockData blockData = new BlockData
