@@ -483,6 +483,9 @@ namespace Advent.Games.Nonogram {
 
             foreach (NonogramCell cell in cells) {
                 cell?.Reset();
+            }
+
+            foreach (NonogramCell cell in cells) {
                 // Runs even when the element is null, and recolours clues for every cell, so each
                 // row and column is revisited several times.
                 ValidateRowsAndCols(cell);
