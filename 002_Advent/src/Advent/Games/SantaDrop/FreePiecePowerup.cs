@@ -20,6 +20,12 @@ namespace Advent.Games.SantaDrop
             PieceDropper.onPieceDropped += OnPieceDropped;
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            PieceDropper.onPieceDropped -= OnPieceDropped;
+        }
+
         private void Update()
         {
             if (isUsable && !isActive)

@@ -125,7 +125,7 @@ namespace Advent.Games.SantaDrop
             myImage.fillAmount = 0;
         }
 
-        private void OnDestroy()
+        protected virtual void OnDestroy()
         {
             GameManager.OnNewGame -= OnNewGame;
             GameManager.OnPieceCombination -= OnPieceCombination;
