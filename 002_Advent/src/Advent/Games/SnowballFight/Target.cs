@@ -119,7 +119,9 @@ public abstract class Target : MonoBehaviour
         collider.enabled = false;
         
         // Runs the callback before releasing the location.
-        LogicLoopFinished?.Invoke();
+        Action finished = LogicLoopFinished;
+        LogicLoopFinished = null;
+        finished?.Invoke();
 
         location?.Release();
     }
