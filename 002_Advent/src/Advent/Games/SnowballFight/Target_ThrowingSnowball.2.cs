@@ -145,14 +145,18 @@ public class Target_ThrowingSnowball : Target
     }
 
     /// <summary>
-    /// A frozen or hidden target throws nothing, and then the loop releases the location with no
-    /// hide step.
+    /// A frozen or hidden target throws nothing; a frozen target still shown hides as usual, and
+    /// then the loop releases the location.
     /// </summary>
     protected IEnumerator ThrowSnowball()
     {
         // Guard if current caught is throwing frozen
         if (SnowballFightManager.Instance.IsThrowingFrozen || isHidden)
         {
+            if (!isHidden)
+            {
+                yield return StartCoroutine(Hide());
+            }
             yield break;
         }
         
