@@ -6,6 +6,7 @@ namespace UnityEngine
         Vector3[] positions = new Vector3[0];
         public bool loop;
         public bool useWorldSpace = true;
+        public float startWidth = 1f, endWidth = 1f;
         public int positionCount
         {
             get => positions.Length;

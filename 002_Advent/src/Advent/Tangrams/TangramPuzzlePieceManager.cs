@@ -139,6 +139,8 @@ namespace Advent.Tangrams
 
             lineDisplay.enabled = true;
             lineDisplay.useWorldSpace = false;
+            lineDisplay.startWidth = holeLineWidth;
+            lineDisplay.endWidth = holeLineWidth;
             lineDisplay.loop = true;
             Material baseLineMaterial = holeLineMaterial ? holeLineMaterial : (puzzleLineRenderer ? puzzleLineRenderer.sharedMaterial : null);
             if (baseLineMaterial)
