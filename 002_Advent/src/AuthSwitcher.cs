@@ -8,7 +8,7 @@ public class AuthSwitcher : MonoBehaviour
     
     public void Start()
     {
-        if (authDropdown != null)
+        if (authDropdown == null)
         {
             gameObject.SetActive(false);
         }
