@@ -165,6 +165,7 @@ namespace Chess.Game {
         }
 
         private void OnMoveMade(Move move) {
+            CancelCurrentSearch();
             ClearHintArrow();
         }
 
