@@ -41,7 +41,7 @@ public class DeepLinkHandler : MonoBehaviour
 
     private void OnDeepLinkActivated(string url)
     {
-        Debug.Log("[DeepLinkHandler] Deep link: " + url);
+        Debug.Log("[DeepLinkHandler] Deep link: " + url.Split('?')[0]);
         LastDeepLink = url;
 
         try
