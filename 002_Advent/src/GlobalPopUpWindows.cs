@@ -66,9 +66,9 @@ public class GlobalPopUpWindows : MonoBehaviour
 
     private void Awake()
     {
-        // If an instance is already cached, this copy is destroyed. Otherwise it survives scene
+        // If another instance is already cached, this copy is destroyed. Otherwise it survives scene
         // loads only when it is the sole one in the scene.
-        if (popUpWindows == null)
+        if (popUpWindows == null || popUpWindows == this)
         {
             if (FindObjectsOfType<GlobalPopUpWindows>().Length != 1)
             {
