@@ -208,14 +208,23 @@ public class HelicopterEditorDataManager : MonoBehaviour
 
     public void NextSet()
     {
-        // Wraps forward, e.g. with 3 sets index 2 becomes 0; with zero sets the modulo divides by
-        // zero.
+        if (GetCurrentLevelSet() == null)
+        {
+            return;
+        }
+
+        // Wraps forward, e.g. with 3 sets index 2 becomes 0.
         CurrentLevelSet = (CurrentLevelSet + 1) % fileLevelData.sets.Count;
         SelectedLevelSetChanged();
     }
 
     public void PrevSet()
     {
+        if (GetCurrentLevelSet() == null)
+        {
+            return;
+        }
+
         // Adding Count before subtracting keeps the value non-negative, e.g. 0 with 3 sets gives
         // (0+3-1)%3 = 2.
         CurrentLevelSet = (CurrentLevelSet + fileLevelData.sets.Count - 1) % fileLevelData.sets.Count;
@@ -228,6 +237,11 @@ public class HelicopterEditorDataManager : MonoBehaviour
     public void ClearCurrentSet()
     {
         LevelDataManager.LevelSet currentLevelSet = GetCurrentLevelSet();
+        if (currentLevelSet == null)
+        {
+            return;
+        }
+
         currentLevelSet.levelObjectNotations.Clear();
 
         SelectedLevelSetChanged();
@@ -236,6 +250,11 @@ public class HelicopterEditorDataManager : MonoBehaviour
 
     public void DeleteCurrentSet()
     {
+        if (GetCurrentLevelSet() == null)
+        {
+            return;
+        }
+
         fileLevelData.sets.RemoveAt(CurrentLevelSet);
         // Steps back to the previous set; from index 0 this goes to -1 and the getter clamps it
         // back to 0 when sets remain.
@@ -248,6 +267,11 @@ public class HelicopterEditorDataManager : MonoBehaviour
     public void ToggleCurrentSetAsStageOnly()
     {
         LevelDataManager.LevelSet currentLevelSet = GetCurrentLevelSet();
+        if (currentLevelSet == null)
+        {
+            return;
+        }
+
         currentLevelSet.stageOnly = !currentLevelSet.stageOnly;
 
         LevelSetModified();
