@@ -56,8 +56,8 @@ public abstract class LoginPage : MonoBehaviour
 
     public virtual void OnLoginError(LoginErrorMessageEvent e)
     {
-        if (generalError == null) return;
-        generalError.SetMessageAndDisplay(e.message);
+        if (generalError != null)
+            generalError.SetMessageAndDisplay(e.message);
         // Fields are re-enabled so the user can retry after an error.
         ToggleFields(true);
     }
