@@ -164,12 +164,11 @@ namespace OtterGame
         {
             Vector3 originPos = transform.position;
             Vector3 stagnantPos = new Vector3(mouseDifference.x, mouseDifference.y, 0);
-            Vector3 stagnantPosScaled = stagnantPos * lineScalar;
 
             // Line length grows with drag distance times lineScalar, with the distance capped at
             // maxLineLength.
             float clampedMagnitude = Mathf.Min(mouseDifference.magnitude, maxLineLength);
-            Vector3 dragPos = stagnantPosScaled * clampedMagnitude;
+            Vector3 dragPos = stagnantPos.normalized * (clampedMagnitude * lineScalar);
             tl.RenderLine(originPos + trajectoryLineOffset, originPos - dragPos + trajectoryLineOffset);
         }
 
