@@ -49,8 +49,8 @@ public class RegisterPage : LoginPage
         }
         else
         {
-            if (generalError == null) return;
-            generalError.SetMessageAndDisplay(e.message);
+            if (generalError != null)
+                generalError.SetMessageAndDisplay(e.message);
         }
         
         ToggleFields(true);
