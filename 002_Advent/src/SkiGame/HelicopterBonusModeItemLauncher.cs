@@ -42,11 +42,11 @@ namespace SkiGame
         public int superBonusItemCounter = 0;
         public int superBonusItemCollectionThreshold = 5;
 
-        // Start is called before the first frame update
-        void Start()
+        // OnEnable is called each time the component becomes enabled
+        void OnEnable()
         {
-            // Subscribed in Start but removed in OnDisable, so after one disable and re-enable the
-            // launcher no longer hears these events.
+            // Subscribed in OnEnable and removed in OnDisable, so the launcher hears these events
+            // whenever it is enabled.
             LevelObject.ReturnedToPool += LevelObjectReturnedToPool;
             BonusItem.OnBonusItemCollectedEvent += OnBonusItemCollected;
         }
