@@ -15,9 +15,9 @@ namespace SkiGame
 
         public void Update()
         {
-            // The offset goes through the head's inverse transform so it is applied in world units
+            // The offset is added directly so it is applied in world units
             // regardless of the head's scale.
-            animator.transform.position = pilotHead.position + pilotHead.InverseTransformVector(speechBubblePositionOffset);
+            animator.transform.position = pilotHead.position + speechBubblePositionOffset;
             // Rotation is reset each frame so the bubble stays upright while the pilot spins.
             animator.transform.rotation = Quaternion.identity;
         }
