@@ -266,7 +266,7 @@ namespace SkiGame
         /// </summary>
         public void MoveFallByGravity()
         {
-            velocity += gravity * Time.deltaTime;
+            velocity += (IsWearingSantaHat ? superGravity : gravity) * Time.deltaTime;
             MoveByPhysics();
         }
 
