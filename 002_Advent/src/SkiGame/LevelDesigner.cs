@@ -191,7 +191,7 @@ namespace SkiGame
             }
 
             //Set ordering to be shuffled
-            if(stageData.shuffle.Count > 2 && ShuffleArrayValid(stageData))
+            if(stageData.shuffle.Count >= 2 && ShuffleArrayValid(stageData))
             {
                 int[] shuffleOrder = new int[stageData.shuffle.Count];
 
