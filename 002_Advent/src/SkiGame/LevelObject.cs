@@ -18,6 +18,8 @@ namespace SkiGame
         /// </summary>
         public bool insidePool;
 
+        private bool collidersTemporarilyDisabled;
+
         public static Action<LevelObject> ReturnedToPool;
 
         protected abstract void HandlePlayerTriggerCollision(Collider2D collision, Player player);
@@ -58,7 +60,9 @@ namespace SkiGame
         IEnumerator pr()
         {
             DisableColliders();
+            collidersTemporarilyDisabled = true;
             yield return PausableWaitForSeconds.Wait(3);
+            collidersTemporarilyDisabled = false;
             EnableColliders();
         }
 
@@ -114,6 +118,11 @@ namespace SkiGame
         public virtual void ReturnToPool()
         {
             if (insidePool) return;
+            if (collidersTemporarilyDisabled)
+            {
+                collidersTemporarilyDisabled = false;
+                EnableColliders();
+            }
             ResetPoolableObject();
             pool.ReturnToPool(this);
             transform.parent = pool.storageTransform;
