@@ -320,7 +320,7 @@ public class SolitaireComponent : MonoBehaviour
         {
             // Each stack gets a placeholder sprite so that empty stacks still show a target slot
             // and have a position to lay out.
-            GameObject placeholder = _createCardGameObject(new SolitaireEngine.Card(), "placeholder", spriteIndices[53]);
+            GameObject placeholder = _createCardGameObject(new SolitaireEngine.Card(), "placeholder", 53);
             stack.gameObject = placeholder;
             SpriteRenderer sr = ((GameObject)stack.gameObject).GetComponent<SpriteRenderer>();
             sr.color = placeholderColor;
