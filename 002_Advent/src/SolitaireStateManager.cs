@@ -19,13 +19,13 @@ public class SolitaireStateManager : MonoBehaviour
 
     public void LoadBoardStateFromText(string text)
     {
-        string[] lines = text.Split('\n');
+        string[] lines = text.Split(new char[] { '\r', '\n' });
         LoadBoardStateFromTextLines(lines);
     }
 
     public void LoadBoardStateFromText(TextAsset textAsset)
     {
-        string[] lines = textAsset.text.Split('\n');
+        string[] lines = textAsset.text.Split(new char[] { '\r', '\n' });
         LoadBoardStateFromTextLines(lines);
     }
 
