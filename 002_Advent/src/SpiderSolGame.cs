@@ -149,9 +149,9 @@ public class SpiderSolGame : SolGame_spider
             // Otherwise we reset.
             if (spiderStacks.Count > 0)
             {
-                // A different card starts at the first target; the same card continues from the
-                // saved index.
-                if (spiderLastCardClicked != stack[cardIndex])
+                // A different card, or a saved index past the rebuilt list, starts at the first
+                // target; the same card continues from the saved index.
+                if (spiderLastCardClicked != stack[cardIndex] || spiderTapMoveIndex >= spiderStacks.Count)
                 {
                     spiderTapMoveIndex = 0;
                 }
