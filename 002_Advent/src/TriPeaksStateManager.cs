@@ -23,7 +23,7 @@ public class TriPeaksStateManager : MonoBehaviour
 
     public void LoadBoardStateFromText(string text)
     {
-        string[] lines = text.Split('\n');
+        string[] lines = text.Replace("\r", "").Split('\n');
         LoadBoardStateFromTextLines(lines);
     }
 
