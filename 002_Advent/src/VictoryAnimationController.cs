@@ -37,12 +37,22 @@ public class VictoryAnimationController : MonoBehaviour
     {
         if(cg != null){
             cg.gameObject.SetActive(true);
-            // Starts fully transparent; nothing here raises the alpha.
+            // Starts fully transparent, then fades in over fadeDuration.
             cg.alpha = 0;
 
             if(waitTime > 0){
                 yield return new WaitForSeconds(waitTime);
             }
+
+            if(fadeDuration > 0){
+                float elapsed = 0;
+                while(elapsed < fadeDuration){
+                    elapsed += Time.deltaTime;
+                    cg.alpha = Mathf.Clamp01(elapsed / fadeDuration);
+                    yield return null;
+                }
+            }
+            cg.alpha = 1;
         }
         else 
         {
