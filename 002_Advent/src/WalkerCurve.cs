@@ -90,7 +90,8 @@ public class WalkerCurve : MonoBehaviour
         float frameSetting = 1f / frameRate;
         if (LockstepMode)
         {
-           OverrideLockstepSpriteRenderer.RegisterSpriteChangeCallback((x) => { TweenExtensions.ManualUpdate(walkSequence, frameSetting, 1f / 12f); });
+           SpriteRenderer lockstepRenderer = OverrideLockstepSpriteRenderer != null ? OverrideLockstepSpriteRenderer : myRenderer;
+           lockstepRenderer.RegisterSpriteChangeCallback((x) => { TweenExtensions.ManualUpdate(walkSequence, frameSetting, 1f / 12f); });
         }
 
     }
