@@ -38,7 +38,7 @@ public class WalkerSnowball : MonoBehaviour
         {
             Debug.Log("Walker needs an Animator component to work properly. " + gameObject.name);
         }
-        pausePos = transform.position;
+        pausePos = transform.localPosition;
 
         if (!usesContinuty && numberOfWalkerStates > 1)
         {
