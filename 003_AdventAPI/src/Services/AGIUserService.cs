@@ -156,8 +156,12 @@ namespace Advent.API.Services
         // Sets the OAuth token used for authentication.
         public void SetOAuthToken(string token)
         {
-            // Only this field is set; the PlayerPrefs copy saved at login is separate and is not
-            // read here.
+            // A new token clears the stored user ID so user info is fetched again; the PlayerPrefs
+            // copy saved at login is separate and is not read here.
+            if (token != oAuthToken)
+            {
+                janusUserID = 0;
+            }
             oAuthToken = token;
         }
 
