@@ -150,12 +150,12 @@ namespace Advent.Builder
         }
 
         /// <summary>
-        /// An unknown location yields -1 and just closes. throwEvent is not passed on, so this
-        /// always raises the event.
+        /// An unknown location yields -1 and just closes. throwEvent is passed on to the index
+        /// overload.
         /// </summary>
         public void SetValue(string location, bool throwEvent = true)
         {
-            SetValue(dropdownElements.FindIndex(e => e.Location == location));
+            SetValue(dropdownElements.FindIndex(e => e.Location == location), throwEvent);
         }
     }
 
