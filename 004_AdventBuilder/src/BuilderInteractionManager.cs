@@ -332,16 +332,17 @@ namespace Advent.Builder
         private bool PlaceableSpriteAlphaTestSuccessful(RaycastHit2D hit, SpriteRenderer spriteRenderer, float threshold = 0.01f)
         {
             // Convert hit point to local coordinates
-            Vector2 spriteCenter = hit.transform.position;
-            Vector2 localHitPoint = hit.point - spriteCenter;
+            Vector2 localHitPoint = hit.transform.InverseTransformPoint(hit.point);
 
             // Calculate UV coordinates
-            Vector2 spriteSize = ((BoxCollider2D)hit.collider).size * (Vector2)hit.transform.localScale;
+            Vector2 spriteSize = ((BoxCollider2D)hit.collider).size;
             // InverseLerp clamps to 0..1, so points on or beyond the box edge sample the sprite
             // border. Example: a box of size 2 x 1 at scale 1 with a local hit of (0.5, 0) gives
             // uv (0.75, 0.5).
             Vector2 uv = new Vector2(Mathf.InverseLerp(-spriteSize.x / 2, spriteSize.x / 2, localHitPoint.x),
                                      Mathf.InverseLerp(-spriteSize.y / 2, spriteSize.y / 2, localHitPoint.y));
+            if (spriteRenderer.flipX) uv.x = 1f - uv.x;
+            if (spriteRenderer.flipY) uv.y = 1f - uv.y;
 
             // Map UV to texture coordinates
             Sprite sprite = spriteRenderer.sprite;
