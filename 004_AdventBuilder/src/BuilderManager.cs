@@ -532,7 +532,7 @@ namespace Advent.Builder
             if (CurrentActiveTogglesContainsKey_CaseInsensitive(category, out GameObject toggledObject, out string dictKey))
             {
                 builderData = toggledObject.GetComponent<BuilderObjectData>();
-                bool isMatch = builderData.PrefabName == item && builderData.Category == category;
+                bool isMatch = builderData.PrefabName == item;
 
                 // Toggle mode always removes the current item in that category; choosing the same
                 // item again turns it off and returns false.
