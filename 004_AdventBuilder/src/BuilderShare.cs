@@ -212,6 +212,7 @@ namespace Advent.Builder
             rTex = new RenderTexture(xres, yres, 16);
 
             //Set RenderTexture as Active so the Camera renders to it.
+            RenderTexture initialActiveTexture = RenderTexture.active;
             RenderTexture.active = rTex;
 
             //We set the targetTexture variable of our camera to render to our RenderTexture,
@@ -232,6 +233,10 @@ namespace Advent.Builder
             // before rendering.
             image.ReadPixels(new Rect(0, 0, rTex.width, rTex.height), 0, 0);
             image.Apply();
+
+            RenderTexture.active = initialActiveTexture;
+            rTex.Release();
+            Destroy(rTex);
 
             return image;
         }
