@@ -209,8 +209,15 @@ namespace Advent.Builder
             int rWidth = (int)Mathf.Max(width, 1);
             int rHeight = (int)Mathf.Max(height, 1);
 
+            if (rTex != null)
+            {
+                rTex.Release();
+                Destroy(rTex);
+            }
+
             rTex = new RenderTexture(rWidth, rHeight, 16);
 
+            RenderTexture savedActiveTexture = RenderTexture.active;
             RenderTexture.active = rTex;
 
             float savedCameraAspect = cam.aspect;
@@ -229,6 +236,7 @@ namespace Advent.Builder
             // ReadPixels copies from RenderTexture.active, which is still rTex here.
             ss.ReadPixels(new Rect(0, 0, rTex.width, rTex.height), 0, 0);
             ss.Apply();
+            RenderTexture.active = savedActiveTexture;
 
             return ss;
         }
