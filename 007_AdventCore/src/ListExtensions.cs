@@ -13,14 +13,14 @@ namespace Advent.Core
         }
 
         /// <summary>
-        /// Walks from the end, swapping each item with a random index below it; the integer
+        /// Walks from the end, swapping each item with a random index at or below it; the integer
         /// Random.Range excludes its upper bound.
         /// </summary>
         public static void Shuffle<T>(this IList<T> list)
         {
             for (int i = list.Count - 1; i > 0; i--)
             {
-                list.SwapItems(i, Random.Range(0, i));
+                list.SwapItems(i, Random.Range(0, i + 1));
             }
         }
     }
