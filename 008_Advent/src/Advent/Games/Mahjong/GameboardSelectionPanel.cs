@@ -46,7 +46,7 @@ namespace Advent.Games.Mahjong
         {
             RemoveListeners();
             // Each toggle gets two handlers, one for the board choice and one for onTogglePressed;
-            // the choice handler fires whether the toggle turns on or off.
+            // the choice handler acts only when the toggle turns on.
             FirstToggle.onValueChanged.AddListener((bool value) => {OpenBoardVerification(0, value); });
             FirstToggle.onValueChanged.AddListener((bool value) => { onTogglePressed.Invoke(); });
             SecondToggle.onValueChanged.AddListener((bool value) => OpenBoardVerification(1, value));
@@ -67,12 +67,14 @@ namespace Advent.Games.Mahjong
             gameManager.BlockInput = false;
         }
         /// <summary>
-        /// Matches the onValueChanged signature; the bool is ignored, so switching a toggle off
-        /// also counts as a pick.
+        /// Matches the onValueChanged signature; only a toggle switching on counts as a pick.
         /// </summary>
         public void OpenBoardVerification(int i, bool value = false)
         {
-            OpenBoardVerification(i);
+            if (value)
+            {
+                OpenBoardVerification(i);
+            }
         }
         public void OpenBoardVerification(int i)
         {
