@@ -23,14 +23,14 @@ namespace SkiGame
         [Header("Trail")]
         public ParticleSystem trailParticles;
 
-        private void Start()
+        private void OnEnable()
         {
             SkiGameController.OnPaused += Pause;
             SkiGameController.OnUnpaused += Unpause;
         }
 
         /// <summary>
-        /// Unsubscribed on disable but subscribed only in Start, so a re-enabled object no longer
+        /// Unsubscribed on disable and subscribed again on enable, so a re-enabled object still
         /// reacts to pause.
         /// </summary>
         private void OnDisable()

@@ -9,10 +9,10 @@ namespace SkiGame
         public ParticleSystem snow;
 
         /// <summary>
-        /// The handlers are added in Awake and removed in OnDisable. After a disable and re-enable
-        /// the object stays unsubscribed.
+        /// The handlers are added in OnEnable and removed in OnDisable, so a re-enabled object is
+        /// subscribed again.
         /// </summary>
-        private void Awake()
+        private void OnEnable()
         {
             SkiGameController.OnPaused += Pause;
             SkiGameController.OnUnpaused += Unpause;
