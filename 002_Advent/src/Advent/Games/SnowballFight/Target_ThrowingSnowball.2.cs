@@ -178,8 +178,10 @@ public class Target_ThrowingSnowball : Target
         spriteRenderer.enabled = false;
         collider.enabled = false;
 
-        // Invoke finished callback
-        LogicLoopFinished?.Invoke();
+        // Invoke finished callback, cleared first so a later interrupt cannot run it again
+        System.Action finished = LogicLoopFinished;
+        LogicLoopFinished = null;
+        finished?.Invoke();
     }
 }
 }
