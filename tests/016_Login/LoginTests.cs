@@ -370,6 +370,7 @@ namespace Advent.Tests.Login
                 Assert.Equal(token, api.GetOAuthToken());
                 Assert.Equal(new[] { ("expired", "Apple"), (token, "Apple") }, received);
                 Assert.Equal(1, PlayerPrefs.GetInt("DebugEnabledKey"));
+                Assert.DoesNotContain(StandIn.Log, l => l.Contains(token));
             }
             finally { DeepLinkHandlerEvent.OnDeepLinkReceived = null; }
         }
