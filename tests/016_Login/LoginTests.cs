@@ -237,6 +237,18 @@ namespace Advent.Tests.Login
             Assert.False(Shown(activate));
         }
 
+        [Fact]
+        public void APageWithoutAGeneralErrorLabelStillLetsTheUserRetryAfterARefusal()
+        {
+            Device("Desktop");
+            Scene(root => Set(signIn, "generalError", null));
+
+            SignIn(Email, "not-the-one");
+            Assert.False(Get<Button>(signIn, "submitButton").interactable);
+            Wait(() => Get<Button>(signIn, "submitButton").interactable);
+            Assert.False(Shown(activate));
+        }
+
         // ---------------------------------------------------------------- register
         [Fact]
         public void RegisterSendsCountryAndPermissionsThenSignsIn()
