@@ -502,6 +502,27 @@ namespace Advent.Tests.Login
             Assert.Null(WebToken());
         }
 
+        [Fact]
+        public void ASecondClickOnDeleteSendsNothingMore_OnlyTheSuccessShows()
+        {
+            Scene();
+            SignIn();
+            Wait(() => Shown(activate));
+            Settings();
+            var modal = DeletionModal();
+            StandIn.Step();
+            Enter(modal, Email);
+            var delete = Get<Button>(modal, "deleteButton");
+            var failure = Get<GameObject>(modal, "failureText");
+            delete.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+            delete.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+
+            bool failed = false;
+            Wait(() => (failed |= failure.activeSelf) || modal == null);
+            Assert.False(failed);
+            Assert.Null(WebToken());
+        }
+
         // ---------------------------------------------------------------- app shields, Apple, keyboard
         [Theory]
         [InlineData("Desktop", "{\"maintenanceInProgress\":true,\"minimumDesktopVersionRequired\":\"9.0\"}", "maintenance")]
