@@ -109,6 +109,20 @@ namespace Advent.Tests.API
         }
 
         [Fact]
+        public void AnotherAccountsTokenOnTheSameServiceReachesThatAccountsGifts()
+        {
+            SignIn();
+            server.AddAccount("bo@example.com", "longenough");
+            var bo = Wait(api.AuthService.AuthenticateUser("bo@example.com", "longenough"));
+            api.SetOAuthToken(bo.Data.access_token);
+
+            var gifts = Wait(api.UserService.GetGiftActivations());
+
+            Assert.True(gifts.IsSuccess, gifts.ErrorType);
+            Assert.Empty(gifts.Data.owned_digital_gifts);
+        }
+
+        [Fact]
         public void PurchasePostGivesTheLineItemLocation()
         {
             SignIn();
