@@ -322,6 +322,23 @@ namespace Advent.Tests.Mahjong
             Assert.Equal((168, 2), (Tiles.Count, PlayerPrefs.GetInt("MAHJONG_BOARD")));
         }
 
+        [Fact]
+        public void PickingAnotherLayoutInTheToggleGroupOnAFirstVisitAppliesIt()
+        {
+            MahjongBoard.Selection = 0;   // the app-wide choice of a fresh run
+            Scene(savedBoard: null);
+            selection.tGroup = Make<ToggleGroup>("Toggles");
+            foreach (var t in new[] { selection.FirstToggle, selection.SecondToggle, selection.ThirdToggle }) t.group = selection.tGroup;
+            Assert.True(selection.FirstToggle.isOn);
+
+            selection.SecondToggle.isOn = true;
+            StandIn.Step();
+
+            Assert.Equal((140, 1), (Tiles.Count, PlayerPrefs.GetInt("MAHJONG_BOARD")));
+            Assert.False(selection.FirstToggle.isOn);
+            Assert.False(selection.selectionPanel.activeSelf || gm.BlockInput);
+        }
+
         // ---------------------------------------------------------------- rules
 
         [Fact]
