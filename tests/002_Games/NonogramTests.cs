@@ -178,6 +178,19 @@ namespace Advent.Tests.Games
         }
 
         [Fact]
+        public void ResetEmptiesACompletedRowIncludingItsAutoMarks()
+        {
+            Play(0);
+            Click(1, 0);
+            Click(3, 0);
+            Assert.Equal(NonogramCell.CellState.Marked, Cell(0, 0).State);
+
+            Game.ResetCurrentPuzzle();
+
+            Assert.All(Enumerable.Range(0, 5), x => Assert.Equal(NonogramCell.CellState.Empty, Cell(x, 0).State));
+        }
+
+        [Fact]
         public void OnboardingShowsTheFakeBoardAndClosingRestoresTheGame()
         {
             var controls = Make<NonogramOnboardingControls>(setup: c =>
