@@ -170,6 +170,26 @@ namespace Advent.Tests.Games
         }
 
         [Fact]
+        public void AThrowerFrozenWhileAboutToThrowHides()
+        {
+            var hat = Target<Target_FlyingPowerUp_SantaHat>("Hat", Vector3.zero, null, t => { Set(t, "startTarget", new GameObject("A").transform); Set(t, "endTarget", new GameObject("B").transform); });
+            Set(Manager, "currentDifficulty", 1f);
+            Thrower.ChanceToThrow = 1f;
+            Set(Thrower, "cooldownThrowAfterHide", new Vector2(2, 2));
+            StartGame();
+            Assert.True(StandIn.Until(() => !Thrower.isHidden));
+
+            hat.DoLogicLoop();
+            StandIn.Step();
+            Arrive(hat, UnityEngine.Object.Instantiate(BallPrefab).GetComponent<SnowBallPlayer>());
+            Assert.True(Manager.IsThrowingFrozen);
+
+            Assert.True(StandIn.Until(() => Thrower.isHidden, 240));
+            Assert.Contains("Hide", Thrower.GetComponent<Animator>().History);
+            Assert.Empty(UnityEngine.Object.FindObjectsOfType<SnowballEnemy>());
+        }
+
+        [Fact]
         public void LosingTheLastLifeEndsTheGameAndSavesTheBest()
         {
             PlayerPrefs.SetInt("SnowballFightHighScore", 50);
