@@ -32,5 +32,22 @@ namespace Advent.Tests.Solitaire
             Assert.Equal(("Spider Solitaire", 1, "One Suit"), (won.parameters["level_name"], won.parameters["success"], won.parameters["game_mode"]));
             NoErrors();
         }
+
+        [Fact]
+        public void AWinFadesTheVictoryScreenIn()
+        {
+            var screen = Child(null, "Victory Screen", false).AddComponent<CanvasGroup>();
+            Make<VictoryAnimationController>("Victory", v => { v.cg = screen; v.fadeDuration = 0.5f; });
+            var s = SpiderTests.Spider(0);
+            SpiderTests.Position(s, 7, "KS,QS,JS,TS,9S,8S,7S,6S,5S,4S,3S", "2S", "AS");
+            var t = s.game.FindStacks<Tableau>();
+
+            Tap(s, t[1]);
+            Tap(s, t[2]);
+            Assert.True(s.game.IsWon());
+            Assert.True(screen.gameObject.activeSelf);
+            StandIn.Seconds(1f);
+            Assert.Equal(1f, screen.alpha);
+        }
     }
 }
