@@ -83,5 +83,30 @@ namespace Advent.Tests.Solitaire
             Assert.Equal(saved, board.GetComponent<SolitaireStateManager>().SaveBoardStateToText(true));
             Assert.Empty(SolitaireStateCache.cache);
         }
+
+        [Fact]
+        public void ABoardCachedWithWindowsLineEndsIsRestoredOnComingBack()
+        {
+            Device("Desktop");
+            KlondikeSolitaireComponent Visit() => KlondikeTests.Klondike(0, k =>
+            {
+                k.ShouldSaveGameState = true;
+                var manager = k.gameObject.AddComponent<SolitaireStateManager>();
+                manager.solitairegame = k;
+                k.gameObject.AddComponent<SolitaireStateCache>().stateManager = manager;
+            });
+            var board = Visit();
+            Tap(board, board.game.FindStack<Talon>());
+            string saved = board.GetComponent<SolitaireStateManager>().SaveBoardStateToText(true);
+            board.ExitOnClickNeedConfirm();
+            board.exitModal.OnConfirmButtonClicked();
+            StandIn.Step();
+            // The cached text as AppendLine writes it on Windows (CR LF line ends).
+            var key = SolitaireStateCache.cache.Keys.Single();
+            SolitaireStateCache.cache[key] = SolitaireStateCache.cache[key].Replace("\n", "\r\n");
+
+            board = Visit();
+            Assert.Equal(saved, board.GetComponent<SolitaireStateManager>().SaveBoardStateToText(true));
+        }
     }
 }
