@@ -51,6 +51,25 @@ namespace Advent.Tests.Homebase
         }
 
         [Fact]
+        public void LockstepCurveWithoutOverrideRendererStepsWithItsOwnSpriteChanges()
+        {
+            SpriteRenderer renderer = null;
+            var curve = Make<WalkerCurve>("Sledge", c =>
+            {
+                renderer = c.gameObject.AddComponent<SpriteRenderer>();
+                c.gameObject.AddComponent<Animator>();
+                c.LockstepMode = true; // OverrideLockstepSpriteRenderer left null: its own renderer drives it
+                c.Positions = new List<Vector4> { new Vector4(6, 0, 0, 1f) };
+            });
+            StandIn.Seconds(0.5f);
+            Assert.Equal(0f, curve.transform.localPosition.x); // no frames drawn, no step
+
+            for (int frame = 0; frame < 6; frame++) { renderer.sprite = new Sprite { name = "frame" + frame }; StandIn.Step(); }
+            Assert.Equal(3f, curve.transform.localPosition.x, 2); // six frames at 1/12 s each
+            Assert.DoesNotContain(StandIn.Log, l => l.StartsWith("Exception"));
+        }
+
+        [Fact]
         public void SequencerSendsOutOneWalkerOfTheGroupAtATime()
         {
             UnityEngine.Random.InitState(3);
