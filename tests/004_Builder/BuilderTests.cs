@@ -85,14 +85,16 @@ namespace Advent.Tests.Builder
         BuilderInteractionManager im;
         ConfirmModal modal;
 
-        void TreeBuilder()
+        void TreeBuilder(params BuilderSpecificInfo.DefaultToggle[] defaults)
         {
             MainCamera();
             StandIn.AddResource("Builder/Ornaments1", Opaque("Ornaments1"));
             var area = new GameObject("Area").AddComponent<BoxCollider2D>();
             area.size = new Vector2(10, 10);
             area.tag = "BuilderInteractableArea";
-            builder = Manager<BuilderManager, TreeBuilderPlaceableHandler, TreeBuilderToggleHandler>(Info("TreeDesign1"),
+            var info = Info("TreeDesign1");
+            info.defaultToggles = defaults;
+            builder = Manager<BuilderManager, TreeBuilderPlaceableHandler, TreeBuilderToggleHandler>(info,
                 b => Set(b.TogglesHandler, "lightsAnimationPrefab", StandIn.Prefab("LightsAnimation")));
             modal = Make<ConfirmModal>("ConfirmModal");
             modal.gameObject.SetActive(false);
@@ -251,6 +253,16 @@ namespace Advent.Tests.Builder
             Assert.Empty(builder.CurrentActivePlaceables);
             Assert.Empty(builder.CurrentActiveToggles);
             Assert.Empty(Saved("TreeDesign1").placeables);
+            NoExceptions();
+        }
+
+        [Fact]
+        public void PressingTheActiveDefaultToggleTurnsItOffWhateverTheCaseOfItsCategory()
+        {
+            TreeBuilder(new BuilderSpecificInfo.DefaultToggle { type = BuilderTrayHandler.ItemType.Toggle, category = "lights", item = "Lights1" });
+            Assert.Equal("Lights1", builder.CurrentActiveToggles.Single().Key.PrefabName); // the default is on
+            Press("Lights1"); // the tray's category reads "Lights"
+            Assert.Empty(builder.CurrentActiveToggles);
             NoExceptions();
         }
 
