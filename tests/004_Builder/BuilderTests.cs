@@ -209,6 +209,28 @@ namespace Advent.Tests.Builder
         }
 
         [Fact]
+        public void ATapOnTheDrawnHalfOfAFlippedItemSelectsIt()
+        {
+            TreeBuilder();
+            var tex = new Texture2D(4, 4); // left half drawn, right half clear
+            tex.SetPixels(Enumerable.Range(0, 16).Select(i => i % 4 < 2 ? Color.white : Color.clear).ToArray());
+            StandIn.AddResource("Builder/Ornaments2", Sprite.Create(tex, new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f)));
+            Press("Ornaments2");
+            Click(new Vector2(1, 1));
+            var item = builder.CurrentActivePlaceables.Single();
+            Click(new Vector2(0.7f, 1)); // its drawn left half
+            Assert.Same(item, im.EditedObject);
+            im.FlipModify(true); // now drawn on the right
+            Click(new Vector2(-3, -3)); // closes the edit panel
+            Assert.Null(im.EditedObject);
+
+            Click(new Vector2(1.3f, 1));
+            Assert.Same(item, im.EditedObject);
+            Assert.Single(builder.CurrentActivePlaceables);
+            NoExceptions();
+        }
+
+        [Fact]
         public void TraysToggleAndSelectItemsTheDesignSavesForDisplayAndClearAsksFirst()
         {
             TreeBuilder();
