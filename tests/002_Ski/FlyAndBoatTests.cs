@@ -88,6 +88,30 @@ namespace Advent.Tests.Ski
         }
 
         [Fact]
+        public void SleighWearingTheSantaHatFallsBySuperGravityWhenInputIsReleased()
+        {
+            Device("Desktop");
+            Build<SkiGameController, HelicopterPlayer>(p =>
+            {
+                p.elevateForce = p.superElevateForce = 8f; p.gravity = -1f; p.superGravity = -3f;
+                p.maxVelocity = p.superMaxVelocity = new Vector2(-5f, 5f); p.invincibilityTime = 5f;
+                p.bailoutAnimation = Child(p.transform, "Bailout").AddComponent<HelicopterPilotBailout>();
+            });
+            var sleigh = (HelicopterPlayer)Skier;
+            StandIn.Step();
+            Input.SetKey(KeyCode.Space, true);
+            StandIn.Seconds(0.1f);
+            Spawn<SantaHat>("SANTAHAT").OnTriggerStay2D(sleigh.itemCollider);
+            Input.SetKey(KeyCode.Space, false);
+            StandIn.Step();
+            Assert.True(sleigh.IsWearingSantaHat);
+
+            float before = sleigh.velocity;
+            StandIn.Seconds(0.5f);
+            Assert.Equal(-3f * 0.5f, sleigh.velocity - before, 2); // superGravity per second
+        }
+
+        [Fact]
         public void BoatMovesBetweenLanesByDepth_CollidesOnlyInItsLane_PausesForEachOpenMenu_AndEnds()
         {
             Device("Desktop");
