@@ -85,14 +85,16 @@ namespace Advent.Tests.Builder
         BuilderInteractionManager im;
         ConfirmModal modal;
 
-        void TreeBuilder()
+        void TreeBuilder(params BuilderSpecificInfo.DefaultToggle[] defaults)
         {
             MainCamera();
             StandIn.AddResource("Builder/Ornaments1", Opaque("Ornaments1"));
             var area = new GameObject("Area").AddComponent<BoxCollider2D>();
             area.size = new Vector2(10, 10);
             area.tag = "BuilderInteractableArea";
-            builder = Manager<BuilderManager, TreeBuilderPlaceableHandler, TreeBuilderToggleHandler>(Info("TreeDesign1"),
+            var info = Info("TreeDesign1");
+            info.defaultToggles = defaults;
+            builder = Manager<BuilderManager, TreeBuilderPlaceableHandler, TreeBuilderToggleHandler>(info,
                 b => Set(b.TogglesHandler, "lightsAnimationPrefab", StandIn.Prefab("LightsAnimation")));
             modal = Make<ConfirmModal>("ConfirmModal");
             modal.gameObject.SetActive(false);
@@ -207,6 +209,28 @@ namespace Advent.Tests.Builder
         }
 
         [Fact]
+        public void ATapOnTheDrawnHalfOfAFlippedItemSelectsIt()
+        {
+            TreeBuilder();
+            var tex = new Texture2D(4, 4); // left half drawn, right half clear
+            tex.SetPixels(Enumerable.Range(0, 16).Select(i => i % 4 < 2 ? Color.white : Color.clear).ToArray());
+            StandIn.AddResource("Builder/Ornaments2", Sprite.Create(tex, new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f)));
+            Press("Ornaments2");
+            Click(new Vector2(1, 1));
+            var item = builder.CurrentActivePlaceables.Single();
+            Click(new Vector2(0.7f, 1)); // its drawn left half
+            Assert.Same(item, im.EditedObject);
+            im.FlipModify(true); // now drawn on the right
+            Click(new Vector2(-3, -3)); // closes the edit panel
+            Assert.Null(im.EditedObject);
+
+            Click(new Vector2(1.3f, 1));
+            Assert.Same(item, im.EditedObject);
+            Assert.Single(builder.CurrentActivePlaceables);
+            NoExceptions();
+        }
+
+        [Fact]
         public void TraysToggleAndSelectItemsTheDesignSavesForDisplayAndClearAsksFirst()
         {
             TreeBuilder();
@@ -251,6 +275,16 @@ namespace Advent.Tests.Builder
             Assert.Empty(builder.CurrentActivePlaceables);
             Assert.Empty(builder.CurrentActiveToggles);
             Assert.Empty(Saved("TreeDesign1").placeables);
+            NoExceptions();
+        }
+
+        [Fact]
+        public void PressingTheActiveDefaultToggleTurnsItOffWhateverTheCaseOfItsCategory()
+        {
+            TreeBuilder(new BuilderSpecificInfo.DefaultToggle { type = BuilderTrayHandler.ItemType.Toggle, category = "lights", item = "Lights1" });
+            Assert.Equal("Lights1", builder.CurrentActiveToggles.Single().Key.PrefabName); // the default is on
+            Press("Lights1"); // the tray's category reads "Lights"
+            Assert.Empty(builder.CurrentActiveToggles);
             NoExceptions();
         }
 

@@ -237,6 +237,18 @@ namespace Advent.Tests.Login
             Assert.False(Shown(activate));
         }
 
+        [Fact]
+        public void APageWithoutAGeneralErrorLabelStillLetsTheUserRetryAfterARefusal()
+        {
+            Device("Desktop");
+            Scene(root => Set(signIn, "generalError", null));
+
+            SignIn(Email, "not-the-one");
+            Assert.False(Get<Button>(signIn, "submitButton").interactable);
+            Wait(() => Get<Button>(signIn, "submitButton").interactable);
+            Assert.False(Shown(activate));
+        }
+
         // ---------------------------------------------------------------- register
         [Fact]
         public void RegisterSendsCountryAndPermissionsThenSignsIn()
@@ -370,6 +382,7 @@ namespace Advent.Tests.Login
                 Assert.Equal(token, api.GetOAuthToken());
                 Assert.Equal(new[] { ("expired", "Apple"), (token, "Apple") }, received);
                 Assert.Equal(1, PlayerPrefs.GetInt("DebugEnabledKey"));
+                Assert.DoesNotContain(StandIn.Log, l => l.Contains(token));
             }
             finally { DeepLinkHandlerEvent.OnDeepLinkReceived = null; }
         }
@@ -486,6 +499,27 @@ namespace Advent.Tests.Login
             Assert.Equal("Update_Mobile", ActiveScene);
             Assert.False(settings.overlay.activeSelf);
             Assert.False(PlayerPrefs.HasKey("LoggedInEmail"));
+            Assert.Null(WebToken());
+        }
+
+        [Fact]
+        public void ASecondClickOnDeleteSendsNothingMore_OnlyTheSuccessShows()
+        {
+            Scene();
+            SignIn();
+            Wait(() => Shown(activate));
+            Settings();
+            var modal = DeletionModal();
+            StandIn.Step();
+            Enter(modal, Email);
+            var delete = Get<Button>(modal, "deleteButton");
+            var failure = Get<GameObject>(modal, "failureText");
+            delete.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+            delete.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+
+            bool failed = false;
+            Wait(() => (failed |= failure.activeSelf) || modal == null);
+            Assert.False(failed);
             Assert.Null(WebToken());
         }
 
