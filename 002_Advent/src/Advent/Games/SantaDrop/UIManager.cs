@@ -64,7 +64,7 @@ namespace Advent.Games.SantaDrop
             gameOverScoreText.text = $"Score: {score}\nHigh Score: {highScore}";
             gameOverSantasText.text = $"Santas: {santas}\nMost Santas: {highScoreSantas}";
             gameOverContainer.SetActive(true);
-            EventManager.instance.DispatchEvent("VictoryAnimationTriggered", new j());
+            EventManager.instance.DispatchEvent("VictoryAnimationTriggered", new SantaDropEventData());
         }
 
         /// <summary>
@@ -73,14 +73,14 @@ namespace Advent.Games.SantaDrop
         /// </summary>
         public void ConfirmExit()
         {
-            EventManager.instance.DispatchEvent(PieceDropper.PAUSE_DROPPER_EVENT, new j());
+            EventManager.instance.DispatchEvent(PieceDropper.PAUSE_DROPPER_EVENT, new SantaDropEventData());
             exitConfirmModal.SetupModal(() =>
             {
                 SceneNavigator.GoToMainScene();
             },
             () =>
             {
-                EventManager.instance.DispatchEvent(PieceDropper.UNPAUSE_DROPPER_EVENT, new j());
+                EventManager.instance.DispatchEvent(PieceDropper.UNPAUSE_DROPPER_EVENT, new SantaDropEventData());
             });
             
             exitConfirmModal.showModal();
@@ -92,14 +92,14 @@ namespace Advent.Games.SantaDrop
         /// </summary>
         public void ConfirmNewGame()
         {
-            EventManager.instance.DispatchEvent(PieceDropper.PAUSE_DROPPER_EVENT, new j());
+            EventManager.instance.DispatchEvent(PieceDropper.PAUSE_DROPPER_EVENT, new SantaDropEventData());
             restartConfirmModal.SetupModal(() =>
             {
                 gameManager.NewGame();
             },
             () =>
             {
-                EventManager.instance.DispatchEvent(PieceDropper.UNPAUSE_DROPPER_EVENT, new j());
+                EventManager.instance.DispatchEvent(PieceDropper.UNPAUSE_DROPPER_EVENT, new SantaDropEventData());
             });
             
             restartConfirmModal.showModal();

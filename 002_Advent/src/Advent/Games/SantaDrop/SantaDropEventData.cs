@@ -4,7 +4,7 @@ namespace Advent.Games.SantaDrop
     /// Payload of the events the Santa Drop UI sends (victory animation, dropper pause and
     /// unpause); it carries nothing, as their listeners ignore it.
     /// </summary>
-    public class j
+    public class SantaDropEventData
     {
     }
 }
