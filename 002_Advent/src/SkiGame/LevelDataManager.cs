@@ -158,15 +158,15 @@ namespace SkiGame
                             // default for that tier only.
                             if (float.TryParse(lonFreq[0], style, culture, out float fE))
                             {
-                                ps(ref lon.frequencyEasy, fE);
+                                SetFromPercent(ref lon.frequencyEasy, fE);
                             }
                             if (float.TryParse(lonFreq[1], style, culture, out float fM))
                             {
-                                ps(ref lon.frequencyMedium, fM);
+                                SetFromPercent(ref lon.frequencyMedium, fM);
                             }
                             if (float.TryParse(lonFreq[2], style, culture, out float fH))
                             {
-                                ps(ref lon.frequencyHard, fH);
+                                SetFromPercent(ref lon.frequencyHard, fH);
                             }
                         }
                         //Stop capturing LONS on any line not starting with '['
@@ -190,15 +190,15 @@ namespace SkiGame
                         {
                             if (float.TryParse(attributeData[0], style, culture, out float fE))
                             {
-                                ps(ref currentSet.frequencyEasy, fE);
+                                SetFromPercent(ref currentSet.frequencyEasy, fE);
                             }
                             if (float.TryParse(attributeData[1], style, culture, out float fM))
                             {
-                                ps(ref currentSet.frequencyMedium, fM);
+                                SetFromPercent(ref currentSet.frequencyMedium, fM);
                             }
                             if (float.TryParse(attributeData[2], style, culture, out float fH))
                             {
-                                ps(ref currentSet.frequencyHard, fH);
+                                SetFromPercent(ref currentSet.frequencyHard, fH);
                             }
                         }
                     }
@@ -244,15 +244,15 @@ namespace SkiGame
                         {
                             if (float.TryParse(attributeData[0], style, culture, out float fE))
                             {
-                                ps(ref currentStage.frequencyEasy, fE);
+                                SetFromPercent(ref currentStage.frequencyEasy, fE);
                             }
                             if (float.TryParse(attributeData[1], style, culture, out float fM))
                             {
-                                ps(ref currentStage.frequencyMedium, fM);
+                                SetFromPercent(ref currentStage.frequencyMedium, fM);
                             }
                             if (float.TryParse(attributeData[2], style, culture, out float fH))
                             {
-                                ps(ref currentStage.frequencyHard, fH);
+                                SetFromPercent(ref currentStage.frequencyHard, fH);
                             }
                         }
                     }
@@ -476,7 +476,7 @@ namespace SkiGame
         /// Turns a 0..100 percentage into 0..1. Values outside that range become 0, which disables
         /// the entry for that tier instead of clamping it. For example 150 gives 0.
         /// </summary>
-        internal static void ps(ref float value, float number)
+        internal static void SetFromPercent(ref float value, float number)
         {
             value = number >= 0 && number <= 100.0f ? number / 100.0f : 0.0f;
         }
