@@ -52,10 +52,10 @@ namespace Advent.Games.SnowballFight
                 return false;
 
             int spawnIndex = remainingChildIndixes[Random.Range(0, remainingChildIndixes.Count)];
-            Target_ThrowingSnowball testTarget = (Target_ThrowingSnowball)target;
+            Target_ThrowingSnowball throwingTarget = (Target_ThrowingSnowball)target;
             // The location's name must match a controller set and that set must hold at least
             // childCount controllers, or the lookup throws.
-            testTarget.AssignAnimatorController(controllersBySpawnTargetName[testTarget.Location.name][spawnIndex]);
+            throwingTarget.AssignAnimatorController(controllersBySpawnTargetName[throwingTarget.Location.name][spawnIndex]);
             // Add throws if the same target is prepared twice without finishing or being cleared
             // in between.
             assignedChildIndexes.Add(target, spawnIndex);
