@@ -23,8 +23,8 @@ public class KlondikeSolitaireComponent : SolitaireComponent
     public void Awake()
     {
         // The deal mode is read before start, so the right game file gets loaded.
-        SelectedKlondikeCardIndex = PlayerPrefs.GetInt(PREFERRED_KLONDIKE_CARD_KEY, (int)0);
-        if (SelectedKlondikeCardIndex == (int)1)
+        SelectedKlondikeCardIndex = PlayerPrefs.GetInt(PREFERRED_KLONDIKE_CARD_KEY, 0);
+        if (SelectedKlondikeCardIndex == 1)
         {
             gameFile = Klondike3CardGameFile;
         }
@@ -81,8 +81,8 @@ public class KlondikeSolitaireComponent : SolitaireComponent
 
     string GetCurrentSuitModeString()
     {
-        SelectedKlondikeCardIndex = PlayerPrefs.GetInt(PREFERRED_KLONDIKE_CARD_KEY, (int)0);
-        if (SelectedKlondikeCardIndex == (int)1)
+        SelectedKlondikeCardIndex = PlayerPrefs.GetInt(PREFERRED_KLONDIKE_CARD_KEY, 0);
+        if (SelectedKlondikeCardIndex == 1)
         {
             return "Three Deal";
         }

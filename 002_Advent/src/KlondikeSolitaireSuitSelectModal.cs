@@ -30,7 +30,7 @@ public class KlondikeSolitaireSuitSelectModal : MonoBehaviour
     private void Awake()
     {
         //get player pref to set initial selected option
-        KlondikeSolitaireComponent.SelectedKlondikeCardIndex = selectedOption = PlayerPrefs.GetInt(KlondikeSolitaireComponent.PREFERRED_KLONDIKE_CARD_KEY, (int)0);
+        KlondikeSolitaireComponent.SelectedKlondikeCardIndex = selectedOption = PlayerPrefs.GetInt(KlondikeSolitaireComponent.PREFERRED_KLONDIKE_CARD_KEY, 0);
         
         if (KlondikeSolitaireComponent.SelectedKlondikeCardIndex == 1)
         {

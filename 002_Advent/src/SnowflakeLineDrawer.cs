@@ -315,9 +315,9 @@ public class SnowflakeLineDrawer : MonoBehaviour
     void grabTextureCR()
     {
         // gen new camera tex
-        int easel_width = (int)Mathf.Max(512, 1);
+        int easel_width = Mathf.Max(512, 1);
         // A fixed 512 by 512 preview.
-        int easel_height = (int)Mathf.Max(512, 1);
+        int easel_height = Mathf.Max(512, 1);
         // This texture is never released here, and RenderTexture.active is left pointing at it.
         RenderTexture rt = new RenderTexture(easel_width, easel_height, 24);
 

@@ -20,14 +20,14 @@ public class SpiderSolitaireComponent : SolitaireComponent
 
     void Awake()
     {
-        SelectedSpiderSuitIndex = PlayerPrefs.GetInt(PREFERRED_SPIDER_SUIT_KEY, (int)0);
+        SelectedSpiderSuitIndex = PlayerPrefs.GetInt(PREFERRED_SPIDER_SUIT_KEY, 0);
 
         switch (SelectedSpiderSuitIndex)
         {
-            case (int)1:
+            case 1:
                 gameFile = Spider2SuitGameFile;
                 break;
-            case (int)2:
+            case 2:
                 gameFile = Spider4SuitGameFile;
                 break;
             default:
@@ -79,12 +79,12 @@ public class SpiderSolitaireComponent : SolitaireComponent
 
     string GetCurrentSuitModeString()
     {
-        SelectedSpiderSuitIndex = PlayerPrefs.GetInt(PREFERRED_SPIDER_SUIT_KEY, (int)0);
+        SelectedSpiderSuitIndex = PlayerPrefs.GetInt(PREFERRED_SPIDER_SUIT_KEY, 0);
         switch (SelectedSpiderSuitIndex)
         {
-            case (int)1:
+            case 1:
                 return "Two Suit";
-            case (int)2:
+            case 2:
                 return "Four Suit";
             default:
                 return "One Suit";
@@ -202,9 +202,9 @@ public class SpiderSolitaireComponent : SolitaireComponent
     {
         switch (SelectedSpiderSuitIndex)
         {
-            case (int)1:
+            case 1:
                 return 2;
-            case (int)2:
+            case 2:
                 return 4;
             default:
                 return 1;

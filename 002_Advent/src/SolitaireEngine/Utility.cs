@@ -81,7 +81,7 @@ namespace SolitaireEngine {
                     }
                 }
                 if (val is int) {
-                    if ((int)val != (int)-1) {
+                    if ((int)val != -1) {
                         rules += s;
                         rules += "=" + val;
                         rules += "\n";
