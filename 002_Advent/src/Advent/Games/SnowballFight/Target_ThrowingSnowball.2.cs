@@ -167,7 +167,7 @@ public class Target_ThrowingSnowball : Target
         if (snowballEnemyPrefab != null && snowballEnemySpawnPoint != null && Player.Instance != null)
         {
             // The thrown snowball is not kept by this target.
-            SnowballEnemy enemySnowball = Instantiate(snowballEnemyPrefab, snowballEnemySpawnPoint.position, Quaternion.identity);
+            Instantiate(snowballEnemyPrefab, snowballEnemySpawnPoint.position, Quaternion.identity);
         }
         // Waits for the length of whatever state is current in this frame, which can still be the
         // state before Throw.
