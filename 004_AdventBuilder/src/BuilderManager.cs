@@ -98,7 +98,7 @@ namespace Advent.Builder
         /// Next sorting number to hand out; always sortingStartNumber plus the placeable count
         /// while placeables are added in order and removed one at a time.
         /// </summary>
-        protected int currentSortingNumber = 5;
+        protected int currentSortingNumber = sortingStartNumber;
         protected BuilderStorage builderStorage;
 
         private readonly List<Vector2> _shape = new();
