@@ -162,7 +162,7 @@ namespace Advent.Tests.Games
             StandIn.Frames(10);
             Assert.False(GameOver.activeSelf);
             StandIn.Frames(15);
-            // The modal shows (a mended slip: it was never turned on).
+            // The game-over modal shows.
             Assert.True(GameOver.activeSelf);
             Assert.Equal("Score: 12\nHigh Score: 12", GameOverScore.text);
             Assert.Equal((12, 3, false, false), (PlayerPrefs.GetInt("SantaDrop_HighScore"), PlayerPrefs.GetInt("SantaDrop_HighScoreSantas"), PlayerPrefs.HasKey("SantaDropSave"), Dropper.IsEnabled()));

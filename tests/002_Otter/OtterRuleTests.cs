@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Advent.Tests.Otter
 {
-    /// <summary>The rules the otter jobs rest on: stars, saved bests, shot power, the hat mode, and the mended slips.</summary>
+    /// <summary>The rules the otter jobs rest on: stars, saved bests, shot power, and the hat mode.</summary>
     public class OtterRuleTests : OtterTest
     {
         /// <summary>Plays the level through to a win after the given time, as collecting both presents does.</summary>

@@ -180,7 +180,7 @@ namespace Advent.Tests.Ski
             onboarding.OpenOnboarding("intro");
             Assert.True(onboarding.InProgress && steps[0].gameObject.activeSelf);
             onboarding.NextStep();
-            Assert.True(steps[1].gameObject.activeSelf && !steps[0].gameObject.activeSelf); // ★ SetAllStepsInactive was empty
+            Assert.True(steps[1].gameObject.activeSelf && !steps[0].gameObject.activeSelf);
             onboarding.NextStep();                 // the last step waits to be closed
             onboarding.CloseOnboarding();
             Assert.Equal(new[] { "enter 1", "exit 1", "enter 2", "exit 2", "closed" }, log);

@@ -123,7 +123,7 @@ namespace Advent.Tests.FishingGame
             Assert.Same(Catalog.fishes[0], reward);
         }
 
-        // Mended slip: a fish surfacing after a no-bite roll sends the bite event too, and it let the next reel catch.
+        // A fish surfacing after a no-bite roll sends the bite event too; the next reel still catches nothing.
         [Fact]
         public void ASurfacingWithoutARolledBiteCatchesNothing()
         {
@@ -136,7 +136,6 @@ namespace Advent.Tests.FishingGame
             Assert.Empty(Saved());
         }
 
-        // Mended slip: the catch sound event played the cast clip.
         [Fact]
         public void TheCatchSoundPlaysTheCatchClip()
         {
@@ -151,7 +150,7 @@ namespace Advent.Tests.FishingGame
             Assert.Equal(new[] { "catch" }, StandIn.PlayedAudio);
         }
 
-        // Mended slip: the meters were re-rolled with no limit, so a hit area as high as the track hung the game.
+        // The meters are re-rolled a limited number of times, so a hit area as high as the track does not hang the game.
         [Fact]
         public void SuperReelSetupEndsWhenTheMetersAlwaysOverlap()
         {
@@ -165,7 +164,7 @@ namespace Advent.Tests.FishingGame
             Assert.Equal("3", TriesText.text);
         }
 
-        // Mended slip: a failed super reel reeled without the reel event, so the Reel button stayed on and could reel again.
+        // A failed super reel sends the reel event, so the Reel button turns off.
         [Fact]
         public void AFailedSuperReelTurnsTheReelButtonOff()
         {

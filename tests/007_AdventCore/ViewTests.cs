@@ -57,7 +57,7 @@ namespace Advent.Tests.Core
         }
 
         [Fact]
-        public void ASecondScrollDuringAScrollEndsAtTheSecondTarget() // ★ StopCoroutine by name left the first scroll running
+        public void ASecondScrollDuringAScrollEndsAtTheSecondTarget()
         {
             var cam = MapCamera();
             StandIn.Step();

@@ -141,7 +141,7 @@ namespace Advent.Tests.Updater
         }
 
         [Fact]
-        public void ThisPlatformReadsTheWindowsSettingsNotTheMacOnes() // ★ :129 always applied the Mac settings
+        public void ThisPlatformReadsTheWindowsSettingsNotTheMacOnes()
         {
             var op = Make<UpdateOperator>("Updater", o =>
             {
@@ -177,7 +177,7 @@ namespace Advent.Tests.Updater
             Assert.Equal(Md5(fileList), File.ReadAllText(Path.Combine(cache, "filelistChecksum")));
             Assert.Equal(new[] { $"d:{root}/Old", $"f:{root}/Old/x.txt", $"f:{root}/old.txt" },
                 File.ReadAllLines(Path.Combine(cache, "deletionList.txt")).OrderBy(l => l, StringComparer.Ordinal));
-            Assert.Equal(new[] { (1, 2), (2, 2) }, downloadEvents); // ★ :538 the counter reported one too high
+            Assert.Equal(new[] { (1, 2), (2, 2) }, downloadEvents);
             Assert.Equal("Update downloaded successfully!", op.updateStatusText.text);
             Assert.Equal("LoginScreen", op.nextSceneAfterUpdate);
             Assert.Equal("Boot", SceneManager.GetActiveScene().name);
@@ -189,7 +189,7 @@ namespace Advent.Tests.Updater
         }
 
         [Fact]
-        public void RestartOnWindowsWritesTheShippedBatchAndHandsItOverToCmd() // ★ no batch text was shipped
+        public void RestartOnWindowsWritesTheShippedBatchAndHandsItOverToCmd()
         {
             Install("Advent", "old game");
             var fileList = "advent\tv0\nAdvent\t" + Md5("new game") + "\n";
@@ -226,7 +226,7 @@ namespace Advent.Tests.Updater
         }
 
         [Fact]
-        public void ADeadVersionOffersTheReinstallLinkAndQuits() // ★ :398 only the Mac game list was checked
+        public void ADeadVersionOffersTheReinstallLinkAndQuits()
         {
             Install("pconfig.txt", $"# local server\nfileListURL:={server.Url}fileList.txt\ndeadVersionListURL:={server.Url}dead.json\n");
             server.Add("dead.json", "{\"windowsLauncherDeadVersions\":[\"" + Application.version + "\"],\"macGameDeadVersions\":[\"0.1\"],\"downloadLink\":\"" + server.Url + "installer\"}");
@@ -260,7 +260,7 @@ namespace Advent.Tests.Updater
         }
 
         [Fact]
-        public void AMacV1ListWithoutAPermissionsColumnStillUpdates() // ★ :690 read [3] after checking two columns
+        public void AMacV1ListWithoutAPermissionsColumnStillUpdates()
         {
             Install("Patcher/Patcher.app/Contents/MacOS/Patcher", "");
             Directory.CreateDirectory(Path.Combine(root, "Advent.app"));
@@ -278,7 +278,7 @@ namespace Advent.Tests.Updater
         }
 
         [Fact]
-        public void LeavingTheSceneMidUpdateStopsTheWorkerWithoutAbort() // ★ :240 Thread.Abort throws on .NET 10
+        public void LeavingTheSceneMidUpdateStopsTheWorkerWithoutAbort()
         {
             Install("Advent", "game");
             server.Add("fileList.txt", "advent\tv0\nAdvent\t" + Md5("game") + "\n");
