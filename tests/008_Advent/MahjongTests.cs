@@ -377,7 +377,7 @@ namespace Advent.Tests.Mahjong
             Assert.Equal(0, gm.CurrentMatches);
         }
 
-        // ---------------------------------------------------------------- mended slips
+        // ---------------------------------------------------------------- win sound, best time, redo
 
         [Fact]
         public void WinningABoardPlaysTheWinSound()
