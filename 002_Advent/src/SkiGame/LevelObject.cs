@@ -51,13 +51,13 @@ namespace SkiGame
 
         public void TemporaryDisable()
         {
-            StartCoroutine(pr());
+            StartCoroutine(TemporaryDisableRoutine());
         }
 
         /// <summary>
         /// Disables colliders for three seconds of unpaused time.
         /// </summary>
-        IEnumerator pr()
+        IEnumerator TemporaryDisableRoutine()
         {
             DisableColliders();
             collidersTemporarilyDisabled = true;
