@@ -59,8 +59,10 @@ namespace Advent.Tests.Solitaire
             Assert.Equal((1, 1), (k.game.FindStack<Waste>().Count, PlayerPrefs.GetInt("cardset")));
         }
 
-        [Fact]
-        public void ABoardLeftForTheHubIsCachedAndRestoredOnComingBack()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ABoardLeftForTheHubIsCachedAndRestoredOnComingBack(bool windowsLineEnds)
         {
             Device("Desktop");
             KlondikeSolitaireComponent Visit() => KlondikeTests.Klondike(0, k =>
@@ -78,35 +80,16 @@ namespace Advent.Tests.Solitaire
             board.exitModal.OnConfirmButtonClicked();
             StandIn.Step();
             Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
+            if (windowsLineEnds)
+            {
+                // The cached text as AppendLine writes it on Windows (CR LF line ends).
+                var key = SolitaireStateCache.cache.Keys.Single();
+                SolitaireStateCache.cache[key] = SolitaireStateCache.cache[key].Replace("\n", "\r\n");
+            }
 
             board = Visit();
             Assert.Equal(saved, board.GetComponent<SolitaireStateManager>().SaveBoardStateToText(true));
             Assert.Empty(SolitaireStateCache.cache);
-        }
-
-        [Fact]
-        public void ABoardCachedWithWindowsLineEndsIsRestoredOnComingBack()
-        {
-            Device("Desktop");
-            KlondikeSolitaireComponent Visit() => KlondikeTests.Klondike(0, k =>
-            {
-                k.ShouldSaveGameState = true;
-                var manager = k.gameObject.AddComponent<SolitaireStateManager>();
-                manager.solitairegame = k;
-                k.gameObject.AddComponent<SolitaireStateCache>().stateManager = manager;
-            });
-            var board = Visit();
-            Tap(board, board.game.FindStack<Talon>());
-            string saved = board.GetComponent<SolitaireStateManager>().SaveBoardStateToText(true);
-            board.ExitOnClickNeedConfirm();
-            board.exitModal.OnConfirmButtonClicked();
-            StandIn.Step();
-            // The cached text as AppendLine writes it on Windows (CR LF line ends).
-            var key = SolitaireStateCache.cache.Keys.Single();
-            SolitaireStateCache.cache[key] = SolitaireStateCache.cache[key].Replace("\n", "\r\n");
-
-            board = Visit();
-            Assert.Equal(saved, board.GetComponent<SolitaireStateManager>().SaveBoardStateToText(true));
         }
     }
 }
