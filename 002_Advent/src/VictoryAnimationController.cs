@@ -1,6 +1,7 @@
 using UnityEngine;
 using Advent.Core; 
 using System.Collections;
+using DG.Tweening;
 
 /// <summary>
 /// Runs the victory sequence when "VictoryAnimationTriggered" is dispatched.
@@ -45,12 +46,7 @@ public class VictoryAnimationController : MonoBehaviour
             }
 
             if(fadeDuration > 0){
-                float elapsed = 0;
-                while(elapsed < fadeDuration){
-                    elapsed += Time.deltaTime;
-                    cg.alpha = Mathf.Clamp01(elapsed / fadeDuration);
-                    yield return null;
-                }
+                yield return cg.DOFade(1, fadeDuration).WaitForCompletion();
             }
             cg.alpha = 1;
         }
