@@ -29,6 +29,17 @@ public abstract class Target : MonoBehaviour
     /// </summary>
     protected Action LogicLoopFinished;
 
+    /// <summary>
+    /// Runs the finished callback once: it is cleared first, so a later interrupt cannot run it
+    /// again.
+    /// </summary>
+    protected void FinishLogicLoop()
+    {
+        Action finished = LogicLoopFinished;
+        LogicLoopFinished = null;
+        finished?.Invoke();
+    }
+
     public TargetLocation Location => location;
 
     #region Main loops
@@ -119,9 +130,7 @@ public abstract class Target : MonoBehaviour
         collider.enabled = false;
         
         // Runs the callback before releasing the location.
-        Action finished = LogicLoopFinished;
-        LogicLoopFinished = null;
-        finished?.Invoke();
+        FinishLogicLoop();
 
         location?.Release();
     }

@@ -178,10 +178,8 @@ public class Target_ThrowingSnowball : Target
         spriteRenderer.enabled = false;
         collider.enabled = false;
 
-        // Invoke finished callback, cleared first so a later interrupt cannot run it again
-        System.Action finished = LogicLoopFinished;
-        LogicLoopFinished = null;
-        finished?.Invoke();
+        // Invoke finished callback
+        FinishLogicLoop();
     }
 }
 }
