@@ -30,6 +30,6 @@ public class SolitaireCardDesignSelector : MonoBehaviour
             sprites[53] = cardShadowPlaceholder;
         }
         spriteIndices = new Cardset();
-        spriteIndices.LoadIndices("cardset1");
+        spriteIndices.LoadIndices("cardset" + (PlayerPrefs.GetInt("cardset", 0) + 1));
     }
 }

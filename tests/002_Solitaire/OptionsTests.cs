@@ -50,6 +50,8 @@ namespace Advent.Tests.Solitaire
             var selector = Make<SolitaireCardsetSelector>("Cardset", c => c.solitairegame = k);
             Tap(k, k.game.FindStack<Talon>());
             var game = k.game;
+            // The second set shows the spare sprite as the card back.
+            StandIn.AddResource("Games/TriPeaks/cardsets/cardset2", new TextAsset(string.Join(" ", Enumerable.Range(0, 54)) + " 55 55"));
             selector.ChangeCardSet(1);
             StandIn.Step();
             Assert.True(k == null);
@@ -57,6 +59,8 @@ namespace Advent.Tests.Solitaire
             k = KlondikeTests.Klondike();
             Assert.Same(game, k.game);
             Assert.Equal((1, 1), (k.game.FindStack<Waste>().Count, PlayerPrefs.GetInt("cardset")));
+            var card = Sprite(k.game.FindStack<Waste>());
+            Assert.NotSame(k.GetComponent<SolitaireCardDesignSelector>().cardBackArt, card.GetComponentsInChildren<SpriteRenderer>()[1].sprite);
         }
 
         [Theory]
