@@ -125,7 +125,10 @@ namespace Advent.Tests.Games
             Assert.Equal(Grid.ClearedClueColor, Grid.transform.Find("RowClues").GetChild(1).GetComponentInChildren<TextMeshProUGUI>().color);
             Release();
             Cell(2, 2).OnPointerEnter(Press(PointerEventData.InputButton.Left));
-            Assert.Equal(NonogramCell.CellState.Empty, Cell(2, 2).State);
+            Input.SetKey(KeyCode.Mouse0, true); // a press off the grid, then into it
+            StandIn.Step();
+            Cell(3, 2).OnPointerEnter(Press(PointerEventData.InputButton.Left));
+            Assert.Equal((NonogramCell.CellState.Empty, NonogramCell.CellState.Empty), (Cell(2, 2).State, Cell(3, 2).State));
         }
 
         [Fact]

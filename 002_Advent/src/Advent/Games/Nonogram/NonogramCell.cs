@@ -107,9 +107,10 @@ namespace Advent.Games.Nonogram
             // same however many cells run it.
             if (!penaltyActive || !puzzleSolved)
             {
+                // Only a press on a cell (OnPointerDown) arms a drag, as it also picks the state the
+                // drag paints; a press elsewhere leaves entered cells alone.
                 if (Input.GetMouseButtonDown(0) || Input.GetMouseButtonDown(1))
                 {
-                    isDragging = true;
                     dragButton = Input.GetMouseButtonDown(0) ? 0 : 1;
                 }
                 if (Input.GetMouseButtonUp(0) || Input.GetMouseButtonUp(1))
