@@ -78,7 +78,7 @@ namespace Advent.Tests.Otter
             Input.SetKey(KeyCode.Mouse0, false);
             StandIn.Step();
 
-            Assert.Equal(DragAndShoot.DragState.Moving, drag.CurrentState);
+            Assert.Equal((DragAndShoot.DragState.Moving, 1), (drag.CurrentState, drag.totalShots));
             Assert.Equal(0, drag.tl.lr.positionCount);
             Assert.False(timer.IsTimerStopped);
             Assert.Contains("launchFast", StandIn.PlayedAudio);

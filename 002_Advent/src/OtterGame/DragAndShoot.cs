@@ -319,8 +319,6 @@ namespace OtterGame
             // Stop the puck's current movement without resetting its rotation
             rb.linearVelocity = Vector3.zero;
             rb.angularVelocity = Vector3.zero;
-            // totalShots rises here and again in QueueShot, so each shot adds 2.
-            totalShots++;
             ignoreDragInput = true;
 
             var shotForce = new Vector3(amountToAdd.x, amountToAdd.y, 0f);
